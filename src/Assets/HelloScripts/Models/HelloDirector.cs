@@ -1,0 +1,188 @@
+using System.Threading.Tasks;
+using UnityEngine;
+
+public class HelloDirector : HelloTUnitySingleton<HelloDirector>
+{
+    public void Init()
+    {
+        HelloDebugger.LogWarning("--------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- -----");
+        HelloDebugger.LogWarning("                                                                          程 序 启 动");
+        HelloDebugger.LogWarning("--------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- -----");
+
+        HelloDebugger.LogWarning("--------- ----- --------- ----- Main Thread = " + System.Threading.Thread.CurrentThread.ManagedThreadId);
+        HelloDebugger.LogWarning("--------- ----- --------- ----- Application.platform = " + Application.platform);
+        HelloDebugger.LogWarning("--------- ----- --------- ----- Application verison = " + Application.version);
+        HelloDebugger.LogWarning("--------- ----- --------- ----- Application.persistentDataPath = " + Application.persistentDataPath);
+        HelloDebugger.LogWarning("--------- ----- --------- ----- Application.streamingAssetsPath = " + Application.streamingAssetsPath);
+
+        GameObject goCommon = new GameObject("HelloCommon");
+        goCommon.AddComponent<HelloCommon>();
+
+        GameObject goNative = new GameObject("HelloNative");
+        goNative.AddComponent<HelloNative>();
+
+        GameObject goCoroutine = new GameObject("HelloCoroutine");
+        goCoroutine.AddComponent<HelloExtension.HelloCoroutine>();
+
+        GameObject goLoom = new GameObject("HelloLoom");
+        goLoom.AddComponent<HelloLoom>();
+
+        GameObject goState = new GameObject("HelloState");
+        goState.AddComponent<HelloState>();
+
+        GameObject goCache = new GameObject("HelloCache");
+        goCache.AddComponent<HelloCache>();
+
+        GameObject goWebsocket = new GameObject("HelloWebsocket");
+        goWebsocket.AddComponent<HelloWebsocket>();
+
+        GameObject goMessage = new GameObject("HelloMessage");
+        goMessage.AddComponent<HelloMessage>();
+
+        GameObject goResource = new GameObject("HelloResource");
+        goResource.AddComponent<HelloResource>();
+
+        GameObject goPage = new GameObject("HelloPage");
+        goPage.AddComponent<HelloPage>();
+
+        GameObject goModel = new GameObject("HelloModel");
+        goModel.AddComponent<HelloModel>();
+
+        GameObject goCamera = new GameObject("HelloCamera");
+        goCamera.AddComponent<HelloCamera>();
+
+        GameObject goSMS = new GameObject("AliyunSMS");
+        goSMS.AddComponent<AliyunSMS>();
+
+        GameObject goOSS = new GameObject("AliyunOSS");
+        goOSS.AddComponent<AliyunOSS>();
+        
+        HelloDebugger.LogWarning("--------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- -----");
+
+        HelloTUnitySingleton<HelloResource>.Ins.LoadDZ().SetActive(false);
+    }
+
+    public void Done()
+    {
+        HelloDebugger.LogWarning("--------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- -----");
+        HelloDebugger.LogWarning("                                                                          程 序 结 束");
+        HelloDebugger.LogWarning("--------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- ----- --------- -----");
+    }
+
+    public async void StartApp()
+    {
+        HelloDebugger.LogWarning("--------- ----- StartApp()");
+
+        HelloTUnitySingleton<HelloCache>.Ins.Init();
+        HelloTUnitySingleton<HelloResource>.Ins.Init();
+        HelloTUnitySingleton<HelloPage>.Ins.Init();
+        HelloTUnitySingleton<HelloModel>.Ins.Init();
+        HelloTUnitySingleton<HelloCamera>.Ins.Init();
+        HelloTUnitySingleton<AliyunSMS>.Ins.Init();
+        HelloTUnitySingleton<AliyunOSS>.Ins.Init();
+
+        await HelloTUnitySingleton<HelloPage>.Ins.PreLoad();
+        HelloTUnitySingleton<HelloPage>.Ins.Launch();
+    }
+
+    public void RestartApp()
+    {
+        HelloTSingleton<HelloDB>.Ins.Clear();
+        HelloTUnitySingleton<HelloPage>.Ins.Clear();
+        HelloTUnitySingleton<HelloResource>.Ins.Clear();
+        StartApp();
+    }
+
+    public async Task<bool> CheckUpdate()
+    {
+        var b1 = await HelloTUnitySingleton<HelloResource>.Ins.AppUpdateAsync();
+        if (!b1) return false;
+
+        var b2 = await HelloTUnitySingleton<HelloResource>.Ins.UIUpdateAsync();
+        if (!b2) return false;
+
+        return true;
+    }
+
+    public void ResetRes()
+    {
+        HelloEventSystem.Broadcast(new EventResetMainBar());
+        HelloEventSystem.Broadcast(new EventHideKnowledgeBar());
+        HelloEventSystem.Broadcast(new EventHideZoneBar());
+
+        HelloTUnitySingleton<HelloResource>.Ins.LoadDZ().gameObject.SetActive(false);
+
+        HelloTUnitySingleton<HelloCamera>.Ins.ResetCamera();
+        
+        HelloTUnitySingleton<HelloModel>.Ins.HideModel();
+    }
+
+    public void PreShowRes()
+    {
+        ResetRes();
+        HelloEventSystem.Broadcast(new EventShowWaiting());
+    }
+
+    public void AfterShowRes()
+    {
+        HelloEventSystem.Broadcast(new EventHideWaiting());
+    }
+
+    public async void ShowRes(string model, bool all = true)
+    {
+        if (all) PreShowRes();
+
+        GameObject goPrefab = await HelloTUnitySingleton<HelloResource>.Ins.LoadModelAsync(model);
+        if (goPrefab == null) return;
+
+        GameObject goGO = HelloTUnitySingleton<HelloModel>.Ins.ShowModel(goPrefab);
+        if (goGO == null) return;
+        HelloTUnitySingleton<HelloState>.Ins.CurModelKey = model;
+
+        HelloEventSystem.Broadcast(new EventEnableCommonBtn());
+        if (!HelloTUnitySingleton<HelloModel>.Ins.HasAnim(goGO)) { HelloEventSystem.Broadcast(new EventEnableSplitBtn()); }
+        HelloTUnitySingleton<HelloResource>.Ins.LoadModelNoun(model);
+        HelloTUnitySingleton<HelloResource>.Ins.LoadModelExercise(model);
+        HelloTUnitySingleton<HelloModel>.Ins.LoadAnim(goGO);
+        if (HelloTUnitySingleton<HelloModel>.Ins.HasLook(goGO)) { HelloEventSystem.Broadcast(new EventEnableLookBtn()); }
+        
+        HelloTUnitySingleton<HelloModel>.Ins.LoadKnowledge(goGO);
+
+        if (all) AfterShowRes();
+    }
+
+
+    public void PreShow3DPPTRes()
+    {
+        ResetRes();
+        HelloEventSystem.Broadcast(new EventShowWaiting());
+    }
+
+    public void AfterShow3DPPTRes()
+    {
+        HelloEventSystem.Broadcast(new EventHideWaiting());
+    }
+
+    public async Task Show3DPPTRes(Model_Level model, int type = 1)
+    {
+        GameObject goPrefab = await HelloTUnitySingleton<HelloResource>.Ins.LoadModelAsync(model._Modelid);
+        if (goPrefab == null) return;
+
+        GameObject goGO = HelloTUnitySingleton<HelloModel>.Ins.ShowModel(goPrefab);
+        if (goGO == null) return;
+        if (type == 1) HelloTUnitySingleton<HelloState>.Ins.CurModelKey = model._Modelid;
+        
+        HelloTUnitySingleton<HelloModel>.Ins.InitModel(goGO, model._AllChildmodelState);
+
+        HelloEventSystem.Broadcast(new EventEnableCommonBtn());
+        if (!HelloTUnitySingleton<HelloModel>.Ins.HasAnim(goGO)) { HelloEventSystem.Broadcast(new EventEnableSplitBtn()); }
+        HelloTUnitySingleton<HelloResource>.Ins.LoadModelNoun(model._Modelid);
+
+        if(type == 1)
+        {
+            HelloTUnitySingleton<HelloResource>.Ins.LoadModelExercise(model._Modelid);
+            HelloTUnitySingleton<HelloModel>.Ins.LoadAnim(goGO);
+            if (HelloTUnitySingleton<HelloModel>.Ins.HasLook(goGO)) { HelloEventSystem.Broadcast(new EventEnableLookBtn()); }
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+[Serializable]
+public enum AnimationEffects
+{
+    None,
+    Left,
+    Right,
+    Top,
+    Bottom,
+    VibrateBt,
+    FadeBt,
+    ScaleBt,
+    StrikeBt,
+    JumpBt,
+}

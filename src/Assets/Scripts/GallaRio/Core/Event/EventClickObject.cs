@@ -1,0 +1,4 @@
+public class EventClickObject
+{
+    public string _Name;
+}

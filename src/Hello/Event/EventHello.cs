@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class EventShowTips
+{
+    public string title;
+    public string tip;
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+using UnityEngine.EventSystems;
+using DG.Tweening;
+using VoidAR;
+
+public class Pages3D_Ctrl : HelloComponentCtrl
+{
+    public override void Init()
+    {
+        base.Init();
+    }
+
+    public void UpdateSize()
+    {
+        
+    }
+}

@@ -1,0 +1,183 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+[RequireComponent(typeof(CanvasRenderer))]
+public class GraphLineArrow : MaskableGraphic
+{
+    //设置属性
+    public float _LineWidth = 2;
+    public float _ArrowWidth = 10;
+    public float _ArrowLen = 10;
+
+    //任意要被绘制的顶点
+    private List<List<UIVertex>> _AllPos = new List<List<UIVertex>>();
+
+    private RectTransform _Self;
+    private Canvas _Canvas;
+
+    public GraphDragHandler _StartHandler;
+    public GraphDragHandler _EndHandler;
+
+    private bool _Init;
+
+    protected override void Awake()
+    {
+        Reflesh();
+    }
+
+    private void Init()
+    {
+        if (_Init)
+        {
+            return;
+        }
+        _Self = GetComponent<RectTransform>();
+        _Canvas = GameObject.Find("Canvas").GetComponent<Canvas>();
+        _StartHandler._OnMove = new System.Action(OnMoveStartHandler);
+        _EndHandler._OnMove = new System.Action(OnMoveEndHandler);
+        _Init = true;
+    }
+
+    protected override void OnPopulateMesh(VertexHelper vh)
+    {
+        vh.Clear();
+        for (int i = 0; i < _AllPos.Count; i++)
+        {
+            vh.AddUIVertexQuad(_AllPos[i].ToArray());
+        }
+    }
+
+    public void Reflesh()
+    {
+        Init();
+        _AllPos.Clear();
+        Vector3[] corners = new Vector3[4];
+        _Self.GetLocalCorners(corners);
+
+        //起始点和终点
+        Vector3 pos0 = (corners[0] + corners[1]) / 2;
+        Vector3 pos1 = (corners[2] + corners[3]) / 2;
+        //末尾点
+        Vector3 tpos1 = pos1 - new Vector3(1, 0, 0) * _ArrowLen;
+
+
+        //单位化 横轴
+        Vector3 dirNor = (pos1 - pos0).normalized;
+        //单位化 竖轴
+        Vector3 vNor = Vector3.Cross(dirNor.normalized, _Canvas.transform.forward).normalized;
+
+        Vector3 topleft = pos0 + vNor * _LineWidth;
+        Vector3 bottomleft = pos0 - vNor * _LineWidth;
+        Vector3 topright = tpos1 + vNor * _LineWidth;
+        Vector3 bottomright = tpos1 - vNor * _LineWidth;
+
+
+        List<UIVertex> tempVertexs = new List<UIVertex>();
+        UIVertex leftTop = new UIVertex();
+        leftTop.position = topleft;
+        leftTop.color = color;
+        tempVertexs.Add(leftTop);
+
+        UIVertex leftBottom = new UIVertex();
+        leftBottom.position = bottomleft;
+        leftBottom.color = color;
+        tempVertexs.Add(leftBottom);
+
+        UIVertex rightBottom = new UIVertex();
+        rightBottom.position = bottomright;
+        rightBottom.color = color;
+        tempVertexs.Add(rightBottom);
+
+        UIVertex rightTop = new UIVertex();
+        rightTop.position = topright;
+        rightTop.color = color;
+        tempVertexs.Add(rightTop);
+        _AllPos.Add(tempVertexs);
+
+        //构造箭头
+        Vector2 arrowpos0 = tpos1 + vNor * _ArrowWidth;
+        Vector2 arrowpos1 = tpos1 - vNor * _ArrowWidth;
+        List<UIVertex> arrowVertexs = new List<UIVertex>();
+
+        UIVertex arrowTop = new UIVertex();
+        arrowTop.position = arrowpos0;
+        arrowTop.color = color;
+        arrowVertexs.Add(arrowTop);
+
+        UIVertex arrowMid = new UIVertex();
+        arrowMid.position = tpos1;
+        arrowMid.color = color;
+        arrowVertexs.Add(arrowMid);
+
+        UIVertex arrowEnd = new UIVertex();
+        arrowEnd.position = pos1;
+        arrowEnd.color = color;
+        arrowVertexs.Add(arrowEnd);
+
+        UIVertex arrowBottom = new UIVertex();
+        arrowBottom.position = arrowpos1;
+        arrowBottom.color = color;
+        arrowVertexs.Add(arrowBottom);
+        _AllPos.Add(arrowVertexs);
+
+        //变换真实尺寸
+        _Self.sizeDelta = new Vector2(_Self.sizeDelta.x, Mathf.Max(_LineWidth * 2, _ArrowWidth * 2) + 20);
+        SetVerticesDirty();
+    }
+
+    private void OnMoveStartHandler()
+    {
+        //左右端点
+        Vector3 pos0 = _StartHandler.transform.position;
+        Vector3 pos1 = _EndHandler.transform.position;
+
+        Vector3 dir = pos1 - pos0;
+        dir.x = dir.x / _Self.lossyScale.x;
+        dir.y = dir.y / _Self.lossyScale.y;
+        dir.z = dir.z / _Self.lossyScale.z;
+
+        //长度
+        float len = dir.magnitude;
+        //单位化
+        //basic o-right
+        Vector3 rt = _Canvas.transform.right;
+        Vector3 dirNor = dir.normalized;
+        Vector3 up = _Canvas.transform.up;
+        //旋转角度
+        float angle = DrawUtils.SignedAngleBetween(rt, dirNor, up);
+        //设置
+        _Self.position = pos0;
+        _Self.localPosition = new Vector3(_Self.localPosition.x, _Self.localPosition.y, 0);
+        _Self.sizeDelta = new Vector2(len, _Self.sizeDelta.y);
+        _Self.localRotation = Quaternion.Euler(new Vector3(0, 0, angle));
+        //刷新
+        Reflesh();
+    }
+
+    private void OnMoveEndHandler()
+    {
+        //左右端点
+        Vector3 pos0 = _StartHandler.transform.position;
+        Vector3 pos1 = _EndHandler.transform.position;
+        Vector3 dir = pos1 - pos0;
+        dir.x = dir.x / _Self.lossyScale.x;
+        dir.y = dir.y / _Self.lossyScale.y;
+        dir.z = dir.z / _Self.lossyScale.z;
+        //长度
+        float len = dir.magnitude;
+        //单位化
+        //basic o-right
+        Vector3 rt = _Canvas.transform.right;
+        Vector3 dirNor = dir.normalized;
+        Vector3 up = _Canvas.transform.up;
+        //旋转角度
+        float angle = DrawUtils.SignedAngleBetween(rt, dirNor, up);
+        //设置
+        _Self.localPosition = new Vector3(_Self.localPosition.x, _Self.localPosition.y, 0);
+        _Self.sizeDelta = new Vector2(len, _Self.sizeDelta.y);
+        _Self.localRotation = Quaternion.Euler(new Vector3(0, 0, angle));
+        //刷新
+        Reflesh();
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class EventSelect
+{
+    public string name;
+}
+
+public class EventUnSelect
+{
+}

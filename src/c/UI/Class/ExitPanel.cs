@@ -1,0 +1,67 @@
+using LitJson;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ExitPanel : MonoBehaviour
+{
+    Class _Class;
+    public Text _ClassName;
+    string _ClassID;
+    public Text CheckText;
+    public InputField CheckInput;
+    string CheckString = "";
+    public void Init(Class class1)
+    {
+        CheckString = "";
+        CheckInput.text = "";
+        for (int i = 0; i < 5; i++)
+        {
+            CheckString += Random.Range(0, 10).ToString();
+        }
+        CheckText.text = CheckString;
+        _Class = class1;
+        _ClassName.text = class1._Name;
+        _ClassID = class1._ID;
+    }
+    public void OnClickCancel()
+    {
+        gameObject.SetActive(false);
+    }
+    public void OnClickDel()
+    {
+        if (CheckInput.text == null || CheckInput.text == "")
+        {
+            HelloX.EventSystemType.Broadcast(new EventOnMessage() { _Content = "验证码为空", _Level = 1 });
+            return;
+        }
+        if (CheckInput.text != CheckString)
+        {
+            HelloX.EventSystemType.Broadcast(new EventOnMessage() { _Content = "验证码错误", _Level = 1 });
+            return;
+        }
+
+
+        SendMsg50004();
+        HelloX.EventSystemType.Broadcast(new EventOnMessage() { _Content = "退出班级成功", _Level = 0 });
+        gameObject.SetActive(false);
+    }
+
+    #region 退出班级
+    void SendMsg50004()
+    {
+        JsonData jd = new JsonData();
+
+        jd["code"] = 50004;
+
+        jd["data"] = new JsonData();
+        jd["data"].SetJsonType(JsonType.Object);
+        jd["data"]["id"] = _ClassID;
+
+        TSubUnitySingleton<XWebsocket>.Ins.SendMsg(jd);
+    }
+    #endregion
+
+
+
+
+}

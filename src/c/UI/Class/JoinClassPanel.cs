@@ -1,0 +1,41 @@
+using LitJson;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class JoinClassPanel : MonoBehaviour
+{
+    public Text _ClassName;
+    string _ClassID;
+    Class _Class;
+    public void SetInfo(Class class1)
+    {
+        _Class = class1;
+        _ClassID = class1._ID;
+        _ClassName.text = class1._Name;
+    }
+    public void OnClickCancel()
+    {
+        gameObject.SetActive(false);
+    }
+    public void OnClickAddClass()
+    {
+        //添加班级请求
+        SendMsg50003();
+        gameObject.SetActive(false);
+    }
+
+    #region 加入班级
+    void SendMsg50003()
+    {
+        JsonData jd = new JsonData();
+
+        jd["code"] = 50003;
+
+        jd["data"] = new JsonData();
+        jd["data"].SetJsonType(JsonType.Object);
+        jd["data"]["id"] = _ClassID;
+
+        TSubUnitySingleton<XWebsocket>.Ins.SendMsg(jd);
+    }
+    #endregion
+}
