@@ -2,7 +2,6 @@ using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
 using TMPro;
-using UnityEngine.Video;
 
 /// <summary>
 /// 开始下载内部cdn更新包

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using LitJson;
-using NetMsg.V0;
 
 public class HelloMessage : HelloTUnitySingleton<HelloMessage>
 {

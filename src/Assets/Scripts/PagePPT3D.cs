@@ -2,7 +2,6 @@ using DG.Tweening;
 using Hello;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Playables;
 using UnityEngine.UI;
 using static Hello.HelloEvent;
 using static Hello.HelloWebsocket;

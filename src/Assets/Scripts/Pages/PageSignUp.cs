@@ -2,7 +2,6 @@ using LitJson;
 using UnityEngine;
 using Hello;
 using System;
-using DoozyUI;
 using UnityEngine.UI;
 using TMPro;
 

@@ -1,5 +1,4 @@
 using GallaRio;
-using QFramework;
 using System;
 using LitJson;
 using UnityEngine;

@@ -1,12 +1,9 @@
 using DG.Tweening;
 using Hello;
-using Hello.Ar;
-using Hello.Pool;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using VoidAR; 
 
 public class KeJianItem : HelloComponentBase
 {

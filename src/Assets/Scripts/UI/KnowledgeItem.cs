@@ -2,13 +2,10 @@ using System.IO;
 using System.Threading.Tasks;
 using DG.Tweening;
 using Hello;
-using Hello.Ar;
-using Hello.Pool;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using VoidAR;
 
 public class KnowledgeItem : HelloComponentBase
 {

@@ -6,16 +6,6 @@ using LitJson;
 using System;
 using HelloX;
 
-public enum XWebsocketEvent
-{
-    _Null = 0,
-    _Connect,
-    _Reconnect,
-    _Connecting,
-    _Disconnect,
-    _SendFailed,
-}
-
 public enum Server
 {
     DebugServer = 0,
@@ -209,7 +199,8 @@ public class XWebsocket : TSubUnitySingleton<XWebsocket>
             _Port = "22001";
         }
 
-        string address = _Protocol + "://" + _IP + ":" + _Port + _Path;
+        string server = Environment.GetEnvironmentVariable("HELLO_SERVER");
+        string address = _Protocol + "://" + (string.IsNullOrEmpty(server) ? _IP + ":" + _Port : server) + _Path;
 
         _WS = new WebSocket(address);
         _WS.OnOpen += (sender, e) => TUnitySingleton<LoomMgr>.Ins.QueueOnMainThread(_OnOpen, e);

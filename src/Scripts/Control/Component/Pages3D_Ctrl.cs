@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UnityEngine.EventSystems;
 using DG.Tweening;
-using VoidAR;
 
 public class Pages3D_Ctrl : HelloComponentCtrl
 {

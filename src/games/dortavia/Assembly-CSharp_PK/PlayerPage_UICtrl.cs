@@ -1,11 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Doozy.Engine.UI;
 using RenderHeads.Media.AVProVideo;
 using TMPro;
 using UnityEngine.SceneManagement;
-using UnityEngine.Video;
 
 public class PlayerPage_UICtrl : HelloPageCtrl
 {

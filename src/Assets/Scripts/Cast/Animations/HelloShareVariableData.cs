@@ -1,3 +1,4 @@
+global using PageOpenAndCloseType = Hello.PageOpenAndCloseType;
 using UnityEngine;
 
 /// <summary>

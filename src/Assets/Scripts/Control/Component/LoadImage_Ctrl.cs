@@ -4,7 +4,6 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using VoidAR;
 
 public class LoadImage_Ctrl : HelloComponentCtrl
 {

@@ -3,6 +3,7 @@ using UnityEngine;
 
 internal class EventOnMessage
 {
+    public enum Level { Normal, Warning, Error }
     public int _Level = 0;
     public string _Content = "出错了~~";
 }

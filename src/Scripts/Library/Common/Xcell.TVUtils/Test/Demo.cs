@@ -1,4 +1,3 @@
-using TVUtils;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;

@@ -7,8 +7,6 @@ using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
 using UnityEngine;
 using UnityEngine.UI;
-using DentalModel;
-using DentalModel.SimpleModelFramework;
 using TMPro;
 using System.IO;
 

@@ -1,0 +1,261 @@
+// The start: does the engine's part of loading Hello's scene (paths, the scene's root objects, App) and runs the frame loop,
+// with the user's mouse and keyboard as lines on standard input (README, "The start").
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class HelloStart
+{
+    static readonly ConcurrentQueue<string> _Lines = new ConcurrentQueue<string>();
+    static IEnumerator<bool> _Current;
+
+    public static int Main(string[] args)
+    {
+        Console.OutputEncoding = Encoding.UTF8;
+        Begin(Environment.GetEnvironmentVariable("HELLO_DATA"));
+        new Thread(() => { string l; while ((l = Console.ReadLine()) != null) _Lines.Enqueue(l); _Lines.Enqueue("quit"); }) { IsBackground = true }.Start();
+        RunLoop(() => false);
+        Loop.Shutdown();
+        return 0;
+    }
+
+    public static string RepoRoot
+    {
+        get
+        {
+            for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+                if (File.Exists(Path.Combine(d.FullName, "Hello.sln"))) return d.FullName;
+            return Directory.GetCurrentDirectory();
+        }
+    }
+
+    // What loading the scene does in Unity: the application's paths, the scene's root objects, and App.
+    public static void Begin(string persistentDataPath)
+    {
+        Loop.Attach();
+        _Lines.Clear();
+        _Current = null;
+        Application.dataPath = Path.Combine(RepoRoot, "Assets");
+        Application.streamingAssetsPath = Path.Combine(Application.dataPath, "StreamingAssets");
+        Application.persistentDataPath = string.IsNullOrEmpty(persistentDataPath) ? Path.Combine(Path.GetTempPath(), "hello-" + Guid.NewGuid().ToString("N")) : persistentDataPath;
+        Directory.CreateDirectory(Application.persistentDataPath);
+
+        new GameObject("EventSystem").AddComponent<EventSystem>();
+        var canvas = new GameObject("Canvas");
+        canvas.AddComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
+        canvas.AddComponent<Canvas>();
+        new GameObject("ModelRoot");
+        var cameraRoot = new GameObject("CameraRoot");
+        Child(cameraRoot, "3DCamera").AddComponent<Camera>();
+        var ar = Child(cameraRoot, "ARCamera");
+        ar.AddComponent<Camera>();
+        ar.AddComponent<VoidARBehaviour>();
+        ar.AddComponent<VideoRecordBehaviour>();
+        Child(cameraRoot, "AnimCamera").AddComponent<Camera>();
+        new GameObject("Directional Light").AddComponent<Light>();
+        new GameObject("Directional Light Second").AddComponent<Light>();
+        new GameObject("App").AddComponent<App>();
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var g = new GameObject(name);
+        g.transform.SetParent(parent.transform, false);
+        return g;
+    }
+
+    public static void Send(string line) => _Lines.Enqueue(line);
+
+    // No input waits and none is running.
+    public static bool Idle => _Current == null && _Lines.IsEmpty;
+
+    // Runs frames; between frames the next input line is taken once the one before has ended.
+    public static void RunLoop(Func<bool> until)
+    {
+        while (!Loop.Quitting && !until())
+        {
+            var start = Time.realtimeSinceStartup;
+            Loop.RunFrame();
+            Step();
+            var left = Loop.FrameSeconds - (Time.realtimeSinceStartup - start);
+            if (left > 0) Thread.Sleep(TimeSpan.FromSeconds(left));
+        }
+    }
+
+    static void Step()
+    {
+        while (true)
+        {
+            if (_Current != null)
+            {
+                bool more;
+                try { more = _Current.MoveNext(); }
+                catch (Exception e) { Console.WriteLine("input: " + e.Message); more = false; }
+                if (more) return;
+                _Current = null;
+            }
+            if (!_Lines.TryDequeue(out var line)) return;
+            _Current = Command(line.Trim());
+        }
+    }
+
+    static IEnumerator<bool> Command(string line)
+    {
+        var words = line.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0) yield break;
+        string rest = words.Length > 1 ? words[1] : "";
+        switch (words[0])
+        {
+            case "click":
+                {
+                    var go = Find(rest);
+                    if (go != null && !ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler))
+                        Console.WriteLine("nothing to click at " + rest);
+                    break;
+                }
+            case "type":
+                {
+                    var parts = rest.Split(new[] { ' ' }, 2);
+                    var go = Find(parts[0]);
+                    if (go == null) break;
+                    string text = parts.Length > 1 ? parts[1] : "";
+                    var input = go.GetComponent<InputField>();
+                    var tmp = go.GetComponent<TMP_InputField>();
+                    if (input != null && input.interactable) input.text = text;
+                    else if (tmp != null && tmp.interactable) tmp.text = text;
+                    else { Console.WriteLine("no input field at " + parts[0]); break; }
+                    ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.deselectHandler);
+                    break;
+                }
+            case "tap":
+                {
+                    var go = Find(rest);
+                    if (go == null) break;
+                    var p = ScreenPoint(go);
+                    Physics.Target = go.transform;
+                    Input.touches = new[] { new Touch { phase = TouchPhase.Began, position = p } };
+                    yield return true;
+                    Input.touches = new[] { new Touch { phase = TouchPhase.Ended, position = p } };
+                    yield return true;
+                    Input.touches = new Touch[0];
+                    Physics.Target = null;
+                    break;
+                }
+            case "drag":
+                {
+                    var parts = rest.Split(' ');
+                    var go = Find(parts[0]);
+                    if (go == null) break;
+                    var d = new Vector2(float.Parse(parts[1]), float.Parse(parts[2]));
+                    const int steps = 10;
+                    var p = ScreenPoint(go);
+                    if (go.GetComponents<IDragHandler>().Length + go.GetComponents<IBeginDragHandler>().Length + go.GetComponents<IEndDragHandler>().Length > 0)
+                    {
+                        var e = new PointerEventData(EventSystem.current) { position = p };
+                        ExecuteEvents.Execute(go, e, ExecuteEvents.beginDragHandler);
+                        for (int i = 0; i < steps; i++)
+                        {
+                            yield return true;
+                            e.delta = d / steps;
+                            e.position += e.delta;
+                            ExecuteEvents.Execute(go, e, ExecuteEvents.dragHandler);
+                        }
+                        ExecuteEvents.Execute(go, e, ExecuteEvents.endDragHandler);
+                        break;
+                    }
+                    Physics.Target = go.transform;
+                    Input.touches = new[] { new Touch { phase = TouchPhase.Began, position = p } };
+                    for (int i = 0; i < steps; i++)
+                    {
+                        yield return true;
+                        p += d / steps;
+                        Input.touches = new[] { new Touch { phase = TouchPhase.Moved, position = p, deltaPosition = d / steps } };
+                    }
+                    yield return true;
+                    Input.touches = new[] { new Touch { phase = TouchPhase.Ended, position = p } };
+                    yield return true;
+                    Input.touches = new Touch[0];
+                    Physics.Target = null;
+                    break;
+                }
+            case "pick":
+                {
+                    var file = Path.GetFullPath(rest);
+                    WebCamTexture.PictureFile = file;
+                    bool opened;
+                    lock (AndroidJavaObject.Calls) opened = AndroidJavaObject.Calls.Remove("OpenGallery");
+                    var native = GameObject.Find("HelloNative");
+                    if (opened && native != null) native.SendMessage("GetImagePath", file);
+                    break;
+                }
+            case "wait":
+                {
+                    float end = Time.realtimeSinceStartup + float.Parse(rest);
+                    while (Time.realtimeSinceStartup < end) yield return true;
+                    break;
+                }
+            case "show":
+                Console.Write(Show(rest.Length == 0 ? "Canvas" : rest));
+                break;
+            case "quit":
+                Application.Quit();
+                break;
+            default:
+                Console.WriteLine("unknown input: " + line);
+                break;
+        }
+    }
+
+    static GameObject Find(string path)
+    {
+        var go = GameObject.Find(path);
+        if (go == null) Console.WriteLine("no active object at " + path);
+        return go;
+    }
+
+    static Vector2 ScreenPoint(GameObject go)
+    {
+        if (go.transform is RectTransform) return (Vector2)go.transform.position + new Vector2(Screen.width / 2f, Screen.height / 2f);
+        var cam = UnityEngine.Object.FindObjectOfType<Camera>();
+        return cam != null ? (Vector2)cam.WorldToScreenPoint(go.transform.position) : new Vector2(Screen.width / 2f, Screen.height / 2f);
+    }
+
+    // The active objects under path, with what they show; a subtree faded out by its CanvasGroup is one line.
+    public static string Show(string path)
+    {
+        var sb = new StringBuilder();
+        var go = GameObject.Find(path);
+        if (go == null) return "no active object at " + path + "\n";
+        Print(go.transform, 0, sb);
+        return sb.ToString();
+    }
+
+    static void Print(Transform t, int depth, StringBuilder sb)
+    {
+        if (!t.gameObject.activeSelf) return;
+        sb.Append(new string(' ', depth * 2)).Append(t.name);
+        var group = t.GetComponent<CanvasGroup>();
+        if (group != null && group.alpha <= 0) { sb.AppendLine(" (hidden)"); return; }
+        foreach (var c in t.GetComponents<Component>())
+            switch (c)
+            {
+                case InputField f: sb.Append(" [input: ").Append(f.text).Append(f.interactable ? "]" : ", off]"); break;
+                case TMP_InputField f: sb.Append(" [input: ").Append(f.text).Append(f.interactable ? "]" : ", off]"); break;
+                case Text x when x.enabled: sb.Append(" \"").Append(x.text).Append('"'); break;
+                case TMP_Text x when x.enabled: sb.Append(" \"").Append(x.text).Append('"'); break;
+                case Button b: sb.Append(b.interactable ? " [button]" : " [button, off]"); break;
+                case RawImage r when r.texture != null: sb.Append(" [image ").Append(r.texture.width).Append('x').Append(r.texture.height).Append(']'); break;
+            }
+        sb.AppendLine();
+        foreach (Transform c in t) Print(c, depth + 1, sb);
+    }
+}
