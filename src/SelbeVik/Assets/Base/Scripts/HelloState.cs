@@ -59,12 +59,24 @@ using UnityEngine.UI;
         public int buyers;
         public int flag;
         public List<Chapter> chapters;
+        // the other version's names for the same book
+        public string _ID { get { return id; } set { id = value; } }
+        public string _BookName { get { return name; } set { name = value; } }
+        public string _Pubisher { get { return publish; } set { publish = value; } }
+        public string _Version { get { return version; } set { version = value; } }
+        public string _Author { get { return author; } set { author = value; } }
+        public string _BookIcon { get { return icon; } set { icon = value; } }
+        public int _flag { get { return flag; } set { flag = value; } }
+        public List<Chapter> _Chapters { get { return chapters; } set { chapters = value; } }
+        public string _Major, _TimeStamp, _Price, _PurchNum, _OriginalPrice;
     }
 
     public class Chapter
     {
         public string name;
         public List<Topic> topics;
+        public string _Name { get { return name; } set { name = value; } }
+        public List<Knowledge> _Knowledges = new List<Knowledge>();
     }
 
     public class Topic
