@@ -1,3 +1,5 @@
+// The other version's name for the camera manager.
+global using HelloCameraMgr = HelloCamera;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -127,6 +129,47 @@ public class HelloCamera : HelloTUnitySingleton<HelloCamera>
     public int SplitState()
     {
         return _SplitState;
+    }
+
+    // The other version's camera states: 0 the 3D camera (taps raycast into the model), 4 the AR camera (the model moves on screen)
+    public int GetState()
+    {
+        return _Is3D ? 0 : 4;
+    }
+
+    public void Set3D(int state)
+    {
+        Set3D(state == 0);
+    }
+
+    public Vector3 WorldToScreenPoint(Vector3 pos)
+    {
+        return MainCamera.WorldToScreenPoint(pos);
+    }
+
+    public Ray ScreenPointToRay(Vector3 pos)
+    {
+        return MainCamera.ScreenPointToRay(pos);
+    }
+
+    // Back to the view the shown 3D courseware page (HelloState.CurModelPageInfo) was made with
+    public void ResetCameraForPPT()
+    {
+        if (!_Is3D)
+        {
+            ResetCamera();
+            return;
+        }
+        ModelPageInfo page = HelloTUnitySingleton<HelloState>.Ins.CurModelPageInfo;
+        Vector3 pos = new Vector3(page._PosX, page._PosY, page._PosZ);
+        Vector3 eye = new Vector3(page._LookposX, page._LookposY, page._LookposZ);
+        _IsDoTweening = true;
+        _SpringLength = Vector3.Distance(pos, eye);
+        MainCameraInit(pos, page._V3ros, eye);
+        HelloModel.Ins.ModelRootReset(() =>
+        {
+            _IsDoTweening = false;
+        });
     }
     public void SetSplitState(int state)
     {

@@ -19,7 +19,7 @@ public class HelloMessage : HelloTUnitySingleton<HelloMessage>
         HelloTUnitySingleton<HelloWebsocket>.Ins.SendMsg(jd);
     }
 
-    public void SendMsg20004(string tel, string pwd, string school, string no, string name)
+    public void SendMsg20004(string tel, string pwd, string school = "", string no = "", string name = "")
     {
         HelloDebugger.Log("----------------------------------------- SendMsg20004 注册");
         JsonData jd = new JsonData();
@@ -46,7 +46,8 @@ public class HelloMessage : HelloTUnitySingleton<HelloMessage>
         HelloTUnitySingleton<HelloWebsocket>.Ins.SendMsg(jd);
     }
 
-    public void SendMsg20000(string tel, string pwd)
+    // type: the other version's third argument (always 0); the login request has no field for it
+    public void SendMsg20000(string tel, string pwd, int type = 0)
     {
         HelloDebugger.Log("----------------------------------------- SendMsg20000 登录");
         JsonData jd = new JsonData();
@@ -266,7 +267,7 @@ public class HelloMessage : HelloTUnitySingleton<HelloMessage>
         HelloTUnitySingleton<HelloWebsocket>.Ins.SendMsg(jd);
     }
 
-    public void SendMsg80000(string taskid, List<TaskInfo> tasklist)
+    public void SendMsg80000(string taskid, List<TestInfo> tasklist)
     {
         HelloDebugger.Log("----------------------------------------- SendMsg80000 - 学生提交试题");
         JsonData jd = new JsonData();

@@ -1,6 +1,11 @@
 using System.Security.Cryptography;
 using System.Text;
 
+public enum AuthenticationAUrlType
+{
+    HttpGet,
+}
+
 public class AuthenticationA : TSingleton<AuthenticationA>
 {
     private string OriUrl="";
@@ -17,6 +22,12 @@ public class AuthenticationA : TSingleton<AuthenticationA>
         md5hash = HashString(_md5);
         _authA= OriUrl+"?auth_key=" + timestamp + "-" + rand + "-" + uid + "-" + md5hash;
         return _authA;
+    }
+
+    // A URL signed for the given use; a GET link is valid for 24 hours.
+    public string CalculateAuthA(string _OriUrl, AuthenticationAUrlType _Type)
+    {
+        return CalculateAuthA(_OriUrl, 24);
     }
     private string _authA = "";
     static string auth_key = "<AUTH_KEY>";

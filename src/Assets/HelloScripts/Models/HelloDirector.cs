@@ -44,6 +44,7 @@ public class HelloDirector : HelloTUnitySingleton<HelloDirector>
 
         GameObject goPage = new GameObject("HelloPage");
         goPage.AddComponent<HelloPage>();
+        goPage.AddComponent<PageMgr>();
 
         GameObject goModel = new GameObject("HelloModel");
         goModel.AddComponent<HelloModel>();
@@ -184,5 +185,74 @@ public class HelloDirector : HelloTUnitySingleton<HelloDirector>
             HelloTUnitySingleton<HelloModel>.Ins.LoadAnim(goGO);
             if (HelloTUnitySingleton<HelloModel>.Ins.HasLook(goGO)) { HelloEventSystem.Broadcast(new EventEnableLookBtn()); }
         }
+    }
+
+    // The other version's names: _IsLogin keeps a second login reply out; ClearModel and ShowModel are ResetRes and ShowRes
+    public bool _IsLogin = false;
+
+    public void ClearModel()
+    {
+        ResetRes();
+    }
+
+    public void ShowModel(string res)
+    {
+        ShowRes(res);
+    }
+
+    // (Re)connects the one connection: to the school's own server when the user set one (PageServerConfig), else to the usual one
+    public void ConnectServer()
+    {
+        HelloState state = HelloTUnitySingleton<HelloState>.Ins;
+        HelloTUnitySingleton<HelloWebsocket>.Ins.Connect(state.UseSchoolServerConfig ? state.PriIP + ":" + state.PriPort : null);
+    }
+
+    // The update check after the other version's login: 0 up to date, > 0 updating (the app store opens), < 0 failed
+    public Task<int> StartUpdateAsync()
+    {
+        if (HelloTUnitySingleton<HelloUpdate>.Ins == null)
+            new GameObject("HelloUpdate").AddComponent<HelloUpdate>();
+        return HelloTUnitySingleton<HelloUpdate>.Ins.CheckAppVersionAsync();
+    }
+
+    // A page of a 3D courseware (PagePPT3D): its one model (_BookType 1) or its several, its marks, and the camera it was made with
+    public void LoadModelPage_Single(ModelPageInfo page)
+    {
+        LoadModelPage(page, true);
+    }
+
+    public void LoadModelPage_Multiple(ModelPageInfo page)
+    {
+        LoadModelPage(page, false);
+    }
+
+    private async void LoadModelPage(ModelPageInfo page, bool single)
+    {
+        HelloTUnitySingleton<HelloState>.Ins.IsLoadingModel = true;
+        PreShow3DPPTRes();
+
+        // a single model is the page's own (its exercises, animation and look camera); several are parts put together
+        foreach (Model_Level level in page._HasChose_LevelList)
+        {
+            await Show3DPPTRes(level, single ? 1 : 2);
+            if (single) break;
+        }
+
+        foreach (MarkInfo mark in page._MarkInfolist)
+        {
+            GameObject go = new GameObject(mark._Name);
+            go.transform.SetParent(HelloTUnitySingleton<HelloModel>.Ins.ModelRoot, false);
+            go.transform.localPosition = new Vector3(mark._PosX, mark._PosY, mark._PosZ);
+            go.AddComponent<MarkObj>()._MarkInfo = mark;
+        }
+
+        HelloTUnitySingleton<HelloCamera>.Ins.ResetCameraForPPT();
+        HelloEventSystem.Broadcast(new EventEnableBtnReset());
+        HelloEventSystem.Broadcast(new EventEnableBtnAR());
+        HelloEventSystem.Broadcast(new EventEnableBtnRecord());
+        HelloEventSystem.Broadcast(new EventEnableBtnCN());
+        AfterShow3DPPTRes();
+        HelloTUnitySingleton<HelloState>.Ins.IsLoadingModel = false;
+        HelloEventSystem.Broadcast(new EventRefleshDZAndMark());
     }
 }

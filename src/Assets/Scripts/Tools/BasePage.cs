@@ -1,18 +1,14 @@
 using UnityEngine;
 using HelloX;
 
+// The other version's page base is a page of the program's HelloPage: it opens and closes through the same hooks.
 [RequireComponent(typeof(RectTransform))]
 [RequireComponent(typeof(CanvasGroup))]
-public class _BasePage : MonoBehaviour
+public class _BasePage : HelloPageCtrl
 {
     public float _PageSwitchTime = 0.6f;
 
     public float _PageQuickSwitchTime = 0.05f;
-
-    [HideInInspector]
-    public PageOpenAndCloseType _Type;
-
-    protected CanvasGroup _CanvasGroup;
 
     protected RectTransform _RectTransform;
 
@@ -21,11 +17,12 @@ public class _BasePage : MonoBehaviour
         _RectTransform = gameObject.GetComponent<RectTransform>();
         _CanvasGroup = gameObject.GetComponent<CanvasGroup>();
     }
-    public virtual void Init()
+    // the page sets itself up in Awake, and stays as it is there
+    public override void Init()
     {
 
     }
-    public virtual void OnOpen()
+    public override void OnOpen()
     {
         EventSystemType.Broadcast<EventHideLoading>(new EventHideLoading() { _Pos = 0 });
         EventSystemType.Broadcast<EventHideLoading>(new EventHideLoading() { _Pos = 1 });
@@ -37,11 +34,11 @@ public class _BasePage : MonoBehaviour
         EventSystemType.Broadcast<EventHideLoading>(new EventHideLoading() { _Pos = 1 });
     }
 
-    public virtual void OnClose()
+    public override void OnClose()
     {
 
     }
-    public virtual void OnLeftShiftIn()
+    public override void OnLeftShiftIn()
     {
         EventSystemType.Broadcast<EventHideLoading>(new EventHideLoading() { _Pos = 0 });
         EventSystemType.Broadcast<EventHideLoading>(new EventHideLoading() { _Pos = 1 });
@@ -52,11 +49,11 @@ public class _BasePage : MonoBehaviour
         EventSystemType.Broadcast<EventHideLoading>(new EventHideLoading() { _Pos = 0 });
         EventSystemType.Broadcast<EventHideLoading>(new EventHideLoading() { _Pos = 1 });
     }
-    public virtual void OnLeftShiftOut()
+    public override void OnLeftShiftOut()
     {
     }
 
-    public virtual void OnRightShiftIn()
+    public override void OnRightShiftIn()
     {
         EventSystemType.Broadcast<EventHideLoading>(new EventHideLoading() { _Pos = 0 });
         EventSystemType.Broadcast<EventHideLoading>(new EventHideLoading() { _Pos = 1 });
@@ -66,7 +63,7 @@ public class _BasePage : MonoBehaviour
         EventSystemType.Broadcast<EventHideLoading>(new EventHideLoading() { _Pos = 0 });
         EventSystemType.Broadcast<EventHideLoading>(new EventHideLoading() { _Pos = 1 });
     }
-    public virtual void OnRightShiftOut()
+    public override void OnRightShiftOut()
     {
     }
 }

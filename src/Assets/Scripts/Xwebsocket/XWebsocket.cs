@@ -180,6 +180,13 @@ public class XWebsocket : TSubUnitySingleton<XWebsocket>
 
     void Start()
     {
+        if (_WS == null)
+            Connect();
+    }
+
+    // Connects the one connection to server ("host:port"), or to the usual address when server is empty; an earlier connection is closed.
+    public void Connect(string server = null)
+    {
 
         if (_ServerIP == Server.OnlineServer)
         {
@@ -199,15 +206,19 @@ public class XWebsocket : TSubUnitySingleton<XWebsocket>
             _Port = "22001";
         }
 
-        string server = Environment.GetEnvironmentVariable("HELLO_SERVER");
+        if (string.IsNullOrEmpty(server))
+            server = Environment.GetEnvironmentVariable("HELLO_SERVER");
         string address = _Protocol + "://" + (string.IsNullOrEmpty(server) ? _IP + ":" + _Port : server) + _Path;
 
+        WebSocket old = _WS;
         _WS = new WebSocket(address);
         _WS.OnOpen += (sender, e) => TUnitySingleton<LoomMgr>.Ins.QueueOnMainThread(_OnOpen, e);
         _WS.OnMessage += (sender, e) => TUnitySingleton<LoomMgr>.Ins.QueueOnMainThread(_OnMessage, e);
         _WS.OnError += (sender, e) => TUnitySingleton<LoomMgr>.Ins.QueueOnMainThread(_OnError, e);
-        _WS.OnClose += (sender, e) => TUnitySingleton<LoomMgr>.Ins.QueueOnMainThread(_OnClose, e);
+        _WS.OnClose += (sender, e) => { if (sender == _WS) TUnitySingleton<LoomMgr>.Ins.QueueOnMainThread(_OnClose, e); }; // not the closed earlier one
         _WS.ConnectAsync();
+        if (old != null)
+            old.CloseAsync();
     }
 
     void Update()

@@ -25,10 +25,10 @@ namespace Hello
         {
             Init();
 
-            _Btn = _View["/MARK_X"].GetComponent<Button>();
-            _BG = _View["/MARK_X"].GetComponent<ProceduralImage>();
-            _Ring = _View["/MARK_X/Ring"].GetComponent<ProceduralImage>();
-            _NO = _View["/MARK_X/No"].GetComponent<TextMeshProUGUI>();
+            _Btn = _View["/" + name].GetComponent<Button>(); // MARK_X, or DZ_X for a DZ
+            _BG = _View["/" + name].GetComponent<ProceduralImage>();
+            _Ring = _View["/" + name + "/Ring"].GetComponent<ProceduralImage>();
+            _NO = _View["/" + name + "/No"].GetComponent<TextMeshProUGUI>();
             
             _Btn.onClick.AddListener(OnClick);
             
@@ -171,7 +171,7 @@ namespace Hello
             }
         }
 
-        public void OnClick()
+        public virtual void OnClick()
         {
             if (_GO == null) return;
 

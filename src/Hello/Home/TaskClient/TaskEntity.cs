@@ -1,3 +1,5 @@
+// The other version's name for a 3D courseware of a class (40000).
+global using CourseInfo = Task3DInfo;
 using UnityEngine;
 
 public class TaskPreviewInfo
@@ -42,4 +44,5 @@ public class Task3DInfo
     public string teacher;
     //3d作品图片
     public string image;
+    public string teacherName { get { return teacher; } set { teacher = value; } }
 }

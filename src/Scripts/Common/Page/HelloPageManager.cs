@@ -139,6 +139,12 @@ public class HelloPage : HelloTUnitySingleton<HelloPage>
         HelloDebugger.Log("加载完成 ：" + name);
     }
 
+    // A page of the other version registers itself from its Awake, so that its own name (e.g. "PageLoading") opens it too.
+    public static void Load(string name, HelloPageCtrl page)
+    {
+        Ins._AllPages[name] = page;
+    }
+
     private bool IsLoadingPage(string name)
     {
         if (_LoadingPages.ContainsKey(name))
@@ -220,7 +226,7 @@ public class HelloPage : HelloTUnitySingleton<HelloPage>
         _MainPageStack.Push(page);
     }
 
-    private void ShowSecondaryPage(string name, PageOpenAndCloseType type = PageOpenAndCloseType.Normal)
+    public void ShowSecondaryPage(string name, PageOpenAndCloseType type = PageOpenAndCloseType.Normal)
     {
         if (!_AllPages.ContainsKey(name))
             return;
@@ -326,6 +332,11 @@ public class HelloPage : HelloTUnitySingleton<HelloPage>
             }
 
         return page;
+    }
+
+    public HelloPageCtrl CloseSecondaryPage(PageOpenAndCloseType type = PageOpenAndCloseType.None)
+    {
+        return CloseSecondary(type);
     }
 
     public void CloseSecondaryAll(PageOpenAndCloseType type = PageOpenAndCloseType.None)

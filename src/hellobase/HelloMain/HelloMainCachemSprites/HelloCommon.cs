@@ -1,3 +1,5 @@
+// The other version's name for this class.
+global using HelloUtils = HelloCommon;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -443,5 +445,64 @@ public class HelloCommon : HelloTUnitySingleton<HelloCommon>
         {
             return uwr.downloadHandler.text;
         }
+    }
+
+    // The other version's names (HelloUtils) for the members above
+    public Task<Texture2D> ReadLocalTexture2DAsync(string file)
+    {
+        return LoadTexture2DLocal(file);
+    }
+
+    public Task<Texture2D> ReadNetTexture2DAsync(string url, string file)
+    {
+        return LoadTexture2D(url, file);
+    }
+
+    public string GetShowName(string name)
+    {
+        return HelloModel.GetShowName(name);
+    }
+
+    /// <summary>
+    /// 下载文件（开始、进度、结束的回调）
+    /// </summary>
+    public async Task<int> DownloadFileAsync(string url, string file, Hello.HelloAction onBegin, Hello.HelloAction<float> onUpdate, Hello.HelloAction<int> onEnd)
+    {
+        await onBegin();
+        int ret = await DownloadFileAsync(url, file, per => onUpdate(per));
+        await onEnd(ret);
+        return ret;
+    }
+
+    /// <summary>
+    /// 读取App版本文件（第一行，如 "1.2.3"）
+    /// </summary>
+    public string ParseAppVersionFile(string file)
+    {
+        if (!File.Exists(file))
+            return "";
+        using (StreamReader sr = new StreamReader(file))
+        {
+            string line = sr.ReadLine();
+            return line == null ? "" : line.Trim();
+        }
+    }
+
+    /// <summary>
+    /// 比较版本号 remote 与 local（x.y.z）：remote 的 x、y、z 更新时返回 1、2、3，否则 0，版本号错误返回 -1
+    /// </summary>
+    public int CompareVersion(string remote, string local)
+    {
+        string[] r = remote.Split('.');
+        string[] l = local.Split('.');
+        for (int i = 0; i < 3; i++)
+        {
+            int rv = 0, lv = 0;
+            if ((i < r.Length && !int.TryParse(r[i], out rv)) || (i < l.Length && !int.TryParse(l[i], out lv)))
+                return -1;
+            if (rv != lv)
+                return rv > lv ? i + 1 : 0;
+        }
+        return 0;
     }
 }

@@ -58,6 +58,9 @@ namespace Hello
         Bottom,
         Stash,
         Hide,
+        // the other version's names for Left and Right (PageMgr)
+        LeftShift,
+        RightShift,
     }
 
     public delegate System.Threading.Tasks.Task HelloAction();

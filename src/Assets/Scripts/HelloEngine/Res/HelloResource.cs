@@ -42,7 +42,7 @@ public class HelloResource : HelloTUnitySingleton<HelloResource>
 	/// <summary>
 	/// 预加载资源Version
 	/// </summary>
-	public async void PreloadResVersion()
+	public async Task PreloadResVersion()
 	{
 		if (HelloTUnitySingleton<HelloState>.Ins.UserState < 0)
 		{
@@ -86,6 +86,12 @@ public class HelloResource : HelloTUnitySingleton<HelloResource>
 			HelloTUnitySingleton<HelloState>.Ins.ResVersion = versionInfo;
 			HelloEventSystem.Broadcast(new EventParseVersionFileFinish());
 		}
+	}
+
+	// The other version's name for PreloadResVersion
+	public Task LoadResConfigAsync()
+	{
+		return PreloadResVersion();
 	}
 
 	public async Task<GameObject> LoadUIAsync(string name)

@@ -373,6 +373,75 @@ using UnityEngine.UI;
         public bool IsLoadingModel = false;///< 是否在加载
 
         public int ImageIndex = 0;
+
+        // The other version's names for the current class, task, courseware and 3D pages, kept in the program's fields above
+        public ClassInfo CurClass
+        {
+            get { return CurMyClass; }
+        }
+
+        public int CurTaskTotal = 0;
+        public int CurTaskType = 0; // (int)TaskType: the list of the class the task is in
+        public TaskInfo CurTaskInfo
+        {
+            get { return new TaskInfo { id = CurTaskID, name = CurTaskTitle, flag = CurTaskFlag, total = CurTaskTotal }; }
+            set
+            {
+                CurTaskID = value.id;
+                CurTaskTitle = value.name;
+                CurTaskFlag = value.flag;
+                CurTaskTotal = value.total;
+            }
+        }
+
+        private CourseInfo _CurCourseInfo;
+        public CourseInfo CurCourseInfo
+        {
+            get { return _CurCourseInfo; }
+            set
+            {
+                _CurCourseInfo = value;
+                CurCourseID = value.id;
+                CurCourseName = value.name;
+            }
+        }
+
+        public ModelInfo CurModelInfo
+        {
+            get { return new ModelInfo { _ModelPagelist = Cur3DPages }; }
+        }
+
+        public ModelPageInfo CurModelPageInfo;
+
+        public void SetSplitState(int state)
+        {
+            HelloTUnitySingleton<HelloCamera>.Ins.SetSplitState(state);
+        }
+
+        // A file on the server the user logged in to (the login reply names its base URL)
+        public string GetNetFile(string path)
+        {
+            return _UserInfo.ip + path;
+        }
+
+        // The school's own server the user set (PageServerConfig): kept by Save, read back by Load
+        public bool UseSchoolServerConfig = false;
+        public string PriIP = "";
+        public string PriPort = "";
+
+        public void Load()
+        {
+            UseSchoolServerConfig = ES3.Load<bool>("UseSchoolServerConfig", false);
+            PriIP = ES3.Load<string>("PriIP", "");
+            PriPort = ES3.Load<string>("PriPort", "");
+        }
+
+        public void Save()
+        {
+            ES3.Save<bool>("UseSchoolServerConfig", UseSchoolServerConfig);
+            ES3.Save<string>("PriIP", PriIP);
+            ES3.Save<string>("PriPort", PriPort);
+        }
        
     }
 //      课程的数据

@@ -1,5 +1,11 @@
 using UnityEngine;
 
+public enum AppLanguage
+{
+    Cn,
+    En,
+}
+
 //X 语言设计基础
 public class LanguageMgr : TSubUnitySingleton<LanguageMgr>
 {

@@ -26,6 +26,11 @@ public class LoomMgr : TUnitySingleton<LoomMgr>
         }
     }
 
+    public void QueueOnMainThread(Action<object> action)
+    {
+        QueueOnMainThread(action, null);
+    }
+
     public void RunAsync(Action<object> action, object param)
     {
         while (_NumThreads >= _MaxThreads)

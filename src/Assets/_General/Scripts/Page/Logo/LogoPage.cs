@@ -5,6 +5,13 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
+// Where the app was installed from: an app-store install updates through that store.
+public enum Platform
+{
+    NULL,
+    ApplicationTreasure,
+}
+
 public class LogoPage : MonoBehaviour 
 {
     private static string PackageName = "com.lanrador.AR";

@@ -652,6 +652,42 @@ public class HelloModel : HelloTUnitySingleton<HelloModel>
         _Go = null;
     }
 
+    // The other version's name for ResetCurGo
+    public void Reset()
+    {
+        ResetCurGo();
+    }
+
+    // The pins (*_DZ parts) of the shown models that are not hidden, and the marks of the shown 3D courseware page (MarkObj):
+    // PageDZAndMark numbers them on screen
+    public List<GameObject> GetDZList()
+    {
+        List<GameObject> list = new List<GameObject>();
+        for (int i = 0; i < _ModelRoot.childCount; ++i)
+        {
+            Transform model_root = GetModelRoot(_ModelRoot.GetChild(i));
+            for (int j = 0; j < model_root.childCount; ++j)
+            {
+                GameObject mesh = model_root.GetChild(j).gameObject;
+                if (IsDZ(mesh) && !IsHide(mesh))
+                {
+                    list.Add(mesh);
+                }
+            }
+        }
+        return list;
+    }
+
+    public List<GameObject> GetMarkList()
+    {
+        List<GameObject> list = new List<GameObject>();
+        foreach (MarkObj mark in _ModelRoot.GetComponentsInChildren<MarkObj>())
+        {
+            list.Add(mark.gameObject);
+        }
+        return list;
+    }
+
     bool IsLucency(GameObject go)
     {
         if (go == null)

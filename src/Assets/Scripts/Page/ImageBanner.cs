@@ -1,0 +1,8 @@
+// The image banner of PageImagePlayer: the program's ImageBanner_Ctrl in the page's view, which sets itself up.
+public class ImageBanner : ImageBanner_Ctrl
+{
+    void Awake()
+    {
+        Init();
+    }
+}
