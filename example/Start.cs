@@ -5,6 +5,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -28,15 +29,8 @@ public static class HelloStart
         return 0;
     }
 
-    public static string RepoRoot
-    {
-        get
-        {
-            for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
-                if (File.Exists(Path.Combine(d.FullName, "Hello.sln"))) return d.FullName;
-            return Directory.GetCurrentDirectory();
-        }
-    }
+    // The repository the start was built from (its Assets folder holds the views and data).
+    public static string RepoRoot => typeof(HelloStart).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "RepoRoot").Value;
 
     // What loading the scene does in Unity: the application's paths, the scene's root objects, and App.
     public static void Begin(string persistentDataPath)
@@ -160,12 +154,12 @@ public static class HelloStart
                     var p = ScreenPoint(go);
                     if (go.GetComponents<IDragHandler>().Length + go.GetComponents<IBeginDragHandler>().Length + go.GetComponents<IEndDragHandler>().Length > 0)
                     {
-                        var e = new PointerEventData(EventSystem.current) { position = p };
+                        // as in Unity, a drag begins once the pointer has moved
+                        var e = new PointerEventData(EventSystem.current) { position = p + d / steps, delta = d / steps };
                         ExecuteEvents.Execute(go, e, ExecuteEvents.beginDragHandler);
-                        for (int i = 0; i < steps; i++)
+                        for (int i = 1; i < steps; i++)
                         {
                             yield return true;
-                            e.delta = d / steps;
                             e.position += e.delta;
                             ExecuteEvents.Execute(go, e, ExecuteEvents.dragHandler);
                         }
@@ -215,9 +209,20 @@ public static class HelloStart
         }
     }
 
+    // A path runs from a scene root; "Name#2" is the second active child of that name (as `show` prints it).
     static GameObject Find(string path)
     {
-        var go = GameObject.Find(path);
+        GameObject go = null;
+        foreach (var part in path.Split('/'))
+        {
+            var name = part.Split('#')[0];
+            int nth = part.Contains('#') ? int.Parse(part.Split('#')[1]) : 1;
+            var candidates = go == null
+                ? UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects().Select(g => g.transform)
+                : go.transform.Cast<Transform>();
+            go = candidates.Where(t => t.gameObject.activeInHierarchy && t.name == name).Skip(nth - 1).FirstOrDefault()?.gameObject;
+            if (go == null) break;
+        }
         if (go == null) Console.WriteLine("no active object at " + path);
         return go;
     }
@@ -243,6 +248,8 @@ public static class HelloStart
     {
         if (!t.gameObject.activeSelf) return;
         sb.Append(new string(' ', depth * 2)).Append(t.name);
+        int nth = t.parent == null ? 1 : t.parent.Cast<Transform>().Where(c => c.gameObject.activeSelf && c.name == t.name).ToList().IndexOf(t) + 1;
+        if (nth > 1) sb.Append('#').Append(nth);
         var group = t.GetComponent<CanvasGroup>();
         if (group != null && group.alpha <= 0) { sb.AppendLine(" (hidden)"); return; }
         foreach (var c in t.GetComponents<Component>())

@@ -190,7 +190,7 @@ namespace UnityEngine
         static List<MonoBehaviour> Behaviours()
         {
             var list = new List<MonoBehaviour>();
-            foreach (var go in Scene.AllObjects())
+            foreach (var go in SceneObjects.AllObjects())
                 if (go.activeInHierarchy)
                     foreach (var c in go._Components)
                         if (c is MonoBehaviour mb && mb._Started && mb.enabled) list.Add(mb);
@@ -238,7 +238,7 @@ namespace UnityEngine
 
         static void StepCoroutines(bool endOfFrame)
         {
-            foreach (var go in Scene.AllObjects().ToList())
+            foreach (var go in SceneObjects.AllObjects().ToList())
                 foreach (var c in go._Components.ToArray())
                     if (c is MonoBehaviour mb)
                         foreach (var co in mb._Coroutines.ToList())
@@ -273,7 +273,7 @@ namespace UnityEngine
         // Ends the program's scene and clears the loop, so that a new start begins afresh.
         public static void Shutdown()
         {
-            Scene.Unload();
+            SceneObjects.Unload();
             PendingStart.Clear(); PendingDestroy.Clear(); Invokes.Clear();
             lock (_Waiters) _Waiters.Clear();
             _Context.Clear();

@@ -54,7 +54,7 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type)
         {
-            foreach (var go in Scene.AllObjects())
+            foreach (var go in SceneObjects.AllObjects())
                 if (go.activeInHierarchy)
                     foreach (var c in go._Components)
                         if (type.IsInstanceOfType(c) && !c._Destroyed) return c;
@@ -63,7 +63,7 @@ namespace UnityEngine
     }
 
     // The scene's root objects.
-    public static class Scene
+    internal static class SceneObjects
     {
         internal static readonly List<GameObject> Roots = new List<GameObject>();
 
@@ -74,7 +74,7 @@ namespace UnityEngine
         }
 
         // Unloads the scene: every object is destroyed, as when Unity leaves a scene.
-        public static void Unload()
+        internal static void Unload()
         {
             foreach (var r in Roots.ToArray()) r.DestroyNow();
             Roots.Clear();
@@ -99,7 +99,7 @@ namespace UnityEngine
             _Transform = rect ? new RectTransform() : new Transform();
             _Transform._GameObject = this;
             _Components.Add(_Transform);
-            if (!asset) Scene.Roots.Add(this);
+            if (!asset) SceneObjects.Roots.Add(this);
         }
 
         public Transform transform => _Transform;
@@ -198,7 +198,7 @@ namespace UnityEngine
 
         public static GameObject Find(string name)
         {
-            foreach (var r in Scene.Roots.ToArray())
+            foreach (var r in SceneObjects.Roots.ToArray())
             {
                 if (!r.activeInHierarchy) continue;
                 if (name.Contains("/"))
@@ -229,7 +229,7 @@ namespace UnityEngine
                 g._Destroyed = true;
             }
             if (_Transform._Parent != null) _Transform._Parent._Children.Remove(_Transform);
-            Scene.Roots.Remove(this);
+            SceneObjects.Roots.Remove(this);
         }
     }
 
@@ -398,7 +398,7 @@ namespace UnityEngine
             else
             {
                 MarkScene(root);
-                Scene.Roots.Add(root);
+                SceneObjects.Roots.Add(root);
                 if (root.activeInHierarchy) Lifecycle.ActiveChanged(root, true);
             }
             return root;

@@ -232,8 +232,15 @@ namespace UnityEngine.Android
 
 namespace UnityEngine.SceneManagement
 {
+    public struct Scene
+    {
+        public GameObject[] GetRootGameObjects() => SceneObjects.Roots.ToArray();
+    }
+
     public static class SceneManager
     {
+        public static Scene GetActiveScene() => new Scene();
+
         // One scene here: loading a scene ends at once.
         public static AsyncOperation LoadSceneAsync(string sceneName) => new AsyncOperation { isDone = true, progress = 1 };
     }

@@ -71,14 +71,14 @@ namespace UnityEngine
             bool wasActive = go.activeInHierarchy;
             Vector3 wp = position, ws = lossyScale; Quaternion wr = rotation;
             if (_Parent != null) _Parent._Children.Remove(this);
-            else Scene.Roots.Remove(go);
+            else SceneObjects.Roots.Remove(go);
             _Parent = p;
             if (p != null)
             {
                 p._Children.Add(this);
                 if (go._IsAsset && !p.gameObject._IsAsset) Cloner.MarkScene(go);
             }
-            else if (!go._IsAsset) Scene.Roots.Add(go);
+            else if (!go._IsAsset) SceneObjects.Roots.Add(go);
             if (worldPositionStays)
             {
                 position = wp;
@@ -104,7 +104,7 @@ namespace UnityEngine
             return t;
         }
 
-        public int GetSiblingIndex() => _Parent == null ? Scene.Roots.IndexOf(gameObject) : _Parent._Children.IndexOf(this);
+        public int GetSiblingIndex() => _Parent == null ? SceneObjects.Roots.IndexOf(gameObject) : _Parent._Children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (_Parent == null) return;

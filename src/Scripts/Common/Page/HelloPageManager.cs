@@ -126,7 +126,8 @@ public class HelloPage : HelloTUnitySingleton<HelloPage>
             _NewGObj.name = name;
             _NewGObj.transform.SetParent(_Canvas, false);
             System.Type _Type = System.Type.GetType(name + "_UICtrl");
-            HelloPageCtrl _UICtrl = _NewGObj.AddComponent(_Type) as HelloPageCtrl;
+            // a page of another version that fills this place comes with its view
+            HelloPageCtrl _UICtrl = _Type != null ? _NewGObj.AddComponent(_Type) as HelloPageCtrl : _NewGObj.GetComponent<HelloPageCtrl>();
             _UICtrl.Init();
 
             _AllPages.Add(name, _UICtrl);
