@@ -15,7 +15,8 @@ public sealed class Session : IDisposable
     public readonly HelloServer.Server Server;
     public readonly string Persistent;
     readonly Thread _Loop;
-    readonly StringBuilder _Output = new StringBuilder();
+    readonly StringWriter _Output = new StringWriter();
+    readonly TextWriter _Log;
     readonly TextWriter _Stdout = Console.Out;
     volatile bool _Stop;
 
@@ -26,7 +27,8 @@ public sealed class Session : IDisposable
         Server = HelloServer.Server.StartAsync(0, data).Result;
         Server.Log = _ => { };
         Environment.SetEnvironmentVariable("HELLO_SERVER", "127.0.0.1:" + Server.Port);
-        Console.SetOut(TextWriter.Synchronized(new StringWriter(_Output)));
+        _Log = TextWriter.Synchronized(_Output);
+        Console.SetOut(_Log);
         Persistent = TempDir();
         var started = new ManualResetEventSlim();
         _Loop = new Thread(() =>
@@ -43,7 +45,7 @@ public sealed class Session : IDisposable
     // What the program wrote to standard output (its log, and the SMS stand-in's messages).
     public string Output
     {
-        get { lock (_Output) return _Output.ToString(); }
+        get { lock (_Log) return _Output.ToString(); }
     }
 
     public static string TempDir()
@@ -96,7 +98,8 @@ public sealed class Session : IDisposable
             if (On(condition)) return;
             Thread.Sleep(20);
         }
-        throw new TimeoutException("waited for " + what + "; the screen shows:\n" + Show());
+        string[] log = Output.Split('\n');
+        throw new TimeoutException("waited for " + what + "; the screen shows:\n" + Show() + "\nthe log ends:\n" + string.Join("\n", log, Math.Max(0, log.Length - 40), Math.Min(40, log.Length)));
     }
 
     // Waits until the screen under path shows text, and returns what it shows.
@@ -104,6 +107,26 @@ public sealed class Session : IDisposable
     {
         WaitFor(() => HelloStart.Show(path).Contains(text), "\"" + text + "\" under " + path, seconds);
         return Show(path);
+    }
+
+    // An account that the server already has (made as 20004 makes it), logged in through the launch screen up to the main page.
+    public HelloServer.User SignIn(string tel = "13800000001", string pwd = "123456", string school = "第一医学院")
+    {
+        HelloServer.User user;
+        lock (Server.Store)
+        {
+            user = Server.Store.FindUserByName(tel);
+            if (user == null)
+            {
+                user = new HelloServer.User { Id = (Server.Store.Users.Count + 1).ToString(), Username = tel, Password = pwd, School = school, Nickname = "学生" + tel.Substring(7), WorkerId = "2024" + tel.Substring(7) };
+                Server.Store.Users.Add(user);
+            }
+        }
+        WaitShow("OnLineLogin [button]", "Canvas/LaunchPage");
+        WaitFor(() => XWebsocket.Ins.State, "the connection to the server");
+        Do("type Canvas/LaunchPage/Login/Account " + tel, "type Canvas/LaunchPage/Login/Password " + pwd, "click Canvas/LaunchPage/Login/OnLineLogin");
+        WaitFor(() => HelloStart.Show("Canvas/MainPage").Contains("IndexBtn"), "the main page");
+        return user;
     }
 
     public void Dispose()

@@ -11,4 +11,12 @@ public class StartTests
         Assert.Contains("Password [input: ]", screen);
         Assert.Contains("Register [button]", screen);
     }
+
+    [Fact]
+    public void ASignedInUserReachesTheMainPage()
+    {
+        using var s = new Session();
+        s.SignIn();
+        Assert.Contains("ResBtn", s.Show("Canvas/MainPage"));
+    }
 }

@@ -277,6 +277,10 @@ namespace UnityEngine
             PendingStart.Clear(); PendingDestroy.Clear(); Invokes.Clear();
             lock (_Waiters) _Waiters.Clear();
             _Context.Clear();
+            AssetBundle.UnloadAll();
+            Input.touches = new Touch[0];
+            Physics.Target = null;
+            lock (AndroidJavaObject.Calls) AndroidJavaObject.Calls.Clear();
             Quitting = true;
         }
 
