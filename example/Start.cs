@@ -22,6 +22,7 @@ public static class HelloStart
     public static int Main(string[] args)
     {
         Console.OutputEncoding = Encoding.UTF8;
+        Draw = args.Contains("draw");
         Begin(Environment.GetEnvironmentVariable("HELLO_DATA"));
         new Thread(() => { string l; while ((l = Console.ReadLine()) != null) _Lines.Enqueue(l); _Lines.Enqueue("quit"); }) { IsBackground = true }.Start();
         RunLoop(() => false);
@@ -57,7 +58,19 @@ public static class HelloStart
         Child(cameraRoot, "AnimCamera").AddComponent<Camera>();
         new GameObject("Directional Light").AddComponent<Light>();
         new GameObject("Directional Light Second").AddComponent<Light>();
-        new GameObject("App").AddComponent<App>();
+        if (Draw) DrawExample(canvas.transform);
+        else new GameObject("App").AddComponent<App>();
+    }
+
+    // `draw`: instead of the program, the drawing controls (which have no place in it) on the Canvas: a drawing area (DrawManager)
+    // with its shapes' prefabs, and a window of its buttons that its top bar moves (GraphMoveHandler).
+    public static bool Draw;
+    static void DrawExample(Transform canvas)
+    {
+        UnityEngine.Object.Instantiate(Resources.Load<GameObject>("DrawKit/DrawKit"), canvas).name = "DrawKit";
+        var draw = canvas.GetComponentInChildren<DrawManager>();
+        foreach (var f in typeof(DrawManager).GetFields().Where(f => f.Name.StartsWith("_Prefab")))
+            f.SetValue(draw, Resources.Load<GameObject>("DrawKit/" + f.Name.Substring(1)));
     }
 
     static GameObject Child(GameObject parent, string name)
@@ -152,33 +165,34 @@ public static class HelloStart
                     var d = new Vector2(float.Parse(parts[1]), float.Parse(parts[2]));
                     const int steps = 10;
                     var p = ScreenPoint(go);
-                    if (go.GetComponents<IDragHandler>().Length + go.GetComponents<IBeginDragHandler>().Length + go.GetComponents<IEndDragHandler>().Length > 0)
-                    {
-                        // as in Unity, a drag begins once the pointer has moved
-                        var e = new PointerEventData(EventSystem.current) { position = p + d / steps, delta = d / steps };
-                        ExecuteEvents.Execute(go, e, ExecuteEvents.beginDragHandler);
-                        for (int i = 1; i < steps; i++)
-                        {
-                            yield return true;
-                            e.position += e.delta;
-                            ExecuteEvents.Execute(go, e, ExecuteEvents.dragHandler);
-                        }
-                        ExecuteEvents.Execute(go, e, ExecuteEvents.endDragHandler);
-                        break;
-                    }
-                    Physics.Target = go.transform;
+                    // as in Unity: the pointer presses (Input) over the object and its parents, and once it has moved, the nearest of them
+                    // with a drag handler gets the drag; a UI object keeps the press from the scene's camera
+                    var handler = go.transform;
+                    while (handler != null && handler.GetComponents<IBeginDragHandler>().Length + handler.GetComponents<IDragHandler>().Length + handler.GetComponents<IEndDragHandler>().Length == 0)
+                        handler = handler.parent;
+                    bool ui = go.GetComponentInParent<Canvas>() != null;
+                    EventSystem.PointerOverUI = ui;
+                    if (!ui) Physics.Target = go.transform;
+                    var e = new PointerEventData(EventSystem.current) { position = p, delta = d / steps };
+                    for (var t = go.transform; ui && t != null; t = t.parent) ExecuteEvents.Execute(t.gameObject, e, ExecuteEvents.pointerEnterHandler);
                     Input.touches = new[] { new Touch { phase = TouchPhase.Began, position = p } };
                     for (int i = 0; i < steps; i++)
                     {
                         yield return true;
-                        p += d / steps;
+                        e.position = p += d / steps;
                         Input.touches = new[] { new Touch { phase = TouchPhase.Moved, position = p, deltaPosition = d / steps } };
+                        if (handler == null) continue;
+                        if (i == 0) ExecuteEvents.Execute(handler.gameObject, e, ExecuteEvents.beginDragHandler);
+                        else ExecuteEvents.Execute(handler.gameObject, e, ExecuteEvents.dragHandler);
                     }
                     yield return true;
                     Input.touches = new[] { new Touch { phase = TouchPhase.Ended, position = p } };
+                    if (handler != null) ExecuteEvents.Execute(handler.gameObject, e, ExecuteEvents.endDragHandler);
                     yield return true;
                     Input.touches = new Touch[0];
+                    for (var t = go.transform; ui && t != null; t = t.parent) ExecuteEvents.Execute(t.gameObject, e, ExecuteEvents.pointerExitHandler);
                     Physics.Target = null;
+                    EventSystem.PointerOverUI = false;
                     break;
                 }
             case "pick":
@@ -261,6 +275,9 @@ public static class HelloStart
                 case TMP_Text x when x.enabled: sb.Append(" \"").Append(x.text).Append('"'); break;
                 case Button b: sb.Append(b.interactable ? " [button]" : " [button, off]"); break;
                 case RawImage r when r.texture != null: sb.Append(" [image ").Append(r.texture.width).Append('x').Append(r.texture.height).Append(']'); break;
+                case Graphic g when g.GetType().Assembly == typeof(DrawManager).Assembly && g.Vertices.Count > 0: // a drawn shape: its mesh's extent
+                    sb.Append(FormattableString.Invariant($" [mesh {g.Vertices.Count} vertices, {g.Vertices.Max(v => v.position.x) - g.Vertices.Min(v => v.position.x):0.#} x {g.Vertices.Max(v => v.position.y) - g.Vertices.Min(v => v.position.y):0.#}]"));
+                    break;
             }
         sb.AppendLine();
         foreach (Transform c in t) Print(c, depth + 1, sb);

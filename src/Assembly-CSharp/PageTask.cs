@@ -164,6 +164,12 @@ public class PageTask : HelloPageBase {
         _CanvasGroup.blocksRaycasts = false;
     }
 
+    // the program's task rows open it sliding in from the right
+    public override void OnRightShiftIn() {
+        base.OnRightShiftIn();
+        OnOpen();
+    }
+
 
 
     /// <summary>

@@ -196,7 +196,7 @@ namespace HelloServer
             j["bookChapter"] = new JsonArray(b.Chapters.Select(c => (JsonNode)new JsonObject
             {
                 ["name"] = c.Name,
-                ["bookImg"] = new JsonArray(c.Topics.Select(t => (JsonNode)new JsonObject { ["name"] = t.Name, ["modelName"] = t.Res.Split('/').Last() }).ToArray()),
+                ["bookImg"] = new JsonArray(c.Topics.Select(t => (JsonNode)new JsonObject { ["name"] = t.Name, ["modelName"] = t.Res }).ToArray()),
             }).ToArray());
             return Ok(30001, j);
         }
@@ -411,9 +411,15 @@ namespace HelloServer
 
         static JsonObject Xyz(float x = 0, float y = 0, float z = 0) => new JsonObject { ["x"] = x, ["y"] = y, ["z"] = z };
 
-        static JsonObject ModelInfo(SlideModel m)
+        static JsonObject ModelInfo(SlideModel m) => new JsonObject
         {
-            var name = m.ModelId.Split('/').Last();
+            ["_ModelPagelist"] = new JsonArray(new[] { m }.Concat(m.Pages).Select((p, i) => (JsonNode)ModelPage(p, p.ModelId ?? m.ModelId, i)).ToArray()),
+            ["_AllBodyModellist"] = new JsonArray((JsonNode)m.ModelId), ["_AYModellist"] = new JsonArray(),
+        };
+
+        static JsonObject ModelPage(SlideModel m, string modelId, int nub)
+        {
+            var name = modelId.Split('/').Last();
             var state = new JsonObject();
             foreach (var p in m.Parts) state[p] = new JsonObject { ["_Name"] = p, ["_Pos"] = Xyz() };
             var marks = m.Marks.Select((k, i) => (JsonNode)new JsonObject
@@ -424,16 +430,15 @@ namespace HelloServer
             }).ToArray();
             var level = new JsonObject
             {
-                ["_Rootname"] = name, ["_Parent"] = null, ["_Selected"] = true, ["_Name"] = name, ["_Level"] = 0, ["_Modelid"] = m.ModelId,
+                ["_Rootname"] = name, ["_Parent"] = null, ["_Selected"] = true, ["_Name"] = name, ["_Level"] = 0, ["_Modelid"] = modelId,
                 ["_List"] = new JsonArray(), ["_AllChildmodelState"] = state,
             };
-            var page = new JsonObject
+            return new JsonObject
             {
-                ["_Nub"] = 0, ["_BookType"] = 1, ["_BookID"] = "", ["_LookposX"] = 0, ["_LookposY"] = 0, ["_LookposZ"] = 0,
+                ["_Nub"] = nub, ["_BookType"] = 1, ["_BookID"] = "", ["_LookposX"] = 0, ["_LookposY"] = 0, ["_LookposZ"] = 0,
                 ["_PosX"] = 0, ["_PosY"] = 0, ["_PosZ"] = 0, ["_V3ros"] = new JsonObject { ["x"] = 0, ["y"] = 0, ["z"] = 0, ["w"] = 1 },
                 ["_V3scale"] = Xyz(1, 1, 1), ["_MarkInfolist"] = new JsonArray(marks), ["_HasChose_LevelList"] = new JsonArray(level),
             };
-            return new JsonObject { ["_ModelPagelist"] = new JsonArray(page), ["_AllBodyModellist"] = new JsonArray((JsonNode)m.ModelId), ["_AYModellist"] = new JsonArray() };
         }
 
         static JsonObject CourseContent(Course c)
@@ -448,7 +453,7 @@ namespace HelloServer
                 {
                     ["_Content"] = t.Content, ["_FontSize"] = t.Size, ["_FontColor"] = t.Color, ["_FontStyle"] = 0, ["_Alignment"] = t.Align,
                 }, t.X, t.Y, t.W, t.H, H)).ToArray()),
-                ["_ViedoInfolist"] = new JsonArray(),
+                ["_ViedoInfolist"] = new JsonArray(s.Videos.Select(p => (JsonNode)Pic(p.Url, p.X, p.Y, p.W, p.H, H)).ToArray()),
                 ["_PictureInfolist"] = new JsonArray(s.Pics.Select(p => (JsonNode)Pic(p.Url, p.X, p.Y, p.W, p.H, H)).ToArray()),
             }).ToArray();
             return new JsonObject

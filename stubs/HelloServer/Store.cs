@@ -72,12 +72,14 @@ namespace HelloServer
     public class SlideText { public string Content, Color = "RGBA(0.000, 0.000, 0.000, 1.000)"; public int Size = 48, Align = 257; public float X, Y, W = 0.8f, H = 0.15f; }
     public class SlidePic { public string Url; public float X, Y, W = 0.3f, H = 0.3f; }
     public class SlideMark { public string Name, Content; }
-    public class SlideModel { public string ModelId; public List<string> Parts = new List<string>(); public List<SlideMark> Marks = new List<SlideMark>(); }
+    // One 3D page of a slide (the model with these parts shown, and the teacher's marks); Pages: the slide's further 3D pages.
+    public class SlideModel { public string ModelId; public List<string> Parts = new List<string>(); public List<SlideMark> Marks = new List<SlideMark>(); public List<SlideModel> Pages = new List<SlideModel>(); }
     public class Slide
     {
         public string Bg;
         public List<SlideText> Texts = new List<SlideText>();
         public List<SlidePic> Pics = new List<SlidePic>();
+        public List<SlidePic> Videos = new List<SlidePic>();
         public SlideModel Model;
     }
 

@@ -68,6 +68,7 @@ public class PreviewClone_Ctrl : HelloComponentCtrl
         HelloTUnitySingleton<HelloState>.Ins.CurTaskID = _TPI.id;
         HelloTUnitySingleton<HelloState>.Ins.CurTaskTitle = _TPI.name;
         HelloTUnitySingleton<HelloState>.Ins.CurTaskFlag = _TPI.flag;
+        HelloTUnitySingleton<HelloState>.Ins.CurTaskTotal = _TPI.total;
         HelloEventSystem.Broadcast<EventShowTips>(new EventShowTips() { title = _TPI.name, tip = $"共包含{_TPI.total}道题" }); ;
     }
 

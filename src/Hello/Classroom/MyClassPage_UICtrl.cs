@@ -277,6 +277,7 @@ public class MyClassPage_UICtrl : HelloPageCtrl
         }
 
         _CurType = type;
+        HelloTUnitySingleton<HelloState>.Ins.CurTaskType = type; // the list TaskPage refreshes after a hand-in
 
         switch (_CurType)
         {

@@ -125,6 +125,7 @@ public class ChapterPage : _BasePage
     private void UpdateInfo()
     {
         _BookName.text = TSingleton<StudentInfo>.Ins._CurBook._BookName;
+        HelloTUnitySingleton<HelloMessage>.Ins.SendMsg30001();
     }
 
     private void Flush()

@@ -139,6 +139,20 @@ public class ClassPage : _BasePage
         json["data"].SetJsonType(JsonType.Object);
         TSubUnitySingleton<XWebsocket>.Ins.SendMsg(json);
     }
+    // the program opens and closes it in place as the main page's Class tab; it asks for the classes when it opens
+    public override void OnOpen()
+    {
+        base.OnOpen();
+        _RectTransform.anchoredPosition = Vector2.zero;
+        Show();
+        SendMsg50000();
+    }
+
+    public override void OnClose()
+    {
+        Hide();
+    }
+
     public override void OnRightShiftIn()
     {
         base.OnRightShiftIn();

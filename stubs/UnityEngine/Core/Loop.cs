@@ -280,6 +280,7 @@ namespace UnityEngine
             AssetBundle.UnloadAll();
             Input.touches = new Touch[0];
             Physics.Target = null;
+            EventSystems.EventSystem.PointerOverUI = false;
             lock (AndroidJavaObject.Calls) AndroidJavaObject.Calls.Clear();
             Quitting = true;
         }

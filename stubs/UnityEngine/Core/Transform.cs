@@ -123,17 +123,44 @@ namespace UnityEngine
 
         internal Vector2 _SizeDelta = new Vector2(100, 100);
         internal Vector2 _Pivot = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
+        Vector2 _AnchorMin = new Vector2(0.5f, 0.5f), _AnchorMax = new Vector2(0.5f, 0.5f);
 
-        public Vector2 anchoredPosition { get => new Vector2(_LocalPosition.x, _LocalPosition.y); set => _LocalPosition = new Vector3(value.x, value.y, _LocalPosition.z); }
-        public Vector3 anchoredPosition3D { get => _LocalPosition; set => _LocalPosition = value; }
-        public Vector2 sizeDelta { get => _SizeDelta; set => _SizeDelta = value; }
-        public Vector2 pivot { get => _Pivot; set => _Pivot = value; }
-        public Rect rect => new Rect(-_Pivot.x * _SizeDelta.x, -_Pivot.y * _SizeDelta.y, _SizeDelta.x, _SizeDelta.y);
+        // As Unity: the anchored position is the pivot's offset from the anchors' point in the parent's rect (the parent's pivot while
+        // both are centred), and it is kept when the anchors, or the parent's size or pivot, change; anchors apart stretch the size.
+        public Vector2 anchorMin { get => _AnchorMin; set { var a = anchoredPosition3D; _AnchorMin = value; anchoredPosition3D = a; } }
+        public Vector2 anchorMax { get => _AnchorMax; set { var a = anchoredPosition3D; _AnchorMax = value; anchoredPosition3D = a; } }
+        public Vector2 anchoredPosition { get => anchoredPosition3D; set => anchoredPosition3D = new Vector3(value.x, value.y, _LocalPosition.z); }
+        public Vector3 anchoredPosition3D { get => _LocalPosition - (Vector3)AnchorPoint(); set => _LocalPosition = value + (Vector3)AnchorPoint(); }
+        public Vector2 sizeDelta { get => _SizeDelta; set => KeepChildren(() => _SizeDelta = value); }
+        public Vector2 pivot { get => _Pivot; set => KeepChildren(() => _Pivot = value); }
+
+        Vector2 AnchorPoint()
+        {
+            if (!(_Parent is RectTransform p)) return Vector2.zero;
+            var r = p.rect;
+            var a = new Vector2(Mathf.Lerp(_AnchorMin.x, _AnchorMax.x, _Pivot.x), Mathf.Lerp(_AnchorMin.y, _AnchorMax.y, _Pivot.y));
+            return new Vector2(r.x + r.width * a.x, r.y + r.height * a.y);
+        }
+
+        void KeepChildren(Action change)
+        {
+            var kept = new List<(RectTransform, Vector3)>();
+            foreach (var c in _Children) if (c is RectTransform rt) kept.Add((rt, rt.anchoredPosition3D));
+            change();
+            foreach (var (rt, a) in kept) rt.anchoredPosition3D = a;
+        }
+        public Rect rect
+        {
+            get
+            {
+                var s = _SizeDelta;
+                if (_Parent is RectTransform p) { var ps = p.rect.size; s += new Vector2(ps.x * (_AnchorMax.x - _AnchorMin.x), ps.y * (_AnchorMax.y - _AnchorMin.y)); }
+                return new Rect(-_Pivot.x * s.x, -_Pivot.y * s.y, s.x, s.y);
+            }
+        }
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
-            if (axis == Axis.Horizontal) _SizeDelta.x = size; else _SizeDelta.y = size;
+            sizeDelta = axis == Axis.Horizontal ? new Vector2(size, _SizeDelta.y) : new Vector2(_SizeDelta.x, size);
         }
         public void GetLocalCorners(Vector3[] corners)
         {

@@ -21,8 +21,9 @@ namespace UnityEngine.EventSystems
         protected override void OnEnable() { base.OnEnable(); current = this; }
         protected override void OnDisable() { if (current == this) current = null; base.OnDisable(); }
 
-        // Taps reach the scene directly: no pointer is ever over a UI object here.
-        public bool IsPointerOverGameObject(int pointerId) => false;
+        // Taps reach the scene directly; the pointer is over a UI object only while the start drags one (PointerOverUI).
+        public static bool PointerOverUI { get; set; }
+        public bool IsPointerOverGameObject(int pointerId) => PointerOverUI;
     }
 
     public class BaseEventData
@@ -59,6 +60,8 @@ namespace UnityEngine.EventSystems
         public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
 
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, e) => h.OnPointerClick((PointerEventData)e);
+        public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, e) => h.OnPointerEnter((PointerEventData)e);
+        public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, e) => h.OnPointerExit((PointerEventData)e);
         public static EventFunction<IBeginDragHandler> beginDragHandler { get; } = (h, e) => h.OnBeginDrag((PointerEventData)e);
         public static EventFunction<IDragHandler> dragHandler { get; } = (h, e) => h.OnDrag((PointerEventData)e);
         public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, e) => h.OnEndDrag((PointerEventData)e);

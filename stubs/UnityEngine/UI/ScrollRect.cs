@@ -6,6 +6,10 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
     {
+        // Elastic moves as Clamped here (no rubber band, no spring back); Unrestricted lets the content go anywhere.
+        public enum MovementType { Unrestricted, Elastic, Clamped }
+
+        [SerializeField] MovementType m_MovementType = MovementType.Clamped;
         [SerializeField] RectTransform m_Content;
         [SerializeField] RectTransform m_Viewport;
         [SerializeField] bool m_Horizontal = true;
@@ -21,6 +25,7 @@ namespace UnityEngine.UI
         public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
         public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
         public bool vertical { get => m_Vertical; set => m_Vertical = value; }
+        public MovementType movementType { get => m_MovementType; set => m_MovementType = value; }
 
         RectTransform ViewRect => m_Viewport != null ? m_Viewport : (RectTransform)transform;
 
@@ -160,6 +165,7 @@ namespace UnityEngine.UI
             Bounds(out var viewMin, out var viewMax, out var min, out var max);
             min += delta; max += delta;
             var offset = Vector2.zero;
+            if (m_MovementType == MovementType.Unrestricted) return offset;
             if (m_Horizontal)
             {
                 if (min.x > viewMin.x) offset.x = viewMin.x - min.x;

@@ -63,6 +63,7 @@ public class TestClone_Ctrl : HelloComponentCtrl
 		HelloTUnitySingleton<HelloState>.Ins.CurTaskID = _TTI.id;
 		HelloTUnitySingleton<HelloState>.Ins.CurTaskTitle = _TTI.name;
 		HelloTUnitySingleton<HelloState>.Ins.CurTaskFlag = _TTI.flag;
+		HelloTUnitySingleton<HelloState>.Ins.CurTaskTotal = _TTI.total;
 		HelloEventSystem.Broadcast(new EventShowTips()
 		{
 			title = _TTI.name,

@@ -52,6 +52,7 @@ public class WorkClone_Ctrl : HelloComponentCtrl
         HelloTUnitySingleton<HelloState>.Ins.CurTaskID = _TWI.id;
         HelloTUnitySingleton<HelloState>.Ins.CurTaskTitle = _TWI.name;
         HelloTUnitySingleton<HelloState>.Ins.CurTaskFlag = _TWI.flag;
+        HelloTUnitySingleton<HelloState>.Ins.CurTaskTotal = _TWI.total;
     }
 
     void OnClickStart()

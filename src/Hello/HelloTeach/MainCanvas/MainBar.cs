@@ -54,6 +54,7 @@ public class MainBar : MonoBehaviour
         HelloEventSystem.Register<EventEnableBtnCN>(OnEventEnableBtnCN);
         HelloEventSystem.Register<EventEnableBtnTest>(OnEventEnableBtnTest);
         HelloEventSystem.Register<EventPlayAnim>(OnEventPlayAnim);
+        HelloEventSystem.Register<EventEnableCommonBtn>(OnEventEnableCommonBtn);
 
         DisableBtns();
     }
@@ -69,6 +70,7 @@ public class MainBar : MonoBehaviour
         HelloEventSystem.UnRegister<EventEnableBtnCN>(OnEventEnableBtnCN);
         HelloEventSystem.UnRegister<EventEnableBtnTest>(OnEventEnableBtnTest);
         HelloEventSystem.UnRegister<EventPlayAnim>(OnEventPlayAnim);
+        HelloEventSystem.UnRegister<EventEnableCommonBtn>(OnEventEnableCommonBtn);
     }
 
     public void Show()
@@ -125,6 +127,15 @@ public class MainBar : MonoBehaviour
     void OnEventEnableBtnTest(EventEnableBtnTest e)
     {
         EnableBtnTest();
+    }
+
+    // the program's event for the buttons every shown model has (HelloDirector.ShowRes)
+    void OnEventEnableCommonBtn(EventEnableCommonBtn e)
+    {
+        EnableBtnReset();
+        EnableBtnAR();
+        EnableBtnRecord();
+        EnableBtnCN();
     }
 
     void OnEventPlayAnim(EventPlayAnim e)
@@ -249,6 +260,7 @@ public class MainBar : MonoBehaviour
     {
         HelloDirector.Ins.ClearModel();
         HelloPage.Ins.StashPop(PageOpenAndCloseType.Stash, PageOpenAndCloseType.Stash);
+        HelloPage.Ins.ShowMainAll(); // the main pages the 3D courseware page hid (PageClone_Ctrl)
     }
 
     public void OnClickBtnReset()

@@ -71,7 +71,7 @@ public class TestBar : MonoBehaviour
         for (int i = 0; i < _Options.Length; i++)
         {
             _Options[i].gameObject.SetActive(!string.IsNullOrEmpty(texts[i]));
-            _Options[i].GetComponentInChildren<TextMeshProUGUI>().text = texts[i];
+            _Options[i].GetComponentInChildren<TextMeshProUGUI>(true).text = texts[i];
         }
         _BtnLast.gameObject.SetActive(_Index > 0);
         _BtnNext.gameObject.SetActive(_Index < _Exercises.Count - 1);

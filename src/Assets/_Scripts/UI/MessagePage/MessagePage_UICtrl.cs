@@ -93,6 +93,9 @@ public class MessagePage_UICtrl : HelloPageCtrl
         HelloEventSystem.Register<EventShowMessage>(OnShowMessage);
         HelloEventSystem.Register<EventShowWaiting>(OnEventShowWaiting);
         HelloEventSystem.Register<EventHideWaiting>(OnEventHideWaiting);
+        HelloEventSystem.Register<EventShowWarning>(OnEventShowWarning);
+        HelloEventSystem.Register<EventShowSuccess>(OnEventShowSuccess);
+        HelloEventSystem.Register<EventOnMessage>(OnEventOnMessage);
     }
 
 
@@ -103,6 +106,9 @@ public class MessagePage_UICtrl : HelloPageCtrl
         HelloEventSystem.UnRegister<EventShowMessage>(OnShowMessage);
         HelloEventSystem.UnRegister<EventShowWaiting>(OnEventShowWaiting);
         HelloEventSystem.UnRegister<EventHideWaiting>(OnEventHideWaiting);
+        HelloEventSystem.UnRegister<EventShowWarning>(OnEventShowWarning);
+        HelloEventSystem.UnRegister<EventShowSuccess>(OnEventShowSuccess);
+        HelloEventSystem.UnRegister<EventOnMessage>(OnEventOnMessage);
     }
 
 
@@ -214,6 +220,13 @@ public class MessagePage_UICtrl : HelloPageCtrl
                 break;
         }
     }
+
+
+
+    // the other versions' toasts (PageMessage's warning and success, MessagePage's levelled message) show here as well
+    private void OnEventShowWarning(EventShowWarning e) { ShowWarning(e._Title, e._Tips); }
+    private void OnEventShowSuccess(EventShowSuccess e) { ShowInfo(e._Title, e._Tips); }
+    private void OnEventOnMessage(EventOnMessage e) { OnShowMessage(new EventShowMessage { type = (HMessageType)e._Level, title = "", message = e._Content }); }
 
 
 

@@ -58,7 +58,7 @@ using UnityEngine.UI;
         public double originalPrice;
         public int buyers;
         public int flag;
-        public List<Chapter> chapters;
+        public List<Chapter> chapters = new List<Chapter>(); // the other version's books come with an empty chapter list
         // the other version's names for the same book
         public string _ID { get { return id; } set { id = value; } }
         public string _BookName { get { return name; } set { name = value; } }

@@ -220,6 +220,7 @@ public class SelfPage_UICtrl : HelloPageCtrl
             userInfo.serviceDeadline = "";
         }
         userInfo.isLate = 0;
+        userInfo.ip = HelloTUnitySingleton<HelloState>.Ins.UserInfo.ip;
 
         HelloTUnitySingleton<HelloState>.Ins.UserInfo = userInfo;
 

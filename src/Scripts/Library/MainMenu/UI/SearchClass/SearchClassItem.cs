@@ -47,8 +47,8 @@ public class SearchClassItem : MonoBehaviour
 
     public void OnClickAddClass()
     {
-        transform.root.Find("SearchClassPage(Clone)").Find("JoinClassPanel").GetComponent<JoinClassPanel>().SetInfo(_class);
-        transform.root.Find("SearchClassPage(Clone)").Find("JoinClassPanel").gameObject.SetActive(true);
+        transform.root.Find("ClassesPage").Find("JoinClassPanel").GetComponent<JoinClassPanel>().SetInfo(_class);
+        transform.root.Find("ClassesPage").Find("JoinClassPanel").gameObject.SetActive(true);
 
     }
 }

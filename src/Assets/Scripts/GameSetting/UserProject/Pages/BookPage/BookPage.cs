@@ -21,6 +21,7 @@ public class BookPage : _BasePage
         this._CanvasGroup.blocksRaycasts = false;
 
         XWebsocket.Ins.AddMsgListener(30000, OnMsg30000);
+        HelloPage.Load("BookPage", this); // it fills the program's CoursePage; the other version opens it by its own name
 
     }
 

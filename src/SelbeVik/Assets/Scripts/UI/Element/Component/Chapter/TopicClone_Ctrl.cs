@@ -1,7 +1,10 @@
+using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 
-// A knowledge point of a chapter: shows its name; tapping it opens its model in the 3D view of the home page.
+// A knowledge point of a chapter: shows its name; tapping it opens its model in the 3D view of the home page. The model's package
+// (HelloState.ResVersion, read from the server's Res version files at login) is first fetched from beside those files when it is
+// missing or not the listed one (KnowledgeItem's check); a package the version files don't list can't be opened.
 public class TopicClone_Ctrl : HelloComponentCtrl
 {
     private Topic _Topic;
@@ -41,6 +44,24 @@ public class TopicClone_Ctrl : HelloComponentCtrl
 
     async void OnClickEnter()
     {
+        string key = HelloCommon.Ins.GetResVersionKey(_Topic.res.ToLower());
+        string file = HelloCommon.Ins.GetRemoteFile(key);
+        if (!HelloState.Ins.ResVersion.TryGetValue(key, out VersionEntry ve))
+        {
+            HelloEventSystem.Broadcast(new EventShowMessage { type = HMessageType.WARNING, title = "提示", message = "没有该资源配置文件" });
+            return;
+        }
+        if (!File.Exists(file) || !await HelloCommon.Ins.CheckFileMD5(file, ve.md5))
+        {
+            HelloEventSystem.Broadcast(new EventShowWaiting());
+            int ret = await HelloCommon.Ins.DownloadFileAsync(HelloState.Ins.GetNetFile("/Student/" + Application.version + "/Android" + key), file);
+            HelloEventSystem.Broadcast(new EventHideWaiting());
+            if (ret < 0)
+            {
+                HelloEventSystem.Broadcast(new EventShowMessage { type = HMessageType.ERROR, title = "下载失败！", message = _Topic.name });
+                return;
+            }
+        }
         HelloTUnitySingleton<HelloDirector>.Ins.ShowRes(_Topic.res);
         HelloEventSystem.Broadcast(new EventShowPage());
         await HelloTUnitySingleton<HelloPage>.Ins.CloseAllAndShow("IndexPage", PageOpenAndCloseType.Normal, PageOpenAndCloseType.Normal);

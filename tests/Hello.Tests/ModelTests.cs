@@ -1,0 +1,284 @@
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The home page (PageMain in the IndexPage place), a book's chapters (ChapterPage) and the 3D models their topics open.
+public class ModelTests
+{
+    const string Bar = "Canvas/IndexPage/MainBar/Zone/";
+    const string Chapters = "Canvas/ChapterPage/ChapterList/Viewport/Content/";
+    const string Heart = "ModelRoot/heart/";
+
+    // An account that owns the seed's books, signed in.
+    static void SignIn(Session s)
+    {
+        var user = s.SignIn();
+        lock (s.Server.Store) user.Books.UnionWith(new[] { "101", "102", "103" });
+    }
+
+    // The store's row of a book in use, and its Use button: the book's chapters.
+    static void UseBook(Session s, int row)
+    {
+        s.Do("click Canvas/MainPage/BG/IndexBtn", "click Canvas/MainPage/BG/ResBtn");
+        s.WaitShow("UseBtn", "Canvas/ResourcePage");
+        s.Do("click Canvas/ResourcePage/BookList/Viewport/Content/Book2Clone#" + row + "/UseBtn");
+    }
+
+    // ... and a topic of one of its chapters.
+    static void OpenTopic(Session s, int book, int chapter, int topic = 1)
+    {
+        UseBook(s, book);
+        s.WaitShow(chapter > 1 ? "ChapterClone#" + chapter : "ChapterClone", Chapters);
+        // the page takes input once it has slid in; a new row listens to its button from its first frame on
+        s.Do("wait 0.7", "click " + Chapters + "ChapterClone#" + chapter + "/EnterBtn", "wait 0.1");
+        s.Do("click " + Chapters + "ChapterClone#" + chapter + "/TopicsList/Viewport/Content/TopicClone#" + topic);
+    }
+
+    // The heart (book 101, chapter 2), shown once the camera has settled.
+    static void OpenHeart(Session s)
+    {
+        SignIn(s);
+        OpenTopic(s, 1, 2);
+        s.WaitShow("主动脉_DZ", "ModelRoot");
+        s.Do("wait 1.2");
+    }
+
+    static string Tool(Session s, string button) => s.Show(Bar + button).Split('\n')[1].Trim();
+
+    static Vector3 Position(Session s, string path) => s.On(() => GameObject.Find(path).transform.position);
+
+    [Fact]
+    public void TheHomePageHoldsTheToolBarWithEveryToolOff()
+    {
+        using var s = new Session();
+        s.SignIn();
+        string home = s.WaitShow("MainBar", "Canvas/IndexPage");
+        Assert.Contains("BtnReset [button, off]", home);
+        Assert.Contains("BtnTest [button, off]", home);
+        Assert.All(new[] { "BtnAR", "BtnRecord", "BtnSplit", "BtnAnim", "BtnCN" }, b => Assert.Equal("Dis", Tool(s, b)));
+        Assert.DoesNotContain("ObjBar", home);
+        Assert.DoesNotContain("TestBar", home);
+        Assert.Contains("RecordBar (hidden)", home);
+    }
+
+    [Fact]
+    public void ABookInUseListsItsChaptersFromTheServerAndTheirTopics()
+    {
+        using var s = new Session();
+        SignIn(s);
+        UseBook(s, 1);
+        s.WaitShow("第二章 脉管系统", "Canvas/ChapterPage");
+        s.Do("wait 0.7", "click " + Chapters + "ChapterClone/EnterBtn");
+        string page = s.Show("Canvas/ChapterPage");
+        var book = s.Server.Store.FindBook("101");
+        Assert.Contains("BookName \"" + book.Name + "\"", page);
+        Assert.All(book.Chapters, c => Assert.Contains("ChapterName \"" + c.Name + "\"", page));
+        Assert.All(book.Chapters[0].Topics, t => Assert.Contains("TopicName \"" + t.Name + "\"", page));
+        Assert.DoesNotContain("TopicName \"心\"", page);
+    }
+
+    [Fact]
+    public void ABookWithoutChaptersShowsAnEmptyList()
+    {
+        using var s = new Session();
+        SignIn(s);
+        UseBook(s, 3);
+        s.WaitShow("组织学与胚胎学", "Canvas/ChapterPage");
+        s.WaitFor(() => s.Output.Contains("--- 30001"), "the chapters");
+        Assert.Empty(s.Server.Store.FindBook("103").Chapters);
+        Assert.DoesNotContain("ChapterClone", s.Show("Canvas/ChapterPage"));
+    }
+
+    [Fact]
+    public void ATopicFetchesItsModelPackageAndShowsItOnTheHomePage()
+    {
+        using var s = new Session();
+        var served = new ConcurrentQueue<string>();
+        s.Server.Log = served.Enqueue;
+        SignIn(s);
+        OpenTopic(s, 1, 2);
+        string model = s.WaitShow("heart", "ModelRoot");
+        Assert.Contains("F_心脏", model);
+        Assert.DoesNotContain("主动脉_TP", model);
+        Assert.Contains("GET /Student/1.0/Android/AutoGen/Res/systemanatomy/heart.ab 200", served);
+        string file = Path.Combine(s.Persistent, "AutoGen/Res/systemanatomy/heart.ab");
+        Assert.Equal(File.ReadAllBytes(Path.Combine(s.Server.DataDir, "Student/1.0/Android/AutoGen/Res/systemanatomy/heart.ab")), File.ReadAllBytes(file));
+        Assert.Contains("MainBar", s.Show("Canvas/IndexPage"));
+        Assert.Equal("Off", Tool(s, "BtnSplit"));
+    }
+
+    [Fact]
+    public void PackagesAreFetchedOnlyWhenMissingOrNotTheListedOne()
+    {
+        using var s = new Session();
+        var served = new ConcurrentQueue<string>();
+        s.Server.Log = served.Enqueue;
+        Directory.CreateDirectory(Path.Combine(s.Persistent, "AutoGen/Res/systemanatomy"));
+        File.WriteAllText(Path.Combine(s.Persistent, "AutoGen/Res/systemanatomy/heart.ab"), "an older package");
+        SignIn(s);
+        OpenTopic(s, 1, 1);
+        s.WaitShow("没有该资源配置文件", "Canvas/MessagePage");
+        Assert.DoesNotContain(served, l => l.Contains("bone.ab"));
+        s.Do("click " + Chapters + "ChapterClone#2/EnterBtn", "wait 0.1", "click " + Chapters + "ChapterClone#2/TopicsList/Viewport/Content/TopicClone");
+        s.WaitShow("heart", "ModelRoot");
+        Assert.Single(served, l => l.Contains("heart.ab 200"));
+        var shown = s.On(() => GameObject.Find(Heart + "F_心脏"));
+        OpenTopic(s, 1, 2);
+        s.WaitFor(() => shown == null && GameObject.Find(Heart + "F_心脏") != null, "the heart shown again");
+        Assert.Single(served, l => l.Contains("heart.ab 200"));
+    }
+
+    [Fact]
+    public void DraggingOnTheModelTurnsTheCamera()
+    {
+        using var s = new Session();
+        OpenHeart(s);
+        var before = Position(s, "CameraRoot/3DCamera");
+        s.Do("drag " + Heart + "F_心脏 150 0");
+        Assert.True(Vector3.Distance(before, Position(s, "CameraRoot/3DCamera")) > 0.5f);
+        Assert.DoesNotContain("ObjBar", s.Show("Canvas/IndexPage"));
+    }
+
+    [Fact]
+    public void TappingAPartShowsItsNameAndDescriptionAndTappingItAgainClosesThem()
+    {
+        using var s = new Session();
+        OpenHeart(s);
+        s.Do("tap " + Heart + "Z_左心室");
+        string page = s.Show("Canvas/IndexPage");
+        Assert.Contains("Name \"左心室\"", page);
+        Assert.Contains("Desc \"左心室构成心尖，是体循环的起点。\"", page);
+        Assert.DoesNotContain("Zone", page);
+        s.Do("wait 0.6", "tap " + Heart + "Z_左心室");
+        Assert.DoesNotContain("ObjBar", s.Show("Canvas/IndexPage"));
+        Assert.Contains("BtnReset", s.Show("Canvas/IndexPage"));
+    }
+
+    [Fact]
+    public void ASecondTapWithinHalfASecondFocusesInsteadOfSelecting()
+    {
+        using var s = new Session();
+        OpenHeart(s);
+        s.Do("tap " + Heart + "F_心脏", "tap " + Heart + "F_右心房");
+        Assert.Contains("Name \"心脏\"", s.Show("Canvas/IndexPage/ObjBar"));
+    }
+
+    [Fact]
+    public void SplitDragsAPartAwayAndResetPutsItBack()
+    {
+        using var s = new Session();
+        OpenHeart(s);
+        s.Do("click " + Bar + "BtnSplit");
+        Assert.Equal("On", Tool(s, "BtnSplit"));
+        var camera = Position(s, "CameraRoot/3DCamera");
+        s.Do("drag " + Heart + "F_右心房 300 100");
+        Assert.True(Position(s, Heart + "F_右心房").magnitude > 0.1f);
+        Assert.Equal(camera, Position(s, "CameraRoot/3DCamera"));
+        s.Do("click " + Bar + "BtnReset", "wait 1.2");
+        Assert.True(Position(s, Heart + "F_右心房").magnitude < 0.001f);
+    }
+
+    [Fact]
+    public void TheAnimatedModelPlaysAndStopsAndResetLeavesItPlaying()
+    {
+        using var s = new Session();
+        SignIn(s);
+        OpenTopic(s, 2, 1);
+        s.WaitShow("heartbeat", "ModelRoot");
+        s.Do("wait 1.2", "click " + Bar + "BtnAnim");
+        Assert.Equal("On", Tool(s, "BtnAnim"));
+        Assert.True(s.On(() => GameObject.Find("ModelRoot/heartbeat").GetComponent<Animation>().IsPlaying("心动周期")));
+        s.Do("drag ModelRoot/heartbeat/Mod_Grp/F_心室 150 0", "click " + Bar + "BtnReset", "wait 1.2");
+        Assert.True(Vector3.Distance(new Vector3(0, 0, 2), Position(s, "CameraRoot/3DCamera")) < 0.001f);
+        Assert.True(s.On(() => GameObject.Find("ModelRoot/heartbeat").GetComponent<Animation>().isPlaying));
+        s.Do("click " + Bar + "BtnAnim");
+        Assert.Equal("Off", Tool(s, "BtnAnim"));
+        Assert.False(s.On(() => GameObject.Find("ModelRoot/heartbeat").GetComponent<Animation>().isPlaying));
+    }
+
+    [Fact]
+    public void TheLanguageButtonShowsThePartsInEnglish()
+    {
+        using var s = new Session();
+        OpenHeart(s);
+        s.Do("click " + Bar + "BtnCN", "tap " + Heart + "F_心脏");
+        Assert.Contains("Name \"Heart\"", s.Show("Canvas/IndexPage/ObjBar"));
+        Assert.True(s.On(() => HelloState.Ins.CnOrEn));
+        s.Do("wait 0.6", "tap " + Heart + "F_心脏", "click " + Bar + "BtnCN", "wait 0.6", "tap " + Heart + "F_心脏");
+        Assert.Contains("Desc \"心脏是中空的肌性器官，位于中纵隔内。\"", s.Show("Canvas/IndexPage/ObjBar"));
+    }
+
+    [Fact]
+    public void ARModeSwitchesToTheARCamera()
+    {
+        using var s = new Session();
+        OpenHeart(s);
+        s.Do("click " + Bar + "BtnAR");
+        Assert.Equal("On", Tool(s, "BtnAR"));
+        Assert.Equal("Off", Tool(s, "BtnRecord"));
+        Assert.Contains("ARCamera\n    Directional Light", s.Show("CameraRoot"));
+        s.Do("click " + Bar + "BtnAR");
+        Assert.Contains("3DCamera\n    Directional Light", s.Show("CameraRoot"));
+        Assert.Equal("Dis", Tool(s, "BtnRecord"));
+    }
+
+    [Fact]
+    public void RecordingInARCountsTheTimeAndStopsWhenLeavingAR()
+    {
+        using var s = new Session();
+        OpenHeart(s);
+        s.Do("click " + Bar + "BtnAR", "click " + Bar + "BtnRecord", "wait 1.1");
+        string bar = s.WaitShow("\"00:02\"", "Canvas/IndexPage/RecordBar");
+        Assert.Contains("BtnToggle [button]", bar);
+        var recorder = s.On(() => GameObject.Find("CameraRoot/ARCamera").GetComponent<VideoRecordBehaviour>());
+        Assert.True(recorder.isRecording);
+        s.Do("click " + Bar + "BtnAR", "wait 1");
+        Assert.False(recorder.isRecording);
+        Assert.Contains("RecordBar (hidden)", s.Show("Canvas/IndexPage"));
+        Assert.Equal("Dis", Tool(s, "BtnRecord"));
+        Assert.True(s.On(() => GameObject.Find("Canvas/IndexPage/ScreenShot").GetComponent<UnityEngine.UI.Image>().enabled));
+    }
+
+    [Fact]
+    public void TheToolsFollowWhatTheShownModelHas()
+    {
+        using var s = new Session();
+        OpenHeart(s);
+        Assert.Contains("BtnReset [button]", s.Show(Bar + "BtnReset"));
+        Assert.Contains("BtnTest [button]", s.Show(Bar + "BtnTest"));
+        Assert.Equal(new[] { "Off", "Dis", "Off", "Dis", "Off" }, new[] { "BtnAR", "BtnRecord", "BtnSplit", "BtnAnim", "BtnCN" }.Select(b => Tool(s, b)));
+        s.Do("click " + Bar + "BtnAnim", "click " + Bar + "BtnRecord");
+        Assert.Equal("Dis", Tool(s, "BtnAnim"));
+        Assert.Equal("Dis", Tool(s, "BtnRecord"));
+        OpenTopic(s, 2, 1);
+        s.WaitShow("heartbeat", "ModelRoot");
+        Assert.DoesNotContain("heart\n", s.Show("ModelRoot"));
+        Assert.Equal(new[] { "Off", "Dis", "Dis", "Off", "Off" }, new[] { "BtnAR", "BtnRecord", "BtnSplit", "BtnAnim", "BtnCN" }.Select(b => Tool(s, b)));
+        Assert.Contains("BtnTest [button, off]", s.Show(Bar + "BtnTest"));
+    }
+
+    [Fact]
+    public void TheQuizAsksTheModelsExercisesAndTellsEachChoice()
+    {
+        using var s = new Session();
+        OpenHeart(s);
+        s.Do("click " + Bar + "BtnTest");
+        string bar = s.Show("Canvas/IndexPage/TestBar");
+        Assert.Contains("No \"1/2\"", bar);
+        Assert.Contains("Title \"心尖由哪个心腔构成？\"", bar);
+        Assert.DoesNotContain("BtnLast", bar);
+        Assert.DoesNotContain("\n  E", bar);
+        s.Do("click Canvas/IndexPage/TestBar/B");
+        Assert.Contains("回答错误！答案：A", s.Show("Canvas/IndexPage/TestBar/Result"));
+        s.Do("click Canvas/IndexPage/TestBar/A");
+        Assert.Contains("回答正确！答案：A", s.Show("Canvas/IndexPage/TestBar/Result"));
+        s.Do("click Canvas/IndexPage/TestBar/BtnNext");
+        bar = s.Show("Canvas/IndexPage/TestBar");
+        Assert.Contains("Title \"主动脉起于？\"", bar);
+        Assert.DoesNotContain("BtnNext", bar);
+        s.Do("click Canvas/IndexPage/TestBar/BtnClose");
+        Assert.DoesNotContain("TestBar", s.Show("Canvas/IndexPage"));
+    }
+}
