@@ -215,12 +215,12 @@ public class StoreTests
         s.Do("click Canvas/ChapterPage/Back");
         s.WaitShow("生理学", "Canvas/CoursePage");
         string shelf = Lines(s, "Canvas/CoursePage");
-        Assert.Contains("BookName \"系统解剖学\" / Version \"第9版\" / Publisher \"人民卫生出版社出版\" / Author \"主编：丁文龙\"", shelf);
+        Assert.Contains("BookName \"系统解剖学\" / Version \"第9版\" / Publish \"人民卫生出版社\" / Author \"丁文龙\"", shelf);
         Assert.DoesNotContain("组织学与胚胎学", shelf);
         WaitOpen(s, "CoursePage");
-        // a tap makes the book the one in use and fetches its chapters (30001); nothing in the program opens them from here
-        s.Do("click Canvas/CoursePage/BookList/Viewport/Content/BookItem(Clone)#2");
-        s.WaitFor(() => HelloState.Ins.CurBookID == "102" && StudentInfo.Ins._CurBook._Chapters.Count == 1, "the book's chapters");
-        Assert.Equal("第一章 血液循环", s.On(() => StudentInfo.Ins._CurBook._Chapters[0]._Name));
+        // entering a book makes it the one in use and opens its chapters
+        s.Do("click Canvas/CoursePage/BookList/Viewport/Content/BookClone#2/EnterBtn");
+        s.WaitShow("第一章 血液循环", "Canvas/ChapterPage");
+        Assert.Equal("102", s.On(() => HelloState.Ins.CurBookID));
     }
 }

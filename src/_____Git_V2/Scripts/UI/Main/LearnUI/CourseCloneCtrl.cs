@@ -73,7 +73,7 @@ public class CourseClone_Ctrl : HelloComponentCtrl
         _Author.text = book.author;
     }
 
-    private async void OnClickEnter()
+    protected async void OnClickEnter()
     {
         HelloDebugger.Log("---------OnClickEnter : " + _BookName.text);
         HelloState.Ins.CurBookID = _Book.id;
