@@ -135,7 +135,9 @@ public class AccountTests
     {
         using var s = new Session();
         s.WaitShow("Register [button]", "Canvas/LaunchPage");
-        s.Do("click " + Launch + "/Register", "wait 0.3", "click Canvas/RegisterPage/Protocol/UseProtocol", "wait 0.4");
+        s.Do("click " + Launch + "/Register");
+        s.WaitOpen("RegisterPage");
+        s.Do("click Canvas/RegisterPage/Protocol/UseProtocol", "wait 0.4");
         Assert.Equal("UserAgreementPage\n  Back [button]\n", s.Show("Canvas/UserAgreementPage"));
         // back twice: the second press reaches nothing, the register page stays
         s.Do("click Canvas/UserAgreementPage/Back", "wait 0.4", "click Canvas/UserAgreementPage/Back", "wait 0.4");
@@ -148,7 +150,9 @@ public class AccountTests
     {
         using var s = new Session();
         s.WaitShow("Register [button]", "Canvas/LaunchPage");
-        s.Do("click " + Launch + "/Register", "wait 0.3", "click Canvas/RegisterPage/Protocol/PrivacyProtocol", "wait 0.4");
+        s.Do("click " + Launch + "/Register");
+        s.WaitOpen("RegisterPage");
+        s.Do("click Canvas/RegisterPage/Protocol/PrivacyProtocol", "wait 0.4");
         Assert.Equal("PrivacyAgreementPage\n  Back [button]\n", s.Show("Canvas/PrivacyAgreementPage"));
         s.Do("click Canvas/PrivacyAgreementPage/Back", "wait 0.4");
         Assert.Equal(-750f, s.On(() => ((RectTransform)GameObject.Find("Canvas/PrivacyAgreementPage").transform).anchoredPosition.x));
@@ -228,7 +232,9 @@ public class AccountTests
         using var s = new Session();
         s.WaitShow("Register [button]", "Canvas/LaunchPage");
         s.WaitFor(() => XWebsocket.Ins.State, "the connection to the server");
-        s.Do("click " + Launch + "/Register", "type Canvas/RegisterPage/Account 13912345678", "click Canvas/RegisterPage/Code/GetCode", "wait 0.3");
+        s.Do("click " + Launch + "/Register");
+        s.WaitOpen("RegisterPage");
+        s.Do("type Canvas/RegisterPage/Account 13912345678", "click Canvas/RegisterPage/Code/GetCode", "wait 0.3");
         Assert.Contains("GetCode [button]\n    Text \"59\"", s.Show("Canvas/RegisterPage/Code"));
         string code = Sms(s, "13912345678");
         s.Do("type Canvas/RegisterPage/Password 654321", "type Canvas/RegisterPage/School 第二医学院", "type Canvas/RegisterPage/No 2024007",
@@ -249,7 +255,9 @@ public class AccountTests
         var u = User(s);
         s.WaitShow("Forget [button]", "Canvas/LaunchPage");
         s.WaitFor(() => XWebsocket.Ins.State, "the connection to the server");
-        s.Do("click " + Launch + "/Forget", "type Canvas/ForgetPage/Tel 13900000002", "click Canvas/ForgetPage/Code/BtnGetCode", "wait 0.3");
+        s.Do("click " + Launch + "/Forget");
+        s.WaitOpen("ForgetPage");
+        s.Do("type Canvas/ForgetPage/Tel 13900000002", "click Canvas/ForgetPage/Code/BtnGetCode", "wait 0.3");
         Assert.Contains("Time \"重新获取(59)\"", s.Show("Canvas/ForgetPage"));
         Assert.Contains("已发送验证码！", Toast(s));
         s.Do("type Canvas/ForgetPage/Pwd 12345", "type Canvas/ForgetPage/Code " + Sms(s, "13900000002"), "click Canvas/ForgetPage/OK");
@@ -371,7 +379,9 @@ public class AccountTests
     {
         using var s = new Session();
         s.WaitShow("Register [button]", "Canvas/LaunchPage");
-        s.Do("click " + Launch + "/Register", "type Canvas/RegisterPage/Account 1391234567", "click Canvas/RegisterPage/Code/GetCode");
+        s.Do("click " + Launch + "/Register");
+        s.WaitOpen("RegisterPage");
+        s.Do("type Canvas/RegisterPage/Account 1391234567", "click Canvas/RegisterPage/Code/GetCode");
         s.WaitShow("手机号码错误", "Canvas/MessagePage");
         s.Do("type Canvas/RegisterPage/Account 13912345678", "click Canvas/RegisterPage/Code/GetCode");
         string code = Sms(s, "13912345678");

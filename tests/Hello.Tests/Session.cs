@@ -109,6 +109,12 @@ public sealed class Session : IDisposable
         return Show(path);
     }
 
+    // Waits until the page under Canvas takes input (its transitions have opened it).
+    public void WaitOpen(string page)
+    {
+        WaitFor(() => GameObject.Find("Canvas/" + page).GetComponent<CanvasGroup>().interactable, page + " to open");
+    }
+
     // An account that the server already has (made as 20004 makes it), logged in through the launch screen up to the main page.
     public HelloServer.User SignIn(string tel = "13800000001", string pwd = "123456", string school = "第一医学院")
     {

@@ -29,8 +29,6 @@ public class StoreTests
 
     static string Toast(Session s) => Lines(s, "Canvas/MessagePage");
 
-    static void WaitOpen(Session s, string page) =>
-        s.WaitFor(() => GameObject.Find("Canvas/" + page).GetComponent<CanvasGroup>().interactable, page + " to open");
 
     [Fact]
     public void TheTabBarOpensEachPage()
@@ -211,13 +209,13 @@ public class StoreTests
         s.WaitShow("UseBtn", Store);
         s.Do("click " + Store + "/Book2Clone/UseBtn");
         s.WaitShow("系统解剖学", "Canvas/ChapterPage");
-        WaitOpen(s, "ChapterPage");
+        s.WaitOpen("ChapterPage");
         s.Do("click Canvas/ChapterPage/Back");
         s.WaitShow("生理学", "Canvas/CoursePage");
         string shelf = Lines(s, "Canvas/CoursePage");
         Assert.Contains("BookName \"系统解剖学\" / Version \"第9版\" / Publish \"人民卫生出版社\" / Author \"丁文龙\"", shelf);
         Assert.DoesNotContain("组织学与胚胎学", shelf);
-        WaitOpen(s, "CoursePage");
+        s.WaitOpen("CoursePage");
         // entering a book makes it the one in use and opens its chapters
         s.Do("click Canvas/CoursePage/BookList/Viewport/Content/BookClone#2/EnterBtn");
         s.WaitShow("第一章 血液循环", "Canvas/ChapterPage");
