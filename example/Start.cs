@@ -266,6 +266,9 @@ public static class HelloStart
         if (nth > 1) sb.Append('#').Append(nth);
         var group = t.GetComponent<CanvasGroup>();
         if (group != null && group.alpha <= 0) { sb.AppendLine(" (hidden)"); return; }
+        if (t is RectTransform self && t.parent is RectTransform p && t.parent.GetComponent<Canvas>() != null
+            && (Mathf.Abs(self.anchoredPosition.x) >= p.rect.width || Mathf.Abs(self.anchoredPosition.y) >= p.rect.height))
+        { sb.AppendLine(" (off screen)"); return; }
         foreach (var c in t.GetComponents<Component>())
             switch (c)
             {
