@@ -112,7 +112,7 @@ public sealed class Session : IDisposable
     // Waits until the page under Canvas takes input (its transitions have opened it).
     public void WaitOpen(string page)
     {
-        WaitFor(() => GameObject.Find("Canvas/" + page).GetComponent<CanvasGroup>().interactable, page + " to open");
+        WaitFor(() => GameObject.Find("Canvas/" + page)?.GetComponent<CanvasGroup>().interactable == true, page + " to open");
     }
 
     // An account that the server already has (made as 20004 makes it), logged in through the launch screen up to the main page.

@@ -221,4 +221,28 @@ public class StoreTests
         s.WaitShow("第一章 血液循环", "Canvas/ChapterPage");
         Assert.Equal("102", s.On(() => HelloState.Ins.CurBookID));
     }
+    // J28: nothing in the program opens the detail page of an unbought book, so the test opens it as OrderPage's Back does.
+    [Fact]
+    public void CheckoutMakesTheOrderAndHandsItToThePaySdkWhichLeavesTheBookUnbought()
+    {
+        using var s = new Session();
+        var user = s.SignIn();
+        s.Do("click Canvas/MainPage/BG/ResBtn");
+        s.WaitShow("组织学与胚胎学", "Canvas/ResourcePage");
+        s.On(() => { HelloState.Ins.CurBookID = "103"; _ = HelloPage.Ins.CloseAndShow("ResourceDetailPage", Hello.PageOpenAndCloseType.Right, Hello.PageOpenAndCloseType.Left); return 0; });
+        s.WaitOpen("ResourceDetailPage");
+        s.Do("click Canvas/ResourceDetailPage/Bottom/BuyBtn");
+        s.WaitOpen("OrderPage");
+        s.WaitShow("No \"HO", "Canvas/OrderPage/OrderInfo");
+        HelloServer.Order order;
+        lock (s.Server.Store) order = s.Server.Store.Orders.Single(o => o.UserId == user.Id && o.BookId == "103");
+        Assert.Contains(order.OrderId, s.Show("Canvas/OrderPage/OrderInfo"));
+        s.Do("click Canvas/OrderPage/Bottom/PayBtn");
+        s.WaitFor(() => AndroidJavaObject.Calls.Contains("CallWXPay"), "the WeChat pay SDK");
+        s.Do("click Canvas/OrderPage/Bottom/BG/ZHIBuyBtn", "click Canvas/OrderPage/Bottom/PayBtn");
+        s.WaitFor(() => AndroidJavaObject.Calls.Contains("CallPay"), "the Alipay SDK");
+        s.Do("wait 1");
+        lock (s.Server.Store) Assert.False(order.Paid || user.Books.Contains("103"));
+        Assert.Equal(0, s.On(() => HelloState.Ins.Books["103"].flag));
+    }
 }
