@@ -399,7 +399,8 @@ public class HelloPage : HelloTUnitySingleton<HelloPage>
         foreach (string k in _AllPages.Keys)
         {
             var v = _AllPages[k];
-            GameObject.DestroyImmediate(v.gameObject);
+            if (v) // a page of another version stands under its own name as well
+                GameObject.DestroyImmediate(v.gameObject);
         }
         _AllPages.Clear();
     }
