@@ -46,16 +46,14 @@ namespace UnityEngine.UI
         }
     }
 
-    public class InputField : Selectable
+    // What Unity's InputField and TMP_InputField share here: the text, its events, and the label and placeholder that show it.
+    public abstract class TextInputBase : Selectable
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
         public class OnChangeEvent : UnityEvent<string> { }
         public class SubmitEvent : UnityEvent<string> { }
 
-        [SerializeField] string m_Text = "";
-        [SerializeField] ContentType m_ContentType = ContentType.Standard;
-        [SerializeField] Text m_TextComponent = null;
-        [SerializeField] Graphic m_Placeholder = null;
+        [SerializeField] protected string m_Text = "";
+        [SerializeField] protected Graphic m_Placeholder = null;
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
 
@@ -71,11 +69,8 @@ namespace UnityEngine.UI
                 m_OnValueChanged.Invoke(m_Text);
             }
         }
-        public ContentType contentType { get => m_ContentType; set => m_ContentType = value; }
         public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
-
-        public void ForceLabelUpdate() => UpdateLabel();
 
         protected override void OnEnable() { base.OnEnable(); UpdateLabel(); }
 
@@ -86,12 +81,32 @@ namespace UnityEngine.UI
             base.OnDeselect(eventData);
         }
 
-        // The label shows the text (masked for a password or PIN); the placeholder shows while the text is empty.
-        void UpdateLabel()
+        // The placeholder shows while the text is empty; the label shows the text.
+        protected void UpdateLabel()
+        {
+            if (m_Placeholder != null) m_Placeholder.enabled = m_Text.Length == 0;
+            SetLabel(m_Text);
+        }
+
+        protected abstract void SetLabel(string shown);
+    }
+
+    public class InputField : TextInputBase
+    {
+        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+
+        [SerializeField] ContentType m_ContentType = ContentType.Standard;
+        [SerializeField] Text m_TextComponent = null;
+
+        public ContentType contentType { get => m_ContentType; set => m_ContentType = value; }
+
+        public void ForceLabelUpdate() => UpdateLabel();
+
+        // masked for a password or PIN
+        protected override void SetLabel(string shown)
         {
             bool masked = m_ContentType == ContentType.Password || m_ContentType == ContentType.Pin;
-            if (m_Placeholder != null) m_Placeholder.enabled = m_Text.Length == 0;
-            if (m_TextComponent != null) m_TextComponent.text = masked ? new string('*', m_Text.Length) : m_Text;
+            if (m_TextComponent != null) m_TextComponent.text = masked ? new string('*', shown.Length) : shown;
         }
     }
 

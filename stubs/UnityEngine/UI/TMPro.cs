@@ -1,7 +1,5 @@
 // Stand-in for TextMesh Pro's UI text and input field, as Unity's Text and InputField.
 using UnityEngine;
-using UnityEngine.Events;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace TMPro
@@ -17,44 +15,13 @@ namespace TMPro
 
     public class TextMeshProUGUI : TMP_Text { }
 
-    public class TMP_InputField : Selectable
+    public class TMP_InputField : TextInputBase
     {
-        public class OnChangeEvent : UnityEvent<string> { }
-        public class SubmitEvent : UnityEvent<string> { }
-
-        [SerializeField] protected string m_Text = "";
         [SerializeField] protected TMP_Text m_TextComponent;
-        [SerializeField] protected Graphic m_Placeholder;
-        [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-        [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
 
-        public string text
+        protected override void SetLabel(string shown)
         {
-            get => m_Text;
-            set
-            {
-                value = value ?? "";
-                if (m_Text == value) return;
-                m_Text = value;
-                UpdateLabel();
-                m_OnValueChanged.Invoke(m_Text);
-            }
-        }
-        public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
-
-        protected override void OnEnable() { base.OnEnable(); UpdateLabel(); }
-
-        public override void OnDeselect(BaseEventData eventData)
-        {
-            if (IsActive() && IsInteractable()) m_OnEndEdit.Invoke(m_Text);
-            base.OnDeselect(eventData);
-        }
-
-        void UpdateLabel()
-        {
-            if (m_Placeholder != null) m_Placeholder.enabled = m_Text.Length == 0;
-            if (m_TextComponent != null) m_TextComponent.text = m_Text;
+            if (m_TextComponent != null) m_TextComponent.text = shown;
         }
     }
 }
