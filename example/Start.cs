@@ -198,7 +198,6 @@ public static class HelloStart
             case "pick":
                 {
                     var file = Path.GetFullPath(rest);
-                    WebCamTexture.PictureFile = file;
                     bool opened;
                     lock (AndroidJavaObject.Calls) opened = AndroidJavaObject.Calls.Remove("OpenGallery");
                     var native = GameObject.Find("HelloNative");

@@ -33,11 +33,7 @@ namespace LitJson
         public static implicit operator JsonData(long l) => new JsonData(l);
         public static implicit operator JsonData(string s) => new JsonData(s);
 
-        public static explicit operator bool(JsonData d) => d._Type == JsonType.Boolean ? d._Bool : throw new InvalidCastException("Instance of JsonData doesn't hold a boolean");
-        public static explicit operator double(JsonData d) => d._Type == JsonType.Double ? d._Double : throw new InvalidCastException("Instance of JsonData doesn't hold a double");
         public static explicit operator int(JsonData d) => d._Type == JsonType.Int ? d._Int : throw new InvalidCastException("Instance of JsonData doesn't hold an int");
-        public static explicit operator long(JsonData d) => d._Type == JsonType.Long ? d._Long : throw new InvalidCastException("Instance of JsonData doesn't hold a long");
-        public static explicit operator string(JsonData d) => d._Type == JsonType.String ? d._String : throw new InvalidCastException("Instance of JsonData doesn't hold a string");
 
         public JsonData this[string prop_name]
         {

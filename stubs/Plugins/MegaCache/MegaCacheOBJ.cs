@@ -2,7 +2,7 @@
 using System.IO;
 using UnityEngine;
 
-public enum MegaCacheData { Mesh, File, Image }
+public enum MegaCacheData { Mesh, File }
 
 public class MegaCacheOBJ : MonoBehaviour
 {

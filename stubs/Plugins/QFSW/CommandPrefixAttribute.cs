@@ -6,7 +6,6 @@ namespace QFSW.QC
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct, AllowMultiple = true, Inherited = false)]
     public sealed class CommandPrefixAttribute : Attribute
     {
-        public readonly string Prefix;
-        public CommandPrefixAttribute(string prefixName = "") { Prefix = prefixName; }
+        public CommandPrefixAttribute(string prefixName = "") { }
     }
 }

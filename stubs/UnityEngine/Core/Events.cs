@@ -15,7 +15,6 @@ namespace UnityEngine.Events
         protected readonly List<Delegate> _Listeners = new List<Delegate>();
 
         internal void AddPersistent(Object target, string method) => _Persistent.Add((target, method));
-        public int GetPersistentEventCount() => _Persistent.Count;
         public void RemoveAllListeners() => _Listeners.Clear();
 
         // A copy keeps the persistent calls (pointed at the copy's objects) and drops runtime listeners, as Instantiate does.

@@ -37,9 +37,6 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Loop.AddInvoke(this, methodName, time, repeatRate);
         public void CancelInvoke() => Loop.Invokes.RemoveAll(i => i.Target == this);
         public void CancelInvoke(string methodName) => Loop.Invokes.RemoveAll(i => i.Target == this && i.Method == methodName);
-        public bool IsInvoking(string methodName) => Loop.Invokes.Any(i => i.Target == this && i.Method == methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction { }
@@ -65,7 +62,6 @@ namespace UnityEngine
         public virtual bool isDone { get; internal set; }
         public virtual float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -114,13 +110,11 @@ namespace UnityEngine
         internal static readonly Stopwatch Clock = Stopwatch.StartNew();
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime => deltaTime;
-        public static float timeScale { get; set; } = 1;
         public static int frameCount { get; internal set; }
         public static float realtimeSinceStartup => (float)Clock.Elapsed.TotalSeconds;
     }
 
-    // The engine's frame loop. The start calls Run (or RunFrame) on the thread that is to be Unity's main thread.
+    // The engine's frame loop. The start calls RunFrame on the thread that is to be Unity's main thread.
     public static class Loop
     {
         internal class InvokeEntry { public MonoBehaviour Target; public string Method; public float At, Repeat; }
@@ -153,18 +147,6 @@ namespace UnityEngine
 
         internal static void AddInvoke(MonoBehaviour t, string m, float time, float repeat) =>
             Invokes.Add(new InvokeEntry { Target = t, Method = m, At = Time.time + time, Repeat = repeat });
-
-        // Runs frames until Application.Quit or until `until` says stop.
-        public static void Run(Func<bool> until = null)
-        {
-            while (!Quitting && (until == null || !until()))
-            {
-                var start = Time.realtimeSinceStartup;
-                RunFrame();
-                var left = FrameSeconds - (Time.realtimeSinceStartup - start);
-                if (left > 0) Thread.Sleep(TimeSpan.FromSeconds(left));
-            }
-        }
 
         public static void RunFrame()
         {

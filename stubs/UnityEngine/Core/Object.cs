@@ -15,7 +15,6 @@ namespace UnityEngine
         [NonSerialized] readonly int _Id = System.Threading.Interlocked.Increment(ref _NextId);
 
         public virtual string name { get => _Name; set => _Name = value ?? ""; }
-        public int GetInstanceID() => _Id;
 
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o._Destroyed;
         public static implicit operator bool(Object o) => !IsNull(o);
@@ -33,7 +32,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent, worldPositionStays);
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, false);
 
         public static void Destroy(Object obj) => Destroy(obj, 0);
         public static void Destroy(Object obj, float t)
@@ -90,7 +88,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
         internal GameObject(string name, bool asset, bool rect = false)
         {
@@ -106,7 +103,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => _ActiveSelf;
         public bool activeInHierarchy => !_Destroyed && !_IsAsset && _ActiveSelf && (_Transform._Parent == null || _Transform._Parent.gameObject.activeInHierarchy);
-        public bool CompareTag(string t) => tag == t;
 
         internal IEnumerable<GameObject> SelfAndDescendants()
         {
@@ -185,7 +181,6 @@ namespace UnityEngine
             return default;
         }
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null);
         public void SendMessage(string methodName, object value)
         {
             foreach (var c in _Components.ToArray())
@@ -239,15 +234,11 @@ namespace UnityEngine
         public GameObject gameObject => _GameObject;
         public Transform transform => _GameObject?._Transform;
         public override string name { get => _GameObject != null ? _GameObject.name : base.name; set { if (_GameObject != null) _GameObject.name = value; else base.name = value; } }
-        public string tag { get => _GameObject.tag; set => _GameObject.tag = value; }
-        public bool CompareTag(string t) => _GameObject.tag == t;
         public T GetComponent<T>() => _GameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => _GameObject.GetComponent(type);
         public T[] GetComponents<T>() => _GameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => _GameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _GameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => _GameObject.GetComponentInParent<T>();
-        public void SendMessage(string methodName, object value = null) => _GameObject.SendMessage(methodName, value);
 
         internal void DestroyNow()
         {
@@ -290,7 +281,6 @@ namespace UnityEngine
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
     }
 
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class PropertyAttribute : Attribute { }
     public class SpaceAttribute : PropertyAttribute { public SpaceAttribute(float height) { } }

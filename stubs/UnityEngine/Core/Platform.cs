@@ -10,8 +10,8 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { WindowsEditor = 7, LinuxPlayer = 13, Android = 11, IPhonePlayer = 8 }
-    public enum UserAuthorization { WebCam = 1, Microphone = 2 }
+    public enum RuntimePlatform { Android = 11, IPhonePlayer = 8 }
+    public enum UserAuthorization { WebCam = 1 }
 
     public static class Application
     {
@@ -59,8 +59,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") => Data.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetInt(string key, int value) => Write(key, value.ToString(CultureInfo.InvariantCulture));
         public static void SetString(string key, string value) => Write(key, value);
-        public static void DeleteKey(string key) { if (Data.Remove(key)) Write("", null); }
-        public static void Save() { }
     }
 
     public static class Debug
@@ -84,7 +82,7 @@ namespace UnityEngine
         public static bool supportsGyroscope { get; set; }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Ended }
 
     public struct Touch
     {
@@ -125,7 +123,6 @@ namespace UnityEngine
     {
         public float fieldOfView { get; set; } = 60;
         public static Camera main => Object.FindObjectOfType<Camera>();
-        public RenderTexture targetTexture { get; set; }
         float Focal => Screen.height / 2f / (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2);
 
         public Vector3 WorldToScreenPoint(Vector3 p)
@@ -140,7 +137,6 @@ namespace UnityEngine
             return transform.position + transform.rotation * l;
         }
         public Ray ScreenPointToRay(Vector3 s) => new Ray(transform.position, ScreenToWorldPoint(new Vector3(s.x, s.y, 1)) - transform.position);
-        public void Render() { }
         public void RenderDontRestore() { }
     }
 
@@ -149,25 +145,18 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material[] _Materials = new Material[0];
-        public bool enabled { get; set; } = true;
         public Material[] materials { get => _Materials; set => _Materials = value ?? new Material[0]; }
-        public Material[] sharedMaterials { get => _Materials; set => _Materials = value ?? new Material[0]; }
-        public Material material { get => _Materials.FirstOrDefault(); set => _Materials = new[] { value }; }
-        public Material sharedMaterial { get => material; set => material = value; }
     }
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { public void BakeMesh(Mesh mesh) { } }
-    public sealed class MeshFilter : Component { public Mesh mesh { get; set; } public Mesh sharedMesh { get; set; } }
 
     public class Collider : Component { public bool enabled { get; set; } = true; }
     public class MeshCollider : Collider { public Mesh sharedMesh { get; set; } }
-    public class BoxCollider : Collider { }
 
     public sealed class AnimationState
     {
         public string name { get; set; }
         public float time { get; set; }
-        public float length { get; set; } = 1;
     }
 
     // Not rebuilt: plays clips by name (the names come from the view), with no pose.
@@ -181,34 +170,23 @@ namespace UnityEngine
         public bool isPlaying => _Playing != null;
         public bool IsPlaying(string name) => _Playing == name;
         public bool Play() { _Playing = States.FirstOrDefault()?.name; return _Playing != null; }
-        public bool Play(string name) { _Playing = name; return true; }
         public void Stop() { _Playing = null; foreach (var s in _States.Values) s.time = 0; }
         public IEnumerator GetEnumerator() => States.ToList().GetEnumerator();
     }
 
     public sealed class WebCamTexture : Texture
     {
-        // The web camera's stand-in hands out the pixels of the picture that the start's "pick" input names.
-        public static string PictureFile { get; set; }
-        public static Func<string, (Color32[] pixels, int w, int h)> Decoder { get; set; }
+        // There is no camera here: it sees nothing and hands out no pixels.
         public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; var px = GetPixels32(); if (px.Length > 0) { width = _W; height = _H; } }
+        public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
-        int _W, _H;
-        public Color32[] GetPixels32()
-        {
-            if (!isPlaying || PictureFile == null || Decoder == null) return new Color32[0];
-            var r = Decoder(PictureFile);
-            _W = r.w; _H = r.h;
-            return r.pixels;
-        }
+        public Color32[] GetPixels32() => new Color32[0];
     }
 
     public class AndroidJavaObject : IDisposable
     {
-        public readonly string ClassName;
         public static readonly List<string> Calls = new List<string>();
-        public AndroidJavaObject(string className, params object[] args) { ClassName = className; }
+        public AndroidJavaObject(string className, params object[] args) { }
         public void Call(string methodName, params object[] args) { lock (Calls) Calls.Add(methodName); }
         public ReturnType Call<ReturnType>(string methodName, params object[] args) { Call(methodName); return Default<ReturnType>(); }
         public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { Call(methodName); return Default<ReturnType>(); }
@@ -225,7 +203,6 @@ namespace UnityEngine.Android
     public struct Permission
     {
         public const string Camera = "android.permission.CAMERA";
-        public static bool HasUserAuthorizedPermission(string permission) => true;
         public static void RequestUserPermission(string permission) { }
     }
 }

@@ -61,7 +61,6 @@ namespace UnityEngine
             position = point + q * (position - point);
             rotation = q * rotation;
         }
-        public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position, Vector3.up);
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
@@ -112,9 +111,7 @@ namespace UnityEngine
             _Parent._Children.Insert(Mathf.Clamp(index, 0, _Parent._Children.Count), this);
         }
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void DetachChildren() { foreach (var c in _Children.ToArray()) c.SetParent(null, true); }
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t._Parent) if (t == p) return true; return false; }
     }
 
     public sealed class RectTransform : Transform

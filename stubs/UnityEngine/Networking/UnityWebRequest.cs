@@ -19,22 +19,9 @@ namespace UnityEngine.Networking
 
     public sealed class DownloadHandlerBuffer : DownloadHandler { }
 
-    public sealed class DownloadHandlerFile : DownloadHandler
-    {
-        readonly string _Path;
-        public DownloadHandlerFile(string path) { _Path = path; }
-        internal override void Received(byte[] d)
-        {
-            base.Received(d);
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(_Path)));
-            File.WriteAllBytes(_Path, d);
-        }
-    }
-
     public sealed class DownloadHandlerTexture : DownloadHandler
     {
         Texture2D _Texture;
-        public DownloadHandlerTexture() { }
         public DownloadHandlerTexture(bool readable) { }
         public Texture2D texture => _Texture;
         internal override void Received(byte[] d)
@@ -81,16 +68,13 @@ namespace UnityEngine.Networking
         public string url { get; set; }
         public string method { get; set; } = "GET";
         public DownloadHandler downloadHandler { get; set; }
-        public long responseCode { get; private set; }
         public string error { get; private set; }
         public bool isDone => _Done;
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get; private set; }
         public float downloadProgress => _Progress;
 
-        public UnityWebRequest() { }
         public UnityWebRequest(string url) { this.url = url; }
-        public UnityWebRequest(Uri uri) { url = uri.ToString(); }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri) { downloadHandler = new DownloadHandlerBuffer() };
         public static UnityWebRequest Post(string uri, List<IMultipartFormSection> multipartFormSections) =>
@@ -134,7 +118,7 @@ namespace UnityEngine.Networking
                 catch (Exception e) { net = true; err = e is TaskCanceledException ? "Request timeout" : "Cannot connect to destination host"; }
                 Loop.Post(() =>
                 {
-                    responseCode = code; error = err; isNetworkError = net; isHttpError = !net && code >= 400;
+                    error = err; isNetworkError = net; isHttpError = !net && code >= 400;
                     if (!net && body != null && downloadHandler != null) downloadHandler.Received(body);
                     _Progress = 1;
                     _Done = true;
@@ -144,7 +128,6 @@ namespace UnityEngine.Networking
             return op;
         }
 
-        public void Abort() { }
         public void Dispose() { }
     }
 

@@ -1,8 +1,8 @@
 // Stand-in for Unity's UI core in UnityEngine: Canvas, CanvasGroup, CanvasRenderer, UIVertex, RectTransformUtility, FontStyle, TextAnchor.
 namespace UnityEngine
 {
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum FontStyle { Normal }
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight }
 
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour

@@ -93,7 +93,7 @@ namespace UnityEngine.UI
 
     public class InputField : TextInputBase
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+        public enum ContentType { Standard, Password, Pin }
 
         [SerializeField] ContentType m_ContentType = ContentType.Standard;
         [SerializeField] Text m_TextComponent = null;
@@ -128,7 +128,6 @@ namespace UnityEngine.UI
                 m_OnValueChanged.Invoke(value);
             }
         }
-        public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
     }
 
     public class Scrollbar : Selectable

@@ -11,7 +11,6 @@ namespace UnityEngine.UI
         readonly List<int> _Indices = new List<int>();
 
         public int currentVertCount => _Verts.Count;
-        public int currentIndexCount => _Indices.Count;
         public void Clear() { _Verts.Clear(); _Indices.Clear(); }
         public void AddVert(UIVertex v) => _Verts.Add(v);
         public void AddTriangle(int idx0, int idx1, int idx2) { _Indices.Add(idx0); _Indices.Add(idx1); _Indices.Add(idx2); }
@@ -22,7 +21,6 @@ namespace UnityEngine.UI
             AddTriangle(start, start + 1, start + 2);
             AddTriangle(start + 2, start + 3, start);
         }
-        public void PopulateUIVertex(ref UIVertex vertex, int i) => vertex = _Verts[i];
 
         internal void CopyTo(List<UIVertex> verts, List<int> indices)
         {
@@ -35,17 +33,14 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] Color m_Color = Color.white;
-        [SerializeField] bool m_RaycastTarget = true;
         [NonSerialized] readonly List<UIVertex> _Vertices = new List<UIVertex>();
         [NonSerialized] readonly List<int> _Triangles = new List<int>();
 
         public virtual Color color { get => m_Color; set { if (m_Color == value) return; m_Color = value; SetVerticesDirty(); } }
-        public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
         public RectTransform rectTransform => transform as RectTransform;
 
         // The mesh of the last rebuild (not part of Unity's API: the stand-in's view of what the CanvasRenderer would draw).
         public IReadOnlyList<UIVertex> Vertices => _Vertices;
-        public IReadOnlyList<int> Triangles => _Triangles;
 
         // Unity rebuilds a dirty Graphic before the canvas renders; here an active Graphic rebuilds at once, an inactive one when enabled.
         public virtual void SetVerticesDirty()

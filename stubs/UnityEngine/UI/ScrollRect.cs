@@ -6,8 +6,8 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
     {
-        // Elastic moves as Clamped here (no rubber band, no spring back); Unrestricted lets the content go anywhere.
-        public enum MovementType { Unrestricted, Elastic, Clamped }
+        // Unrestricted lets the content go anywhere.
+        public enum MovementType { Unrestricted, Clamped }
 
         [SerializeField] MovementType m_MovementType = MovementType.Clamped;
         [SerializeField] RectTransform m_Content;
@@ -29,11 +29,6 @@ namespace UnityEngine.UI
 
         RectTransform ViewRect => m_Viewport != null ? m_Viewport : (RectTransform)transform;
 
-        public Vector2 normalizedPosition
-        {
-            get => new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition);
-            set { SetNormalizedPosition(value.x, 0); SetNormalizedPosition(value.y, 1); }
-        }
         public float horizontalNormalizedPosition { get => GetNormalizedPosition(0); set => SetNormalizedPosition(value, 0); }
         public float verticalNormalizedPosition { get => GetNormalizedPosition(1); set => SetNormalizedPosition(value, 1); }
 

@@ -112,7 +112,7 @@ public class ResMgr : TSubUnitySingleton<ResMgr>
             AssetBundleCreateRequest abcr = AssetBundle.LoadFromFileAsync(file_path);
             yield return abcr;
 
-            AssetBundleRequest abr = abcr.assetBundle.LoadAssetAsync<GameObject>(knowledge._Model);
+            AssetBundleRequest abr = abcr.assetBundle.LoadAssetAsync(knowledge._Model);
             yield return abr;
 
             go = Instantiate(abr.asset as GameObject);
