@@ -1,4 +1,4 @@
-// The same events under the names of the other version's pages and bars (PageMessage, MainBar, ObjBar): one event, two names.
+// Second names for events of the pages and bars (MainBar, ObjBar, the loading page): one event, two names.
 global using EventDisableBtns = EventResetMainBar;
 global using EventEnableBtnSplit = EventEnableSplitBtn;
 global using EventEnableBtnAnim = EventEnableAnimBtn;
@@ -26,7 +26,7 @@ public class EventRefreshExercise
     public string model;
 }
 
-// A toast of the other version's message page (PageMessage).
+// A toast of the message page: a warning, or a success.
 public class EventShowWarning
 {
     public string _Title;
@@ -52,7 +52,7 @@ public class EventClickBtnRace
     public int no;
 }
 
-// MainBar's buttons that every model has (the program's EventEnableCommonBtn); a 3D courseware page enables them when loaded.
+// MainBar's buttons that every model has (EventEnableCommonBtn); a 3D courseware page enables them when loaded.
 public class EventEnableBtnReset
 {
 }

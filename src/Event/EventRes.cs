@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// Events of the other version's resource manager (ResMgr): update checks, downloads and the model shown.
+// Events of the resource manager (ResMgr): update checks, downloads and the model shown.
 
 // A model is shown: its knowledge points by name, and whether it has an animation.
 public class EventOnModelShow

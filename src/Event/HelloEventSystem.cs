@@ -41,7 +41,7 @@ public enum HMessageType
     ERROR,
 }
 
-// The other versions reach the same bus under their own names.
+// The same bus as EventSystemType in the HelloX and GallaRio namespaces.
 namespace HelloX
 {
     public class EventSystemType : HelloEventSystem

@@ -1,4 +1,3 @@
-// The other version's name for the camera manager.
 global using HelloCameraMgr = HelloCamera;
 using DG.Tweening;
 using UnityEngine;
@@ -131,7 +130,7 @@ public class HelloCamera : HelloTUnitySingleton<HelloCamera>
         return _SplitState;
     }
 
-    // The other version's camera states: 0 the 3D camera (taps raycast into the model), 4 the AR camera (the model moves on screen)
+    // The camera state: 0 the 3D camera (taps raycast into the model), 4 the AR camera (the model moves on screen)
     public int GetState()
     {
         return _Is3D ? 0 : 4;

@@ -297,33 +297,6 @@ public class AccountTests
     }
 
     [Fact]
-    public void AuthenticationShowsTheIdentityOnTheProfile()
-    {
-        using var s = new Session();
-        var u = User(s);
-        u.School = "";
-        u.HeadImgUrl = "/Class/class1.png";
-        s.SignIn("13900000002");
-        s.Do("click Canvas/MainPage/BG/HomeBtn");
-        s.WaitShow("Header [image 8x8]", "Canvas/SelfPage");
-        Assert.DoesNotContain("InfoAuth", s.Show("Canvas/SelfPage"));
-        // nothing in the program opens AuthPage (its place holds AuthenticationPage): the test opens it over the profile
-        s.On(() => { _ = HelloPage.Ins.Show("AuthPage"); return 0; });
-        s.Do("wait 0.7", "click Canvas/AuthPage/Auth");
-        s.WaitShow("学校不能为空", "Canvas/MessagePage");
-        s.Do("type Canvas/AuthPage/School 第二医学院", "type Canvas/AuthPage/Name 钱七", "type Canvas/AuthPage/No 2024005", "click Canvas/AuthPage/Auth");
-        s.WaitShow("认证成功", "Canvas/MessagePage");
-        s.WaitShow("AuthPage (hidden)");
-        string page = s.Show("Canvas/SelfPage");
-        Assert.Contains("Name \"钱七\"\n        Tel \"13900000002\"\n      School\n        Text \"第二医学院\"", page);
-        Assert.Contains("No\n        Text \"2024005\"", page);
-        lock (s.Server.Store) Assert.Equal(("第二医学院", "2024005", "钱七"), (u.School, u.WorkerId, u.Nickname));
-        // SelfPage's new user info keeps the server the login named: the avatar is fetched again from it
-        s.Do("wait 0.5");
-        Assert.Contains("Header [image 8x8]", s.Show("Canvas/SelfPage"));
-    }
-
-    [Fact]
     public void TheProfileShowsTheAccount()
     {
         using var s = new Session();

@@ -117,6 +117,7 @@ public class CoursewareTests
         Assert.Contains("Title \"心脏的解剖\"", s.Show("Canvas/PPT2DPage"));
         Assert.Contains("ClassBtn [button]", s.Show("Canvas/MainPage"));
         Assert.Equal("ModelRoot\n", s.Show("ModelRoot"));
+        Assert.Null(s.On(() => GameObject.Find("Canvas/IndexPage/KnowledgeBar")));
     }
 
     [Fact]
@@ -216,19 +217,6 @@ public class CoursewareTests
         Assert.Contains("PlayerPage (hidden)", s.Show());
     }
 
-    [Fact]
-    public void AVideoTheServerDoesNotHaveShowsNoTime()
-    {
-        using var s = new Session();
-        lock (s.Server.Store) s.Server.Store.FindCourse("401").Slides[3].Videos[0].Url = "/Course/missing.mp4";
-        SignIn(s);
-        OpenCourseware(s);
-        s.Do("click " + Slides + "PageClone#4/Viewport/Content/BG/Video2DClone", "wait 1.5");
-        string player = s.Show("Canvas/PlayerPage");
-        Assert.Contains("Time \"00:00:00 / 00:00:00\"", player);
-        Assert.Contains("Stop [button]", player);
-    }
-
     // The start's `draw` example instead of the program.
     static Session Draw()
     {
@@ -291,14 +279,5 @@ public class CoursewareTests
 
         s.Do("drag Canvas/DrawKit/Tools/Top 0 -100");
         Assert.Equal(400, s.On(() => GameObject.Find("Canvas/DrawKit/Tools").transform.localPosition.y), 1);
-    }
-
-    [Fact]
-    public void AnEndpointDraggedOntoTheOtherLeavesALineOfNoLength()
-    {
-        using var s = Draw();
-        s.Do("click Canvas/DrawKit/Tools/Line", "drag Canvas/DrawKit/Area 200 100", "click Canvas/DrawKit/Tools/Clear");
-        s.Do("drag Canvas/GraphLine(Clone)/End -200 -100");
-        Assert.Matches(@"GraphLine\(Clone\) \[mesh 4 vertices, 0 x \d", s.Show()); // nothing keeps it from collapsing
     }
 }

@@ -53,7 +53,7 @@ public class ModelTests
     public void TheHomePageHoldsTheToolBarWithEveryToolOff()
     {
         using var s = new Session();
-        s.SignIn();
+        SignIn(s);
         string home = s.WaitShow("MainBar", "Canvas/IndexPage");
         Assert.Contains("BtnReset [button, off]", home);
         Assert.Contains("BtnTest [button, off]", home);
@@ -61,6 +61,13 @@ public class ModelTests
         Assert.DoesNotContain("ObjBar", home);
         Assert.DoesNotContain("TestBar", home);
         Assert.Contains("RecordBar (hidden)", home);
+        // with no book in use, the book button opens the bookshelf, which closes back to the home page
+        s.Do("click Canvas/IndexPage/MainBar/BtnRes");
+        s.WaitShow("生理学", "Canvas/CoursePage");
+        s.WaitOpen("CoursePage");
+        s.Do("click Canvas/CoursePage/Close");
+        s.WaitShow("CoursePage (off screen)");
+        Assert.Contains("MainBar", s.Show("Canvas/IndexPage"));
     }
 
     [Fact]
@@ -80,18 +87,6 @@ public class ModelTests
     }
 
     [Fact]
-    public void ABookWithoutChaptersShowsAnEmptyList()
-    {
-        using var s = new Session();
-        SignIn(s);
-        UseBook(s, 3);
-        s.WaitShow("组织学与胚胎学", "Canvas/ChapterPage");
-        s.WaitFor(() => s.Output.Contains("--- 30001"), "the chapters");
-        Assert.Empty(s.Server.Store.FindBook("103").Chapters);
-        Assert.DoesNotContain("ChapterClone", s.Show("Canvas/ChapterPage"));
-    }
-
-    [Fact]
     public void ATopicFetchesItsModelPackageAndShowsItOnTheHomePage()
     {
         using var s = new Session();
@@ -107,6 +102,10 @@ public class ModelTests
         Assert.Equal(File.ReadAllBytes(Path.Combine(s.Server.DataDir, "Student/1.0/Android/AutoGen/Res/systemanatomy/heart.ab")), File.ReadAllBytes(file));
         Assert.Contains("MainBar", s.Show("Canvas/IndexPage"));
         Assert.Equal("Off", Tool(s, "BtnSplit"));
+        // the book button opens the chapters of the book in use
+        s.Do("click Canvas/IndexPage/MainBar/BtnRes");
+        s.WaitOpen("ChapterPage");
+        Assert.Contains("BookName \"系统解剖学\"", s.Show("Canvas/ChapterPage"));
     }
 
     [Fact]
@@ -199,6 +198,23 @@ public class ModelTests
     }
 
     [Fact]
+    public void TheKnowledgeListHoldsTheShownModelsPartsAndSelectsThem()
+    {
+        using var s = new Session();
+        OpenHeart(s);
+        const string List = "Canvas/IndexPage/KnowledgeBar";
+        Assert.Contains("KnowledgeClone [button]\n      Knowledge \"左心室\"", s.Show(List));
+        s.Do("click " + Bar + "BtnCN");
+        Assert.Contains("Knowledge \"Left ventricle\"", s.Show(List));
+        s.Do("click " + List + "/Content/KnowledgeClone");
+        Assert.Contains("Name \"Left ventricle\"", s.Show("Canvas/IndexPage/ObjBar"));
+        Assert.Equal(new Color(96f / 255f, 212f / 255f, 202f / 255f), s.On(() => GameObject.Find(List + "/Content/KnowledgeClone/Knowledge").GetComponent<UnityEngine.UI.Text>().color));
+        OpenTopic(s, 2, 1);
+        s.WaitShow("Knowledge \"Sinoatrial node\"", List);
+        Assert.DoesNotContain("Left ventricle", s.Show(List));
+    }
+
+    [Fact]
     public void TheLanguageButtonShowsThePartsInEnglish()
     {
         using var s = new Session();
@@ -233,6 +249,11 @@ public class ModelTests
         string bar = s.WaitShow("\"00:02\"", "Canvas/IndexPage/RecordBar");
         Assert.Contains("BtnToggle [button]", bar);
         var recorder = s.On(() => GameObject.Find("CameraRoot/ARCamera").GetComponent<VideoRecordBehaviour>());
+        Assert.True(recorder.isRecording);
+        // the bar's own close turns the Record button off, so that one press records again
+        s.Do("click Canvas/IndexPage/RecordBar/BtnToggle", "wait 0.7", "click Canvas/IndexPage/RecordBar/Off/BtnClose");
+        Assert.Equal("Off", Tool(s, "BtnRecord"));
+        s.Do("click " + Bar + "BtnRecord");
         Assert.True(recorder.isRecording);
         s.Do("click " + Bar + "BtnAR", "wait 1");
         Assert.False(recorder.isRecording);

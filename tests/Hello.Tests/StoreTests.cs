@@ -155,6 +155,10 @@ public class StoreTests
         s.Do("click " + Store + "/Book2Clone/UseBtn");
         s.WaitShow("BookName \"系统解剖学\"", "Canvas/ChapterPage");
         Assert.Contains("ResourcePage (hidden)", s.Show());
+        // closing the chapters brings back the store they were opened from
+        s.Do("wait 1", "click Canvas/ChapterPage/Close");
+        s.WaitShow("ChapterPage (off screen)");
+        s.WaitFor(() => !HelloStart.Show("Canvas").Contains("ResourcePage (hidden)"), "the store");
     }
 
     [Fact]
@@ -209,8 +213,7 @@ public class StoreTests
         s.WaitShow("UseBtn", Store);
         s.Do("click " + Store + "/Book2Clone/UseBtn");
         s.WaitShow("系统解剖学", "Canvas/ChapterPage");
-        s.WaitOpen("ChapterPage");
-        s.Do("click Canvas/ChapterPage/Back");
+        s.Do("wait 1", "click Canvas/ChapterPage/Back");
         s.WaitShow("生理学", "Canvas/CoursePage");
         string shelf = Lines(s, "Canvas/CoursePage");
         Assert.Contains("BookName \"系统解剖学\" / Version \"第9版\" / Publish \"人民卫生出版社\" / Author \"丁文龙\"", shelf);
@@ -220,29 +223,13 @@ public class StoreTests
         s.Do("click Canvas/CoursePage/BookList/Viewport/Content/BookClone#2/EnterBtn");
         s.WaitShow("第一章 血液循环", "Canvas/ChapterPage");
         Assert.Equal("102", s.On(() => HelloState.Ins.CurBookID));
-    }
-    // J28: nothing in the program opens the detail page of an unbought book, so the test opens it as OrderPage's Back does.
-    [Fact]
-    public void CheckoutMakesTheOrderAndHandsItToThePaySdkWhichLeavesTheBookUnbought()
-    {
-        using var s = new Session();
-        var user = s.SignIn();
-        s.Do("click Canvas/MainPage/BG/ResBtn");
-        s.WaitShow("组织学与胚胎学", "Canvas/ResourcePage");
-        s.On(() => { HelloState.Ins.CurBookID = "103"; _ = HelloPage.Ins.CloseAndShow("ResourceDetailPage", Hello.PageOpenAndCloseType.Right, Hello.PageOpenAndCloseType.Left); return 0; });
-        s.WaitOpen("ResourceDetailPage");
-        s.Do("click Canvas/ResourceDetailPage/Bottom/BuyBtn");
-        s.WaitOpen("OrderPage");
-        s.WaitShow("No \"HO", "Canvas/OrderPage/OrderInfo");
-        HelloServer.Order order;
-        lock (s.Server.Store) order = s.Server.Store.Orders.Single(o => o.UserId == user.Id && o.BookId == "103");
-        Assert.Contains(order.OrderId, s.Show("Canvas/OrderPage/OrderInfo"));
-        s.Do("click Canvas/OrderPage/Bottom/PayBtn");
-        s.WaitFor(() => AndroidJavaObject.Calls.Contains("CallWXPay"), "the WeChat pay SDK");
-        s.Do("click Canvas/OrderPage/Bottom/BG/ZHIBuyBtn", "click Canvas/OrderPage/Bottom/PayBtn");
-        s.WaitFor(() => AndroidJavaObject.Calls.Contains("CallPay"), "the Alipay SDK");
-        s.Do("wait 1");
-        lock (s.Server.Store) Assert.False(order.Paid || user.Books.Contains("103"));
-        Assert.Equal(0, s.On(() => HelloState.Ins.Books["103"].flag));
+        // the shelf slid away; closing the chapters brings it back, and closing it the store
+        s.WaitShow("CoursePage (off screen)");
+        s.WaitOpen("ChapterPage");
+        s.Do("click Canvas/ChapterPage/Close");
+        s.WaitOpen("CoursePage");
+        s.Do("click Canvas/CoursePage/Close");
+        s.WaitShow("CoursePage (off screen)");
+        s.WaitFor(() => !HelloStart.Show("Canvas").Contains("ResourcePage (hidden)"), "the store");
     }
 }

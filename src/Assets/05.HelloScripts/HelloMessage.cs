@@ -46,7 +46,7 @@ public class HelloMessage : HelloTUnitySingleton<HelloMessage>
         HelloTUnitySingleton<HelloWebsocket>.Ins.SendMsg(jd);
     }
 
-    // type: the other version's third argument (always 0); the login request has no field for it
+    // type is not sent (callers pass 0): the login request has no field for it
     public void SendMsg20000(string tel, string pwd, int type = 0)
     {
         HelloDebugger.Log("----------------------------------------- SendMsg20000 登录");

@@ -1,4 +1,4 @@
-// The other version's input checks are the program's (HelloCommon.IsTel / IsPwd).
+// Checks of a typed phone number and password (HelloCommon.IsTel / IsPwd).
 public class RegularVerification
 {
     public bool UserTelNumeIsLegal(string tel)

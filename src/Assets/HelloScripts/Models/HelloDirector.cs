@@ -187,7 +187,7 @@ public class HelloDirector : HelloTUnitySingleton<HelloDirector>
         }
     }
 
-    // The other version's names: _IsLogin keeps a second login reply out; ClearModel and ShowModel are ResetRes and ShowRes
+    // _IsLogin keeps a second login reply out; ClearModel and ShowModel are ResetRes and ShowRes
     public bool _IsLogin = false;
 
     public void ClearModel()
@@ -207,7 +207,7 @@ public class HelloDirector : HelloTUnitySingleton<HelloDirector>
         HelloTUnitySingleton<HelloWebsocket>.Ins.Connect(state.UseSchoolServerConfig ? state.PriIP + ":" + state.PriPort : null);
     }
 
-    // The update check after the other version's login: 0 up to date, > 0 updating (the app store opens), < 0 failed
+    // The update check after login: 0 up to date, > 0 updating (the app store opens), < 0 failed
     public Task<int> StartUpdateAsync()
     {
         if (HelloTUnitySingleton<HelloUpdate>.Ins == null)

@@ -1,4 +1,4 @@
-// The image banner of PageImagePlayer: the program's ImageBanner_Ctrl in the page's view, which sets itself up.
+// The image banner of PageImagePlayer: an ImageBanner_Ctrl in the page's view, which sets itself up.
 public class ImageBanner : ImageBanner_Ctrl
 {
     void Awake()

@@ -1,4 +1,4 @@
-// A line of a version file (name|md5|size) under the other version's names for VersionEntry.
+// A line of a version file (name|md5|size): VersionEntry, its fields also reached as _Name, _MD5, _Size.
 public class FileEntry : VersionEntry
 {
     public string _Name { get { return name; } set { name = value; } }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using HelloX;
 
-// The other version's page base is a page of the program's HelloPage: it opens and closes through the same hooks.
+// Base of the pages PageMgr opens: a page of HelloPage, opening and closing through the same hooks.
 [RequireComponent(typeof(RectTransform))]
 [RequireComponent(typeof(CanvasGroup))]
 public class _BasePage : HelloPageCtrl

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// The other version's page manager is the program's HelloPage: its pages open, close and stack there by name,
+// A page manager that hands everything to HelloPage: its pages open, close and stack there by name,
 // LeftShift and RightShift being HelloPage's Left and Right.
 public class PageMgr : TSubUnitySingleton<PageMgr>
 {
@@ -29,7 +29,10 @@ public class PageMgr : TSubUnitySingleton<PageMgr>
 
     public void Close(PageOpenAndCloseType type = PageOpenAndCloseType.None)
     {
-        HelloTUnitySingleton<HelloPage>.Ins.CloseSecondary(ToPageType(type));
+        HelloPageCtrl page = HelloTUnitySingleton<HelloPage>.Ins.CloseSecondary(ToPageType(type));
+        // back to the page it was opened from
+        if (page != null && page._From != null)
+            HelloTUnitySingleton<HelloPage>.Ins.ShowSecondaryPage(page._From.name);
     }
 
     // closes every open page

@@ -1,4 +1,4 @@
-// The program's connection to the server is XWebsocket under the program's names (one connection).
+// The connection to the server: XWebsocket under the names the pages use (one connection).
 public class HelloWebsocket : XWebsocket
 {
 }

@@ -55,6 +55,7 @@ public class MainBar : MonoBehaviour
         HelloEventSystem.Register<EventEnableBtnTest>(OnEventEnableBtnTest);
         HelloEventSystem.Register<EventPlayAnim>(OnEventPlayAnim);
         HelloEventSystem.Register<EventEnableCommonBtn>(OnEventEnableCommonBtn);
+        HelloEventSystem.Register<EventRecordClose>(OnEventRecordClose);
 
         DisableBtns();
     }
@@ -71,6 +72,7 @@ public class MainBar : MonoBehaviour
         HelloEventSystem.UnRegister<EventEnableBtnTest>(OnEventEnableBtnTest);
         HelloEventSystem.UnRegister<EventPlayAnim>(OnEventPlayAnim);
         HelloEventSystem.UnRegister<EventEnableCommonBtn>(OnEventEnableCommonBtn);
+        HelloEventSystem.UnRegister<EventRecordClose>(OnEventRecordClose);
     }
 
     public void Show()
@@ -129,13 +131,20 @@ public class MainBar : MonoBehaviour
         EnableBtnTest();
     }
 
-    // the program's event for the buttons every shown model has (HelloDirector.ShowRes)
+    // the buttons every shown model has (HelloDirector.ShowRes)
     void OnEventEnableCommonBtn(EventEnableCommonBtn e)
     {
         EnableBtnReset();
         EnableBtnAR();
         EnableBtnRecord();
         EnableBtnCN();
+    }
+
+    // the record bar closed itself
+    void OnEventRecordClose(EventRecordClose e)
+    {
+        _BtnRecordState = 0;
+        SetBtnRecord(_BtnRecordState);
     }
 
     void OnEventPlayAnim(EventPlayAnim e)
@@ -248,11 +257,12 @@ public class MainBar : MonoBehaviour
 
         if (HelloState.Ins.CurBook != null)
         {
-            HelloPage.Ins.ShowSecondaryPage("PageChapter", PageOpenAndCloseType.Normal);
+            HelloPage.Ins.ShowSecondaryPage("ChapterPage", PageOpenAndCloseType.Normal);
         }
         else
         {
-            HelloPage.Ins.ShowSecondaryPage("PageBook", PageOpenAndCloseType.Normal);
+            HelloMessage.Ins.SendMsg30000();
+            HelloPage.Ins.ShowSecondaryPage("CoursePage", PageOpenAndCloseType.Normal);
         }
     }
     

@@ -1,4 +1,4 @@
-// The other version's name for a 3D courseware of a class (40000).
+// CourseInfo: a 3D courseware of a class (40000).
 global using CourseInfo = Task3DInfo;
 using UnityEngine;
 

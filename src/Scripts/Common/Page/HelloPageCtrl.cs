@@ -7,6 +7,7 @@ using UnityEngine;
 public class HelloPageCtrl : MonoBehaviour
 {
     public PageOpenAndCloseType _Type;
+    public HelloPageCtrl _From;     // the page that CloseAndShow closed to open this one
 
     // Every node of the page by "/" + its path from the page's root, e.g. "/JoinClassPage/BG/SubBG/JoinBtn".
     protected Dictionary<string, Transform> _View = new Dictionary<string, Transform>();

@@ -126,7 +126,7 @@ public class HelloPage : HelloTUnitySingleton<HelloPage>
             _NewGObj.name = name;
             _NewGObj.transform.SetParent(_Canvas, false);
             System.Type _Type = System.Type.GetType(name + "_UICtrl");
-            // a page of another version that fills this place comes with its view
+            // a page without a <name>_UICtrl class has its controller in its view
             HelloPageCtrl _UICtrl = _Type != null ? _NewGObj.AddComponent(_Type) as HelloPageCtrl : _NewGObj.GetComponent<HelloPageCtrl>();
             _UICtrl.Init();
 
@@ -140,7 +140,7 @@ public class HelloPage : HelloTUnitySingleton<HelloPage>
         HelloDebugger.Log("加载完成 ：" + name);
     }
 
-    // A page of the other version registers itself from its Awake, so that its own name (e.g. "PageLoading") opens it too.
+    // A page whose view carries its controller registers itself from its Awake, so that its own name (e.g. "PageLoading") opens it too.
     public static void Load(string name, HelloPageCtrl page)
     {
         Ins._AllPages[name] = page;
@@ -234,6 +234,7 @@ public class HelloPage : HelloTUnitySingleton<HelloPage>
 
         HelloPageCtrl page = _AllPages[name];
         page._Type = type;
+        page._From = null;
 
         switch (page._Type)
         {
@@ -373,8 +374,10 @@ public class HelloPage : HelloTUnitySingleton<HelloPage>
     public async Task CloseAndShow(string name, PageOpenAndCloseType close_type = PageOpenAndCloseType.Normal, PageOpenAndCloseType show_type = PageOpenAndCloseType.Normal)
     {
         await LoadPageAsync(name);
-        CloseSecondary(close_type);
+        HelloPageCtrl from = CloseSecondary(close_type);
         ShowSecondaryPage(name, show_type);
+        if (_AllPages.ContainsKey(name))
+            _AllPages[name]._From = from;
     }
 
     public async Task CloseAllAndShowMain(string name, PageOpenAndCloseType close_type = PageOpenAndCloseType.Normal, PageOpenAndCloseType show_type = PageOpenAndCloseType.Normal)
@@ -399,7 +402,7 @@ public class HelloPage : HelloTUnitySingleton<HelloPage>
         foreach (string k in _AllPages.Keys)
         {
             var v = _AllPages[k];
-            if (v) // a page of another version stands under its own name as well
+            if (v) // a page registered under two names is destroyed once
                 GameObject.DestroyImmediate(v.gameObject);
         }
         _AllPages.Clear();

@@ -1,4 +1,4 @@
-// Base of the other version's widgets and list items (KeJianItem, KnowledgeItem, Mark): they call Init in their Awake.
+// Base of the widgets and list items that set themselves up (KeJianItem, KnowledgeItem, Mark): they call Init in their Awake.
 public class HelloComponentBase : HelloComponentCtrl
 {
 }

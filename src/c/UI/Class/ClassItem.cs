@@ -1,4 +1,4 @@
-// A class of the student's in ClassPage is the program's own row of a class (View -> MyClassPage, Exit -> LeaveClassPage),
+// A class of the student's in ClassPage: a class row (View -> MyClassPage, Exit -> LeaveClassPage),
 // named as its paths are and set up before it is filled.
 public class ClassItem : ClassClone_Ctrl
 {

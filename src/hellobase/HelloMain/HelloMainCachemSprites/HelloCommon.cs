@@ -1,4 +1,3 @@
-// The other version's name for this class.
 global using HelloUtils = HelloCommon;
 using System;
 using System.Collections;
@@ -447,7 +446,7 @@ public class HelloCommon : HelloTUnitySingleton<HelloCommon>
         }
     }
 
-    // The other version's names (HelloUtils) for the members above
+    // The members above under other names
     public Task<Texture2D> ReadLocalTexture2DAsync(string file)
     {
         return LoadTexture2DLocal(file);

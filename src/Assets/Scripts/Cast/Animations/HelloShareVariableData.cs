@@ -58,7 +58,7 @@ namespace Hello
         Bottom,
         Stash,
         Hide,
-        // the other version's names for Left and Right (PageMgr)
+        // Left and Right as PageMgr names them
         LeftShift,
         RightShift,
     }

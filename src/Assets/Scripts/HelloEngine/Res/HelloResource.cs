@@ -88,7 +88,6 @@ public class HelloResource : HelloTUnitySingleton<HelloResource>
 		}
 	}
 
-	// The other version's name for PreloadResVersion
 	public Task LoadResConfigAsync()
 	{
 		return PreloadResVersion();

@@ -223,7 +223,7 @@ public class MessagePage_UICtrl : HelloPageCtrl
 
 
 
-    // the other versions' toasts (PageMessage's warning and success, MessagePage's levelled message) show here as well
+    // 警告、成功提示和分级消息也显示在这里
     private void OnEventShowWarning(EventShowWarning e) { ShowWarning(e._Title, e._Tips); }
     private void OnEventShowSuccess(EventShowSuccess e) { ShowInfo(e._Title, e._Tips); }
     private void OnEventOnMessage(EventOnMessage e) { OnShowMessage(new EventShowMessage { type = (HMessageType)e._Level, title = "", message = e._Content }); }

@@ -58,8 +58,8 @@ using UnityEngine.UI;
         public double originalPrice;
         public int buyers;
         public int flag;
-        public List<Chapter> chapters = new List<Chapter>(); // the other version's books come with an empty chapter list
-        // the other version's names for the same book
+        public List<Chapter> chapters = new List<Chapter>(); // never null: a book starts with no chapters
+        // the fields above under a second set of names
         public string _ID { get { return id; } set { id = value; } }
         public string _BookName { get { return name; } set { name = value; } }
         public string _Pubisher { get { return publish; } set { publish = value; } }
@@ -219,7 +219,7 @@ using UnityEngine.UI;
         public Book CurBook
         {
             get {
-                return _Books[_CurBookID];
+                return _Books.ContainsKey(_CurBookID) ? _Books[_CurBookID] : null;
             }
         }
 
@@ -374,7 +374,7 @@ using UnityEngine.UI;
 
         public int ImageIndex = 0;
 
-        // The other version's names for the current class, task, courseware and 3D pages, kept in the program's fields above
+        // The current class, task, courseware and 3D pages as whole objects, kept in the fields above
         public ClassInfo CurClass
         {
             get { return CurMyClass; }

@@ -1,4 +1,4 @@
-// A knowledge point of a chapter (a model to open) and a class, under the other versions' names for Topic and ClassInfo.
+// A knowledge point of a chapter (a model to open) and a class: Topic and ClassInfo, their fields also reached as _Name, _ID, ...
 public class Knowledge : Topic
 {
     public string icon;

@@ -1,8 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 
-// The other version's user state, kept in the program's HelloState where the program has the same thing
-// (the user, the books, the current book, the classes), so that both see one state; the rest is its own.
+// The student's state: what HelloState holds as well (the user, the books, the current book, the classes) is kept there,
+// so that both see one state; the rest is kept here.
 public class StudentInfo : TSingleton<StudentInfo>
 {
     public int _Sex;
@@ -103,7 +103,7 @@ public class StudentInfo : TSingleton<StudentInfo>
     }
 }
 
-// The program's classes by id (ClassInfo) seen as the other version's Dictionary<string, Class>.
+// HelloState's classes by id (ClassInfo) seen as a Dictionary<string, Class>.
 public class ClassTable : IEnumerable<KeyValuePair<string, Class>>
 {
     private Dictionary<string, ClassInfo> _Infos;
@@ -153,7 +153,7 @@ public class ClassTable : IEnumerable<KeyValuePair<string, Class>>
         return GetEnumerator();
     }
 
-    // a class the program added as a plain ClassInfo gets the other version's names
+    // a class added as a plain ClassInfo is copied into a Class
     public static Class ToClass(ClassInfo ci)
     {
         if (ci == null || ci is Class)

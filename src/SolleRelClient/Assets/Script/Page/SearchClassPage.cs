@@ -36,7 +36,7 @@ public class SearchClassPage : _BasePage
 
         TSubUnitySingleton<XWebsocket>.Ins.AddMsgListener(50002, OnMsg50002);
         TSubUnitySingleton<XWebsocket>.Ins.AddMsgListener(50003, OnMsg50003);
-        HelloPage.Load("SearchClassPage", this); // it fills the program's ClassesPage; ClassPage's Add opens it by its own name
+        HelloPage.Load("SearchClassPage", this); // its view is ClassesPage; ClassPage's Add opens it by this name
     }
 
 

@@ -1,4 +1,4 @@
-// The program's main-thread dispatcher is LoomMgr under the program's name.
+// The main-thread dispatcher: LoomMgr under the name the pages use.
 public class HelloLoom : LoomMgr
 {
 }

@@ -652,7 +652,6 @@ public class HelloModel : HelloTUnitySingleton<HelloModel>
         _Go = null;
     }
 
-    // The other version's name for ResetCurGo
     public void Reset()
     {
         ResetCurGo();

@@ -1,4 +1,4 @@
-// A model's quiz question under the other version's names for ExerciseEntry; _MyAnswer is the option chosen.
+// A model's quiz question: ExerciseEntry, its fields also reached as _Title, _Answer, ...; _MyAnswer is the option chosen.
 public class Subject : ExerciseEntry
 {
     public string _ModelId { get { return model; } set { model = value; } }

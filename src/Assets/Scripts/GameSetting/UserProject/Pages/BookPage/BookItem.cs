@@ -1,4 +1,4 @@
-// A book of the student's in BookPage is the program's own bookshelf row (CourseClone_Ctrl: Enter -> its chapters),
+// A book of the student's in BookPage: a bookshelf row (CourseClone_Ctrl: Enter -> its chapters),
 // named as its paths are and set up before it is filled.
 public class BookItem : CourseClone_Ctrl
 {
@@ -6,6 +6,7 @@ public class BookItem : CourseClone_Ctrl
     {
         name = "BookClone";
         Init();
+        HelloState.Ins.Books.TryAdd(book.id, book); // Enter makes it the book in use
         _ = base.SetInfo(book);
     }
 

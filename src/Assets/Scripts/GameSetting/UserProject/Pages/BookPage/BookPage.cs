@@ -21,7 +21,7 @@ public class BookPage : _BasePage
         this._CanvasGroup.blocksRaycasts = false;
 
         XWebsocket.Ins.AddMsgListener(30000, OnMsg30000);
-        HelloPage.Load("BookPage", this); // it fills the program's CoursePage; the other version opens it by its own name
+        HelloPage.Load("BookPage", this); // its view is CoursePage; ChapterPage opens it by this name
 
     }
 
@@ -49,6 +49,11 @@ public class BookPage : _BasePage
         this._CanvasGroup.blocksRaycasts = false;
 
         this._RectTransform.DOAnchorPosX(-750, _PageSwitchTime);
+    }
+
+    public override void OnLeftShiftOut()
+    {
+        OnClose();
     }
 
     public void OnBtnClose()

@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 
-// A chapter of the book in use in the other version's ChapterPage, shown as the program's chapter row:
+// A chapter of the book in use in ChapterPage, shown as a chapter row (ChapterClone_Ctrl):
 // its knowledge points are the row's topics, each opening its model.
 public class ChapterItem : ChapterClone_Ctrl
 {
     void Awake()
     {
-        // the row's view is the program's ChapterClone
+        // the row's view is a ChapterClone
         name = "ChapterClone";
         Init();
     }
