@@ -104,17 +104,38 @@ public class AccountTests
     [Fact]
     public void AChangedUIBundleIsDownloadedCheckedAndAppliedByARestart()
     {
-        using var s = new Session();
-        User(s);
-        UIUpdate(s);
-        Login(s, "13900000002", "123456");
-        s.WaitShow("Notice \"新版界面\"", "Canvas/LaunchPage");
-        Assert.Contains("从新启动", s.Output);
-        Assert.Equal(File.ReadAllText(ServerFile(s, "Student/1.0/Android/AutoGen/UI/UI.Version")), File.ReadAllText(Path.Combine(s.Persistent, "AutoGen/UI/UI.Version")));
-        // the restarted program logs in without updating again
-        s.Do("click " + Launch + "/OnLineLogin");
-        s.WaitShow("IndexBtn", "Canvas/MainPage");
-        Assert.Single(Regex.Matches(s.Output, "从新启动"));
+        string earlier;
+        using (var s = new Session())
+        {
+            User(s);
+            UIUpdate(s);
+            Login(s, "13900000002", "123456");
+            s.WaitShow("Notice \"新版界面\"", "Canvas/LaunchPage");
+            Assert.Contains("从新启动", s.Output);
+            Assert.Equal(File.ReadAllText(ServerFile(s, "Student/1.0/Android/AutoGen/UI/UI.Version")), File.ReadAllText(Path.Combine(s.Persistent, "AutoGen/UI/UI.Version")));
+            // the restarted program logs in without updating again
+            s.Do("click " + Launch + "/OnLineLogin");
+            s.WaitShow("IndexBtn", "Canvas/MainPage");
+            Assert.Single(Regex.Matches(s.Output, "从新启动"));
+            earlier = s.Persistent;
+        }
+        // the app stopped while copying: it starts again with the lock file, the checked downloads, and neither the bundle nor the version copied
+        using (var s = new Session())
+        {
+            User(s);
+            UIUpdate(s);
+            foreach (string f in Directory.GetFiles(earlier, "*", SearchOption.AllDirectories).Where(f => !f.StartsWith(Path.Combine(earlier, "AutoGen"))))
+            {
+                string to = Path.Combine(s.Persistent, Path.GetRelativePath(earlier, f));
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(f, to, true);
+            }
+            File.WriteAllText(Path.Combine(s.Persistent, "app.lock"), "");
+            Login(s, "13900000002", "123456");
+            s.WaitShow("Notice \"新版界面\"", "Canvas/LaunchPage");
+            Assert.True(File.Exists(Path.Combine(s.Persistent, "AutoGen/UI/launchpage.ab")));
+            Assert.False(File.Exists(Path.Combine(s.Persistent, "app.lock")));
+        }
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using HelloExtension;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -27,9 +28,13 @@ public class AliyunOSS : HelloTUnitySingleton<AliyunOSS>
         UploadFile1(key, file, onBegin, onFailed, onSuccess, null);
     }
 
-    public void DeleteAuthObject2(string file)
+    public async void DeleteAuthObject2(string file)
     {
-        var uwr = new UnityWebRequest(HelloTUnitySingleton<HelloState>.Ins.UserInfo.ip + "/" + file) { method = "DELETE" };
+        using var uwr = new UnityWebRequest(HelloTUnitySingleton<HelloState>.Ins.UserInfo.ip + "/" + file) { method = "DELETE" };
         uwr.SendWebRequest();
+        while (!uwr.isDone)
+            await new HelloWaitForUpdate();
+        if (uwr.isNetworkError || uwr.isHttpError)
+            HelloDebugger.LogError(uwr.error);
     }
 }

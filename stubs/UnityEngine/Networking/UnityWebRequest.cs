@@ -73,6 +73,7 @@ namespace UnityEngine.Networking
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get; private set; }
         public float downloadProgress => _Progress;
+        public float uploadProgress => _Progress;
 
         public UnityWebRequest(string url) { this.url = url; }
 

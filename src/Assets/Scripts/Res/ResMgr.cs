@@ -3,6 +3,7 @@ using GallaRio;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.Events;
@@ -84,7 +85,7 @@ public class ResMgr : TSubUnitySingleton<ResMgr>
             return go;
         }
 
-        return _AllGOs[ab_name];
+        return _AllGOs[res_name];
     }
 
     /// <summary>
@@ -271,8 +272,8 @@ public class ResMgr : TSubUnitySingleton<ResMgr>
             using (StreamReader sr2 = new StreamReader(fs2))
             {
                 // 读取App版本
-                float newapp = float.Parse(sr2.ReadLine());
-                float nowapp = float.Parse(Application.version);
+                float newapp = float.Parse(sr2.ReadLine(), CultureInfo.InvariantCulture);
+                float nowapp = float.Parse(Application.version, CultureInfo.InvariantCulture);
 
                 // 比较App版本
                 if (nowapp < newapp)
@@ -873,7 +874,7 @@ public class ResMgr : TSubUnitySingleton<ResMgr>
         string urlStr = AuthenticationA.Ins.CalculateAuthA(_DomainName + key, 24);
         Uri uri = new Uri(urlStr);
 
-        UnityWebRequest uwr = UnityWebRequest.Get(uri.ToString());
+        using UnityWebRequest uwr = UnityWebRequest.Get(uri.ToString());
 
         uwr.SendWebRequest();
         

@@ -97,6 +97,7 @@ public class SceneMgr : TSubUnitySingleton<SceneMgr>
                 if (_Complete != null)
                 {
                     _Complete();
+                    _Complete = null;
                 }
             }
 

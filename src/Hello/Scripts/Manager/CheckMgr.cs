@@ -123,10 +123,10 @@ public class CheckMgr : TSubUnitySingleton<CheckMgr>
                 }
 
                 {
-                    if (_AllFinish != null)
+                    Action<object> allFinish = Interlocked.Exchange(ref _AllFinish, null);
+                    if (allFinish != null && !_bStop)
                     {
-                        TUnitySingleton<LoomMgr>.Ins.QueueOnMainThread(_AllFinish, null);
-                        _AllFinish = null;
+                        TUnitySingleton<LoomMgr>.Ins.QueueOnMainThread(allFinish, null);
                     }
                 }
             }

@@ -78,7 +78,7 @@ public class HelloCommon : HelloTUnitySingleton<HelloCommon>
         {
             if (OnUpdate != null)
             {
-                OnUpdate(uwr.downloadProgress);
+                OnUpdate(uwr.uploadProgress);
             }
              await new HelloWaitForUpdate();
         }
@@ -114,7 +114,7 @@ public class HelloCommon : HelloTUnitySingleton<HelloCommon>
     public async Task<int> DownloadFileAsync(string url,string file, Action<float> action = null)
     {
 
-        UnityWebRequest uwr = UnityWebRequest.Get(url);
+        using UnityWebRequest uwr = UnityWebRequest.Get(url);
 
         uwr.SendWebRequest();
 

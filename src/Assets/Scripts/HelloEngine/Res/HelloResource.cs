@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using LitJson;
@@ -184,7 +185,8 @@ public class HelloResource : HelloTUnitySingleton<HelloResource>
 				return null;
 			}
 
-			go.transform.SetParent(_PrefabRoot, false);
+			go = GameObject.Instantiate(go, _PrefabRoot, false);
+			go.name = obj.name;
 			go.transform.position = Vector3.zero;
 			go.transform.rotation = Quaternion.Euler(0f, 0f, 0f);
 			go.transform.localScale = Vector3.one;
@@ -429,7 +431,7 @@ public class HelloResource : HelloTUnitySingleton<HelloResource>
 		}
 
 		float vision = ParseAppVersionFile(tFile);
-		if (float.Parse(Application.version) < vision)
+		if (float.Parse(Application.version, CultureInfo.InvariantCulture) < vision)
 		{
 			return 1;
 		}
@@ -448,7 +450,7 @@ public class HelloResource : HelloTUnitySingleton<HelloResource>
 			string line = sr.ReadLine();
 			if (line != null)
 			{
-				return float.Parse(line);
+				return float.Parse(line, CultureInfo.InvariantCulture);
 			}
 			else
 			{
@@ -507,6 +509,17 @@ public class HelloResource : HelloTUnitySingleton<HelloResource>
 
 		if (IsLock())
 		{
+			//上次的更新列表已随重启丢失，重新比较版本取得
+			if (await CheckUIVersionAsync() < 0)
+			{
+				HelloEventSystem.Broadcast(new EventShowMessage()
+				{
+					type = HMessageType.ERROR,
+					title = "错误!",
+					message = "更新失败，请重新启动",
+				});
+				return false;
+			}
 			await UnzipFileAsync();
 
 			//重启
@@ -696,6 +709,7 @@ public class HelloResource : HelloTUnitySingleton<HelloResource>
 		_CurUpdateSize = 0;
 		foreach (var key in _NeedUpdate.Keys)
 		{
+			_CurSize = _NeedUpdate[key].size;
 			HelloEventSystem.Broadcast(new EventBeginCheckFile() { name = _NeedUpdate[key].name });
 			string tFile = HelloTUnitySingleton<HelloCommon>.Ins.GetTempFile(key);
 			bool bOk = await HelloTUnitySingleton<HelloCommon>.Ins.CheckFileMD5(tFile, _NeedUpdate[key].md5, OnChecking);
@@ -704,6 +718,7 @@ public class HelloResource : HelloTUnitySingleton<HelloResource>
 				result = -1;
 				break;
 			}
+			_CurUpdateSize += _NeedUpdate[key].size;
 		}
 
 		HelloEventSystem.Broadcast(new EventEndCheck());
@@ -747,11 +762,13 @@ public class HelloResource : HelloTUnitySingleton<HelloResource>
 		_CurUpdateSize = 0;
 		foreach (var key in _NeedUpdate.Keys)
 		{
+			_CurSize = _NeedUpdate[key].size;
 			HelloEventSystem.Broadcast(new EventBeginUnzipFile() { name = _NeedUpdate[key].name });
 
 			string fromFile = HelloTUnitySingleton<HelloCommon>.Ins.GetTempFile(key);
 			string toFile = HelloTUnitySingleton<HelloCommon>.Ins.GetRemoteFile(key);
 			await HelloTUnitySingleton<HelloCommon>.Ins.CopyFile(fromFile, toFile, OnUnziping);
+			_CurUpdateSize += _NeedUpdate[key].size;
 		}
 
 		string fromFile2 = HelloTUnitySingleton<HelloCommon>.Ins.GetTempFile("/AutoGen/UI/UI.Version");
