@@ -77,12 +77,14 @@ public class RecordPanel : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
         };
         _OnObj.SetActive(true);
         _OffObj.SetActive(false);
+        _Self.DOKill();
         _Self.DOSizeDelta(new Vector2(180, 80), 0.6f);
 
         min = 0;
         sec = 0;
+        _ShowTime.text = "00:00";
 
-        InvokeRepeating("EverySecond", 0f, 1f);
+        InvokeRepeating("EverySecond", 1f, 1f);
         TSubUnitySingleton<CameraMgr>.Ins.StartRecord();
     }
 
@@ -153,6 +155,7 @@ public class RecordPanel : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
     {
         _Canvas.interactable = false;
         _Canvas.blocksRaycasts = false;
+        _Canvas.DOKill();
         _Canvas.DOFade(0, 0.6f);
         TurnOff();
 

@@ -178,6 +178,7 @@ public class HelloCamera : HelloTUnitySingleton<HelloCamera>
     {
         _IsDoTweening = true;
         _SpringLength = 2.0f;
+        _CurLookAtPos = Vector3.zero;
         if (_Is3D)
         {
             _3DCamera.transform.DOKill();
@@ -321,7 +322,10 @@ public class HelloCamera : HelloTUnitySingleton<HelloCamera>
             if (Input.touches[0].phase == TouchPhase.Began)
             {
                 if (EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId))
+                {
+                    _RayHitObject = null;
                     return;
+                }
                 _MouseLeftButtonDown = true;
 
                 //BeginDrag

@@ -1,6 +1,7 @@
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -106,6 +107,13 @@ public class ModelTests
         s.Do("click Canvas/IndexPage/MainBar/BtnRes");
         s.WaitOpen("ChapterPage");
         Assert.Contains("BookName \"系统解剖学\"", s.Show("Canvas/ChapterPage"));
+        // a package that holds no model leaves no waiting overlay behind
+        File.WriteAllText(Path.Combine(s.Server.DataDir, "Student/1.0/Android/AutoGen/Res/systemanatomy_ani/heartbeat.ab"), "a broken package");
+        s.Do("click Canvas/ChapterPage/Close", "wait 1");
+        OpenTopic(s, 2, 1);
+        s.WaitFor(() => s.Output.Contains("LoadAssetAsync<UnityEngine.Object>(name) ~~"), "the model to fail");
+        s.Do("wait 0.1");
+        Assert.DoesNotContain("Loading", s.Show("Canvas/MessagePage"));
     }
 
     [Fact]
@@ -175,8 +183,16 @@ public class ModelTests
         s.Do("drag " + Heart + "F_右心房 300 100");
         Assert.True(Position(s, Heart + "F_右心房").magnitude > 0.1f);
         Assert.Equal(camera, Position(s, "CameraRoot/3DCamera"));
+        // a tap on the part and then a swipe on the list leave the camera as it was
+        var turn = s.On(() => GameObject.Find("CameraRoot/3DCamera").transform.rotation);
+        s.Do("wait 0.6", "tap " + Heart + "F_右心房", "drag Canvas/IndexPage/KnowledgeBar 0 100", "wait 0.7");
+        Assert.Equal(turn, s.On(() => GameObject.Find("CameraRoot/3DCamera").transform.rotation));
+        // a double tap turns the camera to the part; after a reset a drag turns it around the model again
+        s.Do("tap " + Heart + "F_右心房", "click " + Bar + "BtnSplit", "wait 0.6", "tap " + Heart + "F_右心房", "tap " + Heart + "F_右心房", "wait 0.7", "tap " + Heart + "F_右心房");
         s.Do("click " + Bar + "BtnReset", "wait 1.2");
         Assert.True(Position(s, Heart + "F_右心房").magnitude < 0.001f);
+        s.Do("drag " + Heart + "F_心脏 150 0");
+        Assert.Equal(2f, Position(s, "CameraRoot/3DCamera").magnitude, 3);
     }
 
     [Fact]
@@ -201,9 +217,13 @@ public class ModelTests
     public void TheKnowledgeListHoldsTheShownModelsPartsAndSelectsThem()
     {
         using var s = new Session();
+        string package = Path.Combine(s.Server.DataDir, "Student/1.0/Android/AutoGen/Res/systemanatomy/heart.ab");
+        File.WriteAllText(package, File.ReadAllText(package).Replace("heart/主动脉_DZ", "heart/Z_冠状动脉_L MeshRenderer MeshCollider\nheart/Z_冠状动脉_R MeshRenderer MeshCollider\nheart/主动脉_DZ"));
         OpenHeart(s);
         const string List = "Canvas/IndexPage/KnowledgeBar";
         Assert.Contains("KnowledgeClone [button]\n      Knowledge \"左心室\"", s.Show(List));
+        // the left and right parts of the same name are one row
+        Assert.Single(Regex.Matches(s.Show(List), "Knowledge \"冠状动脉\""));
         s.Do("click " + Bar + "BtnCN");
         Assert.Contains("Knowledge \"Left ventricle\"", s.Show(List));
         s.Do("click " + List + "/Content/KnowledgeClone");

@@ -134,10 +134,10 @@ public class HelloDirector : HelloTUnitySingleton<HelloDirector>
         if (all) PreShowRes();
 
         GameObject goPrefab = await HelloTUnitySingleton<HelloResource>.Ins.LoadModelAsync(model);
-        if (goPrefab == null) return;
+        if (goPrefab == null) { if (all) AfterShowRes(); return; }
 
         GameObject goGO = HelloTUnitySingleton<HelloModel>.Ins.ShowModel(goPrefab);
-        if (goGO == null) return;
+        if (goGO == null) { if (all) AfterShowRes(); return; }
         HelloTUnitySingleton<HelloState>.Ins.CurModelKey = model;
 
         HelloEventSystem.Broadcast(new EventEnableCommonBtn());

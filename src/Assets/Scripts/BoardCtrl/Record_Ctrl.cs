@@ -82,6 +82,7 @@ public class Record_Ctrl : HelloComponentCtrl
 		_Open = false;
 		_RecordBar.interactable = false;
 		_RecordBar.blocksRaycasts = false;
+		_RecordBar.DOKill();
 		_RecordBar.DOFade(0, 0.6f);
 		TurnOff();
 		HelloEventSystem.Broadcast(new EventRecordClose());
@@ -115,10 +116,12 @@ public class Record_Ctrl : HelloComponentCtrl
 		};
 		_OnObj.SetActive(true);
 		_OffObj.SetActive(false);
+		_RecordBarSelf.DOKill();
 		_RecordBarSelf.DOSizeDelta(new Vector2(180, 80), 0.6f);
 		_Min = 0;
 		_Sec = 0;
-		InvokeRepeating("EverySecond", 0, 1);
+		_ShowTime.text = "00:00";
+		InvokeRepeating("EverySecond", 1, 1);
 		HelloTUnitySingleton<HelloCamera>.Ins.StartRecord();
 	}
 

@@ -51,6 +51,11 @@ public class ScreenShot_Ctrl : HelloComponentCtrl
 		Texture2D tex = new Texture2D(Screen.width, Screen.height, TextureFormat.ARGB32, false);
 		tex.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
 		tex.Apply();
+		if (_Image.sprite != null)
+		{
+			Destroy(_Image.sprite.texture);
+			Destroy(_Image.sprite);
+		}
 		_Image.sprite = Sprite.Create(tex, new Rect(0, 0, Screen.width, Screen.height), new Vector2(0.5f, 0.5f));
 		_Image.color = new Color(1, 1, 1, 1);
 		seq = DOTween.Sequence();

@@ -183,11 +183,13 @@ public class ChapterSubItem : MonoBehaviour
                 _IconDownload.gameObject.SetActive(true);
                 _IconDownloadPause.gameObject.SetActive(false);
                 _TxtDownload.text = "下载";
+                _BtnDownloadState = false;
                 break;
             case 2:
                 _IconUpdate.gameObject.SetActive(true);
                 _IconUpdatePause.gameObject.SetActive(false);
                 _TxtUpdate.text = "更新";
+                _BtnUpdateState = false;
                 break;
         }
     }

@@ -69,7 +69,7 @@ public class ImageZone : MonoBehaviour, IEndDragHandler, IBeginDragHandler
         {
             System.Uri uri;
             uri = new System.Uri(TSingleton<AuthenticationA>.Ins.CalculateAuthA(bookUri + (i + 1).ToString() + ".jpg", AuthenticationAUrlType.HttpGet));
-            UnityWebRequest uwr = UnityWebRequestTexture.GetTexture(uri);
+            using UnityWebRequest uwr = UnityWebRequestTexture.GetTexture(uri);
             yield return uwr.SendWebRequest();
             if (uwr.isNetworkError || uwr.isHttpError)
             {
@@ -121,6 +121,7 @@ public class ImageZone : MonoBehaviour, IEndDragHandler, IBeginDragHandler
         }
 
         _Index = 0;
+        StopAllCoroutines();
         StartCoroutine(LoadIcon(_Book._BookIcon.Substring(0, _Book._BookIcon.Length - 4)));
         SetSpotImgsShow(0);
     }

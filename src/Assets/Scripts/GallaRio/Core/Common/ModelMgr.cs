@@ -387,7 +387,10 @@ public class ModelMgr : TSubUnitySingleton<ModelMgr>
             if (e._Type == 0)
             {
                 MeshRenderer mr1 = go.GetComponent<MeshRenderer>();
-                mr1.materials = e._SelfMaterials.ToArray();
+                if (mr1)
+                {
+                    mr1.materials = e._SelfMaterials.ToArray();
+                }
                 MeshCollider mc1 = go.GetComponent<MeshCollider>();
                 if (mc1)
                 {

@@ -46,6 +46,7 @@ public class ObjectPool : MonoBehaviour
             obj = list[0] as GameObject;
             list.RemoveAt(0);
             (obj as GameObject).SetActive(true);
+            (obj as GameObject).transform.SetParent(parent, false);
         }
         else
         {

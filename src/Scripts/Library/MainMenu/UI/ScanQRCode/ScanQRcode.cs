@@ -62,7 +62,7 @@ public class ScanQRcode : MonoBehaviour
             }
             else
             {
-                float ratio = _CameraTexture.width / _CameraTexture.height;
+                float ratio = (float)_CameraTexture.width / _CameraTexture.height;
                 _Texture.rectTransform.sizeDelta = new Vector2(Screen.width, Screen.height * ratio);
                 _Texture.rectTransform.localScale = new Vector3(-1, 1, 1);
 
@@ -110,7 +110,7 @@ public class ScanQRcode : MonoBehaviour
     public void OnClose()
     {
         _IsScan = false;
-        StopCoroutine(OnStart());
+        StopAllCoroutines();
         StopCoroutine(ScanQRCode());
 
         if (_CameraTexture != null && _CameraTexture.isPlaying)

@@ -977,7 +977,7 @@ public class HelloModel : HelloTUnitySingleton<HelloModel>
                 if (IsKnowledge(mesh))
                 {
                     string name = GetShowName(mesh.name);
-                    klist.Add(name, mesh);
+                    klist.TryAdd(name, mesh);
                 }
             }
         }
