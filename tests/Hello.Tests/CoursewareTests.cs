@@ -140,9 +140,11 @@ public class CoursewareTests
         }
         SignIn(s);
         OpenCourseware(s);
-        s.Do("drag " + Slides + "PageClone#3 -250 0", "click " + Page3D + "Right", "click " + Page3D + "Right");
+        s.Do("drag " + Slides + "PageClone#3 -250 0", "click " + Page3D + "Right", "click " + Page3D + "Right", "click " + Page3D + "PageNo/PageNoItem");
         Assert.Equal("PageNoItem", SelectedPageNo(s.Show(Page3D)));
         s.WaitShow("F_心脏", "ModelRoot");
+        s.Do("wait 0.5");
+        Assert.DoesNotContain("heart#2", s.Show("ModelRoot")); // the page's model once: its number, clicked meanwhile, did not load it again
         s.Do("click " + Page3D + "Right");
         Assert.Equal("PageNoItem#2", SelectedPageNo(s.Show(Page3D)));
     }
@@ -229,6 +231,7 @@ public class CoursewareTests
     public void TheDrawingButtonsDrawTheirShapesFromADragInTheArea()
     {
         using var s = Draw();
+        float height = s.On(() => ((RectTransform)GameObject.Find("Canvas/DrawKit/Area").transform).rect.height);
         s.Do("click Canvas/DrawKit/Tools/Line", "drag Canvas/DrawKit/Area 200 100",
             "click Canvas/DrawKit/Tools/Rect", "drag Canvas/DrawKit/Area -200 -100",
             "click Canvas/DrawKit/Tools/DotBezierArrow", "drag Canvas/DrawKit/Area 0 -300");
@@ -238,8 +241,12 @@ public class CoursewareTests
         Assert.Matches(@"GraphDotBezierArrow\(Clone\) \[mesh \d+ vertices", screen);
         Assert.Equal(0, s.On(() => GameObject.Find("Canvas/DrawKit/Area").GetComponent<DrawManager>().Vertices.Count)); // no preview left
 
+        Assert.Equal(height, s.On(() => ((RectTransform)GameObject.Find("Canvas/DrawKit/Area").transform).rect.height)); // the previews left the area as it was
+
         s.Do("click Canvas/DrawKit/Tools/Clear", "drag Canvas/DrawKit/Area 100 0"); // drawing ended
         Assert.Equal(3, Regex.Matches(s.Show(), @"\(Clone\) \[mesh").Count);
+        s.Do("click Canvas/DrawKit/Tools/Rect", "drag Canvas/DrawKit/Area 100 -100");
+        Assert.Equal(height, s.On(() => ((RectTransform)GameObject.Find("Canvas/DrawKit/Area").transform).rect.height));
     }
 
     [Fact]
@@ -279,5 +286,12 @@ public class CoursewareTests
 
         s.Do("drag Canvas/DrawKit/Tools/Top 0 -100");
         Assert.Equal(400, s.On(() => GameObject.Find("Canvas/DrawKit/Tools").transform.localPosition.y), 1);
+
+        // a dotted line's end dragged onto its start, and a dotted arrow's to its head's length: nothing is left to dot
+        s.Do("click Canvas/DrawKit/Tools/DotLine", "drag Canvas/DrawKit/Area 200 0", "click Canvas/DrawKit/Tools/Clear", "drag Canvas/GraphDotLine(Clone)/End -200 0",
+            "click Canvas/DrawKit/Tools/DotLineArrow", "drag Canvas/DrawKit/Area 200 0", "click Canvas/DrawKit/Tools/Clear", "drag Canvas/GraphDotLineArrow(Clone)/End -190 0");
+        string screen = s.Show();
+        Assert.Contains("GraphDotLine(Clone)\n", screen);
+        Assert.Contains("GraphDotLineArrow(Clone) [mesh 4 vertices, 10 x 0]", screen); // its head
     }
 }

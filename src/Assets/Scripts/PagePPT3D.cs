@@ -229,6 +229,11 @@ public class PagePPT3D : HelloPageBase
             return;
         }
 
+        if (HelloState.Ins.IsLoadingModel)
+        {
+            return;
+        }
+
         _CurModelPageNo = e.no;
 
         HelloEventSystem.Broadcast<EventOnCloseObjBar>(new EventOnCloseObjBar { });

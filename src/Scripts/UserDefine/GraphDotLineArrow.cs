@@ -69,7 +69,7 @@ public class GraphDotLineArrow : MaskableGraphic
         //当前长度
         float curLen = (end - pos0).magnitude;
 
-        while (curLen <= allLen)
+        while (curLen <= allLen && dirNor != Vector3.zero)
         {
             Vector3 starttop = start + vNor * _LineWidth;
             Vector3 startbottom = start - vNor * _LineWidth;

@@ -25,6 +25,10 @@ public class GraphMoveHandler : MonoBehaviour, IBeginDragHandler, IDragHandler, 
             _DragOffset = transform.position - pos;
             _IsDraging = true;
         }
+        if(Input.GetMouseButtonUp(0))
+        {
+            _IsDraging = false;
+        }
     }
 
     public void OnBeginDrag(PointerEventData eventData)

@@ -56,7 +56,7 @@ public class GraphDotLine : MaskableGraphic
 
         float i1 = (sPos- s).magnitude;
         float i2 = (ePos - s).magnitude;
-        while (i2 <= dest)
+        while (i2 <= dest && dir != Vector3.zero)
         {
             Vector3 pp1 = sPos + norm * _LineWidth;
             Vector3 pp2 = sPos - norm * _LineWidth;
