@@ -251,7 +251,7 @@ public static class HelloStart
     public static string Show(string path)
     {
         var sb = new StringBuilder();
-        var go = GameObject.Find(path);
+        var go = path.Contains('#') ? Find(path) : GameObject.Find(path);
         if (go == null) return "no active object at " + path + "\n";
         Print(go.transform, 0, sb);
         return sb.ToString();

@@ -154,7 +154,7 @@ public class PageClone_Ctrl : HelloComponentCtrl
     private void LoadPageData()
     {
         //加载背景图
-        if (_Page._CurrentPic != null && !_Page._CurrentPic.Equals(""))
+        if (_Page._CurrentPic != null && !string.IsNullOrEmpty(_Page._CurrentPic._Url))
         {
             LoadImage(_BG, _Page._CurrentPic._Url);
         }

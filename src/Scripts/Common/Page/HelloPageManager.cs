@@ -397,7 +397,9 @@ public class HelloPage : HelloTUnitySingleton<HelloPage>
     public void Clear()
     {
         _MainPageStack.Clear();
+        _MainPageBakStack.Clear();
         _SecondaryPageStack.Clear();
+        _SecondaryPageBakStack.Clear();
 
         foreach (string k in _AllPages.Keys)
         {

@@ -126,7 +126,7 @@ public class PPT2DPage_UICtrl : HelloPageCtrl
             HelloEventSystem.Broadcast(new EventShowMessage() { type = HMessageType.ERROR, title = "错误!", message = json["resp_msg"].ToString() });
             return;
         }
-        if (json["datas"] == null)
+        if (!json.ContainsKey("datas") || json["datas"] == null)
         {
             HelloEventSystem.Broadcast(new EventShowMessage() { type = HMessageType.ERROR, title = "错误!", message = "获取数据失败" });
             return;
@@ -186,6 +186,7 @@ public class PPT2DPage_UICtrl : HelloPageCtrl
 
     private void LoadMore()
     {
+        if (_Course == null) { return; }
         int index = _PageIndex + _PageNum;
         if (index > _Course._Pagelist.Count)
         {
