@@ -348,6 +348,11 @@ public class PageTask : HelloPageBase {
     /// 显示习题弹窗中的具体内容
     /// </summary>
     void ShowTestDialogContent() {
+        if (_TestInfoList.Count == 0) {
+            HelloEventSystem.Broadcast(new EventShowWarning() { _Title = "提示", _Tips = "该任务没有可作答的题目" });
+            HelloPage.Ins.CloseSecondaryPage();
+            return;
+        }
         _TestDialogBottom.SetActive(true);
 
         _CurIndex = 0;

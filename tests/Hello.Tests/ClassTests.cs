@@ -44,6 +44,7 @@ public class ClassTests
     public void MyClassesListTheClassesIAmIn()
     {
         using var s = new Session();
+        lock (s.Server.Store) s.Server.Store.FindClass("203").Image = null; // a class with no picture is listed too
         ClassTab(s, "201", "203");
         string list = s.WaitShow("口腔医学三班", Classes);
         Assert.Contains("Name \"临床医学一班\"", list);
@@ -59,6 +60,7 @@ public class ClassTests
     {
         using var s = new Session();
         var user = ClassTab(s);
+        lock (s.Server.Store) s.Server.Store.FindClass("203").Image = null; // a class with no picture is listed too
         s.WaitShow("Empty", "Canvas/ClassPage");
         s.Do("click Canvas/ClassPage/Add");
         s.WaitShow("口腔医学三班", Found);
@@ -132,7 +134,14 @@ public class ClassTests
     {
         using var s = new Session();
         ClassTab(s, "201");
+        // a task with no questions left says so and goes back to the board
+        lock (s.Server.Store) s.Server.Store.Tasks.Add(new HelloServer.TaskDef { Id = "399", ClassId = "201", Kind = "preview", Name = "空预习", EndTime = "2099-12-31 23:59" });
         Board201(s);
+        s.Do("click " + Board + "/" + Preview + "#2/BG/StartBtn", "click " + Board + "/Tips/BG/StartBtn");
+        s.WaitShow("Title \"空预习\"", "Canvas/TaskPage/StartDialog");
+        s.Do("click Canvas/TaskPage/StartDialog/OK");
+        s.WaitShow("该任务没有可作答的题目", "Canvas/MessagePage");
+        s.WaitShow("TaskPage (hidden)");
         s.Do("click " + Board + "/" + Preview + "/BG/StartBtn");
         Assert.Contains("Tip \"共包含2道题\"", s.Show(Board + "/Tips"));
         s.Do("click " + Board + "/Tips/BG/CancelBtn");

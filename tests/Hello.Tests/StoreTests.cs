@@ -226,6 +226,13 @@ public class StoreTests
         // the shelf slid away; closing the chapters brings it back, and closing it the store
         s.WaitShow("CoursePage (off screen)");
         s.WaitOpen("ChapterPage");
+        // back to the shelf: the list comes again and replaces the old rows
+        s.Do("click Canvas/ChapterPage/Back");
+        s.WaitOpen("CoursePage");
+        s.Do("wait 1");
+        Assert.DoesNotContain(s.On(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects()), g => g.name == "BookClone");
+        s.Do("click Canvas/CoursePage/BookList/Viewport/Content/BookClone#2/EnterBtn");
+        s.WaitOpen("ChapterPage");
         s.Do("click Canvas/ChapterPage/Close");
         s.WaitOpen("CoursePage");
         s.Do("click Canvas/CoursePage/Close");

@@ -66,7 +66,10 @@ public class ClassPage : _BasePage
                 clss._ID = cls["id"].ToString();
                 clss._Name = cls["name"].ToString();
                 clss._Creator = cls["creator"].ToString();
-                clss._Icon = cls["image"].ToString();
+                if (cls["image"] == null)
+                    clss._Icon = "";
+                else
+                    clss._Icon = cls["image"].ToString();
                 if (cls["notice"] == null)
                     clss._Notice = "";
                 else

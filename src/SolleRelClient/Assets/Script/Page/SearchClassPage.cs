@@ -108,7 +108,7 @@ public class SearchClassPage : _BasePage
                 c._Name = item["name"].ToString();
                 c._Creator = item["creator"].ToString();
                 //加个判断来防止 班级没有icon而出现的获取捕获异常
-                if (item.ContainsKey("image") && item["image"].ToString() != null)
+                if (item.ContainsKey("image") && item["image"] != null)
                 {
                     c._Icon = item["image"].ToString();
                 }

@@ -98,6 +98,10 @@ public class BookPage : _BasePage
 
     void Flush()
     {
+        for (int i = 0; i < this._Parent.childCount; i++)
+        {
+            Destroy(this._Parent.GetChild(i).gameObject);
+        }
         this._Parent.DetachChildren();
 
         foreach (var item in _Books.Values)
