@@ -104,6 +104,8 @@ public class ExercisePage : _BasePage
                     FlushTest();
                 }
             }
+            if (ExercisePreviewGroups.Count == 0) FlushPre();
+            if (ExerciseTestGroups.Count == 0) FlushTest();
         }
         else
         {
@@ -145,7 +147,7 @@ public class ExercisePage : _BasePage
                     item.SetInfo(exerciseGroup);
                 }
 
-                _TestParent.sizeDelta = new Vector2(_Parent.sizeDelta.x,
+                _TestParent.sizeDelta = new Vector2(_TestParent.sizeDelta.x,
                     _ClassItemCloneHeight * ExerciseTestGroups.Count);
                 if (_TestParent.transform.childCount > 0)
                 {

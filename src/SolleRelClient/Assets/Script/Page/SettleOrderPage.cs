@@ -63,7 +63,7 @@ public class SettleOrderPage : _BasePage
     IEnumerator LoadIcon(Book book)
     {
         Uri uRl = new Uri(TSingleton<AuthenticationA>.Ins.CalculateAuthA(book._BookIcon, 24));
-        UnityEngine.Networking.UnityWebRequest uwr = UnityEngine.Networking.UnityWebRequestTexture.GetTexture(uRl);
+        using UnityEngine.Networking.UnityWebRequest uwr = UnityEngine.Networking.UnityWebRequestTexture.GetTexture(uRl);
         yield return uwr.SendWebRequest();
         if (uwr.isNetworkError || uwr.isHttpError)
         {
@@ -208,6 +208,7 @@ public class SettleOrderPage : _BasePage
             _CanvasGroup.interactable = true;
             _CanvasGroup.blocksRaycasts = true;
         };
+        if (BookIcon.sprite != DefaultSprite) { Destroy(BookIcon.sprite.texture); Destroy(BookIcon.sprite); }
         BookIcon.sprite = DefaultSprite;
         SetData();
     }

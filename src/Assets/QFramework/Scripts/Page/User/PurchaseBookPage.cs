@@ -132,9 +132,9 @@ public class PurchaseBookPage : _BasePage
 
                 if (!isFuzzy)
                 {
-                    StudentInfo.Ins._AllARBooks.Add(mb._ID, mb);
+                    StudentInfo.Ins._AllARBooks[mb._ID] = mb;
                 }else{
-                    StudentInfo.Ins._FuzzyAllARBooks.Add(mb._ID, mb);
+                    StudentInfo.Ins._FuzzyAllARBooks[mb._ID] = mb;
                 }
             }
             Flush();

@@ -30,7 +30,7 @@ public class SearchClassItem : MonoBehaviour
                 class1._Icon = "https://assets.example/" + class1._Icon;
             }
             string imageURL = TSingleton<AuthenticationA>.Ins.CalculateAuthA(class1._Icon);
-            var uwr = UnityWebRequestTexture.GetTexture(new System.Uri(imageURL));
+            using var uwr = UnityWebRequestTexture.GetTexture(new System.Uri(imageURL));
             yield return uwr.SendWebRequest();
             if (uwr.isNetworkError || uwr.isHttpError)
             {

@@ -146,7 +146,7 @@ public class BookDetailsPage : _BasePage
     IEnumerator LoadTipImg(Book book)
     {
         Uri uri = new Uri(TSingleton<AuthenticationA>.Ins.CalculateAuthA(_Book._BookIcon.Substring(0, _Book._BookIcon.Length - 4) + "0.jpg", 24));
-        UnityWebRequest uwr = UnityWebRequestTexture.GetTexture(uri);
+        using UnityWebRequest uwr = UnityWebRequestTexture.GetTexture(uri);
         yield return uwr.SendWebRequest();
 
         if (uwr.isNetworkError || uwr.isHttpError)
@@ -186,6 +186,7 @@ public class BookDetailsPage : _BasePage
 
         _Content.anchoredPosition = new Vector2(_Content.anchoredPosition.x, 0);
 
+        if (this._TipsImg1.sprite != null) { Destroy(this._TipsImg1.sprite.texture); Destroy(this._TipsImg1.sprite); }
         this._TipsImg1.sprite = null;
 
         SetData();
