@@ -194,6 +194,7 @@ public class AccountTests
         Assert.Equal(s.Server.BaseUrl, s.On(() => HelloState.Ins.UserInfo.ip));
         Assert.Equal("13900000002", s.On(() => ES3.Load<string>("account")));
         Assert.Contains("\"workerId\":\"2024009\"", s.On(() => ES3.Load<string>("MsgUserInfo")));
+        Assert.False(s.On(() => ES3.KeyExists("password")));
     }
 
     [Fact]

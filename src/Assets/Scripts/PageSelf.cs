@@ -214,6 +214,7 @@ public class PageSelf : HelloPageBase
     public async void Reflesh()
     {
         UserInfo ui = HelloState.Ins.UserInfo;
+        Texture old = _Avatar.texture;
 
         string file = HelloUtils.Ins.GetRemoteFile(ui.avatar);
         if (HelloState.Ins.UserState != 0 || File.Exists(file)) // 离线登录 或 本地文件存在
@@ -243,6 +244,7 @@ public class PageSelf : HelloPageBase
                 _Avatar.texture = null;
             }
         }
+        Destroy(old); // 旧头像已换下
 
         _Name.text = ui.nickname;
         _Tel.text = ui.username;

@@ -119,6 +119,7 @@ public class PageServerConfig : HelloPageBase
 
     public void OnClickBack()
     {
+        HelloState.Ins.Load(); // 放弃未确认的服务器选择
         HelloPage.Ins.CloseSecondaryPage(PageOpenAndCloseType.None);
     }
 

@@ -68,7 +68,7 @@ public class HelloNative : HelloTUnitySingleton<HelloNative> {
             string fileExtension = System.IO.Path.GetExtension(imagePath);
             string filename = System.Guid.NewGuid().ToString() + fileExtension;
 
-            string contentType = "image/" + fileExtension.Substring(1);
+            string contentType = fileExtension.Length > 0 ? "image/" + fileExtension.Substring(1) : null;
             HelloTUnitySingleton<HelloCommon>.Ins.UploadFileAsync(uploadUrl, filePath, filename, contentType, null, delegate {
                 HelloTUnitySingleton<HelloMessage>.Ins.SendMsg20002("/UserInfo/Avatar/" + filename);
             });

@@ -24,6 +24,7 @@ public class PageSignUp : HelloPageBase
         _CanvasGroup.alpha = 1;
         _CanvasGroup.interactable = true;
         _CanvasGroup.blocksRaycasts = true;
+        CancelInvoke("TimeChange");
         _BtnGetCode.gameObject.SetActive(true);
         _Time.gameObject.SetActive(false);
         _Checked = false;

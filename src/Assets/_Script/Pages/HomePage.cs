@@ -187,7 +187,7 @@ public class HomePage : _BasePage
 	IEnumerator LoadHeadImg(string headImgUrl)
 	{
 		Uri uri = new Uri(TSingleton<AuthenticationA>.Ins.CalculateAuthA(headImgUrl,24));
-		UnityWebRequest uwr = UnityWebRequestTexture.GetTexture(uri);
+		using UnityWebRequest uwr = UnityWebRequestTexture.GetTexture(uri);
 		yield return uwr.SendWebRequest();
 
 		if (uwr.isNetworkError || uwr.isHttpError)
@@ -204,7 +204,7 @@ public class HomePage : _BasePage
 	IEnumerator LoadHead2Img(string headImgUrl)
 	{
 		Uri uri = new Uri(TSingleton<AuthenticationA>.Ins.CalculateAuthA(headImgUrl,24));
-		UnityWebRequest uwr = UnityWebRequestTexture.GetTexture(uri);
+		using UnityWebRequest uwr = UnityWebRequestTexture.GetTexture(uri);
 		yield return uwr.SendWebRequest();
 
 		if (uwr.isNetworkError || uwr.isHttpError)

@@ -58,7 +58,7 @@ public class IndexPage : _BasePage
 	IEnumerator LoadIcon()
 	{
 		Uri uri = new Uri("https://assets.example/student/新手引导.png");
-		UnityWebRequest uwr = UnityWebRequestTexture.GetTexture(uri);
+		using UnityWebRequest uwr = UnityWebRequestTexture.GetTexture(uri);
 		yield return uwr.SendWebRequest();
 
 		if (uwr.isNetworkError || uwr.isHttpError)

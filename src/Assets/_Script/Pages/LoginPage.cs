@@ -73,9 +73,7 @@ public class LoginPage : _BasePage
 	    if (PlayerPrefs.HasKey("Tel"))
 	    {
 		    string tel = PlayerPrefs.GetString("Tel");
-		    string pwd = PlayerPrefs.GetString("Pwd");
 		    _Tel.text = tel;
-		    _Pwd.text = pwd;
 	    }
     }
 	
@@ -148,7 +146,6 @@ public class LoginPage : _BasePage
 			if (!_IsLogin)
 			{
 				PlayerPrefs.SetString("Tel", _Tel.text);
-				PlayerPrefs.SetString("Pwd", _Pwd.text);
 				TSubUnitySingleton<PageMgr>.Ins.Close(PageOpenAndCloseType.None);
 				EventSystemType.Broadcast(new EventLoginSuccess()
 				{
@@ -183,7 +180,7 @@ public class LoginPage : _BasePage
 		if (_IsLogin && PlayerPrefs.HasKey("Tel"))
 		{
 			string tel = PlayerPrefs.GetString("Tel");
-			string pwd = PlayerPrefs.GetString("Pwd");
+			string pwd = _Pwd.text;
 			SendMsg20000(tel,pwd);
 		}
 	}

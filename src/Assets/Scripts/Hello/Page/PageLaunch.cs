@@ -97,13 +97,12 @@ public class PageLaunch : HelloPageBase
         // 登录前的准备工作
         HelloTUnitySingleton<HelloDirector>.Ins.ConnectServer();
 
-        // 查找最后的账号密码
+        // 查找最后的账号（密码不保存）
         if (ES3.KeyExists("Tel"))
         {
             _Checked = true;
             _CheckedObject.SetActive(true);
             _Tel.text = ES3.Load<string>("Tel");
-            _Pwd.text = ES3.Load<string>("Pwd");
         }
     }
 
@@ -190,9 +189,8 @@ public class PageLaunch : HelloPageBase
                 return;
             }
 
-            // 保存最后一次的登录账号和密码
+            // 保存最后一次的登录账号（密码不保存）
             ES3.Save<string>("Tel", _Tel.text);
-            ES3.Save<string>("Pwd", _Pwd.text);
             // 保存离线账号信息
             ES3.Save<string>("LocalUserInfo", json.ToJson());
 
@@ -245,6 +243,7 @@ public class PageLaunch : HelloPageBase
                     _Title = "提示",
                     _Tips = "更新错误！"
                 });
+                return;
             }
             else
             {   // 正在更新

@@ -171,7 +171,7 @@ public class SelfPage_UICtrl : HelloPageCtrl
         UserInfo userInfo = new UserInfo();
         userInfo.id = json["datas"]["id"].ToString();
         userInfo.username = json["datas"]["username"].ToString();
-        if (json["datas"]["nickname"] != null)
+        if (json["datas"].ContainsKey("nickname") && json["datas"]["nickname"] != null)
         {
             userInfo.nickname = json["datas"]["nickname"].ToString();
         }
@@ -179,7 +179,7 @@ public class SelfPage_UICtrl : HelloPageCtrl
         {
             userInfo.nickname = "";
         }
-        if (json["datas"]["headImgUrl"] != null)
+        if (json["datas"].ContainsKey("headImgUrl") && json["datas"]["headImgUrl"] != null)
         {
             userInfo.avatar = json["datas"]["headImgUrl"].ToString();
         }
@@ -187,7 +187,7 @@ public class SelfPage_UICtrl : HelloPageCtrl
         {
             userInfo.avatar = "";
         }
-        if (json["datas"]["school"] != null)
+        if (json["datas"].ContainsKey("school") && json["datas"]["school"] != null)
         {
             userInfo.school = json["datas"]["school"].ToString();
         }
@@ -195,7 +195,7 @@ public class SelfPage_UICtrl : HelloPageCtrl
         {
             userInfo.school = "";
         }
-        if (json["datas"]["workerId"] != null)
+        if (json["datas"].ContainsKey("workerId") && json["datas"]["workerId"] != null)
         {
             userInfo.no = json["datas"]["workerId"].ToString();
         }
@@ -203,7 +203,7 @@ public class SelfPage_UICtrl : HelloPageCtrl
         {
             userInfo.no = "";
         }
-        if (json["datas"]["professional"] != null)
+        if (json["datas"].ContainsKey("professional") && json["datas"]["professional"] != null)
         {
             userInfo.major = json["datas"]["professional"].ToString();
         }
@@ -211,7 +211,7 @@ public class SelfPage_UICtrl : HelloPageCtrl
         {
             userInfo.major = "";
         }
-        if (json["datas"]["serviceDeadline"] != null)
+        if (json["datas"].ContainsKey("serviceDeadline") && json["datas"]["serviceDeadline"] != null)
         {
             userInfo.serviceDeadline = json["datas"]["serviceDeadline"].ToString();
         }

@@ -120,7 +120,7 @@ public class AuthenticationPage : _BasePage
         json["data"].SetJsonType(JsonType.Object);
 
         json["data"]["username"] = PlayerPrefs.GetString("Tel");
-        json["data"]["password"] = PlayerPrefs.GetString("Pwd");
+        json["data"]["password"] = FindObjectOfType<LoginPage>()._Pwd.text;
 
         XWebsocket.Ins.SendMsg(json);
     }

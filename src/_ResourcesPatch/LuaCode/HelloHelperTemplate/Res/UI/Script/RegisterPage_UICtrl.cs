@@ -113,6 +113,7 @@ public class RegisterPage_UICtrl : HelloPageCtrl
         _CanvasGroup.interactable = true;
         _CanvasGroup.blocksRaycasts = true;
 
+        _Checked = false;
         _CheckedObject.SetActive(false);
     }
 

@@ -20,6 +20,8 @@ public class LaunchPage_UICtrl : HelloPageCtrl
     private Button _RegisterBtn;
     private InputField _Account;
     private InputField _Password;
+    //本次运行登录成功的密码，只在内存中，不保存
+    private static string _LoginPassword;
 
     //加载界面
     private Text _Desc;
@@ -118,7 +120,7 @@ public class LaunchPage_UICtrl : HelloPageCtrl
         if (ES3.KeyExists("account"))
         {
             string account = ES3.Load<string>("account");
-            string pswd = ES3.Load<string>("password");
+            string pswd = _LoginPassword;
             _Account.text = account;
             _Password.text = pswd;
         }
@@ -270,7 +272,7 @@ public class LaunchPage_UICtrl : HelloPageCtrl
         if (ES3.KeyExists("account"))
         {
             string account = ES3.Load<string>("account");
-            string pswd = ES3.Load<string>("password");
+            string pswd = _LoginPassword;
             HelloTUnitySingleton<HelloMessage>.Ins.SendMsg20000(account, pswd);
         }
     }
@@ -307,7 +309,7 @@ public class LaunchPage_UICtrl : HelloPageCtrl
         string account = _Account.text;
         string pswd = _Password.text;
         ES3.Save<string>("account", account);
-        ES3.Save<string>("password", pswd);
+        _LoginPassword = pswd;
         ES3.Save<string>("MsgUserInfo", json.ToJson());
         UserInfo userInfo = new UserInfo();
         userInfo.id = datas["id"].ToString();
