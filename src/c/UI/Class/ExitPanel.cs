@@ -42,8 +42,26 @@ public class ExitPanel : MonoBehaviour
 
 
         SendMsg50004();
-        HelloX.EventSystemType.Broadcast(new EventOnMessage() { _Content = "退出班级成功", _Level = 0 });
         gameObject.SetActive(false);
+    }
+
+    void Awake()
+    {
+        TSubUnitySingleton<XWebsocket>.Ins.AddMsgListener(50004, OnMsg50004);
+    }
+
+    void OnDestroy()
+    {
+        TSubUnitySingleton<XWebsocket>.Ins.DelMsgListener(50004, OnMsg50004);
+    }
+
+    // 服务器回复后再提示
+    void OnMsg50004(JsonData json)
+    {
+        if ((int)json["resp_code"] == 0)
+            HelloX.EventSystemType.Broadcast(new EventOnMessage() { _Content = "退出班级成功", _Level = 0 });
+        else
+            HelloX.EventSystemType.Broadcast(new EventOnMessage() { _Content = json["resp_msg"].ToString(), _Level = 1 });
     }
 
     #region 退出班级

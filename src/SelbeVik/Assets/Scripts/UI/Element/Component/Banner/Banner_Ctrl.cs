@@ -18,6 +18,7 @@ public class Banner_Ctrl : HelloComponentCtrl , IBeginDragHandler, IEndDragHandl
     private Vector2 _StartPos;
     public float _Threshold = 30f;
     private bool _IsLoading = false;
+    private bool _LoadAgain = false; ///< 加载中又请求了一次（如换了书）
 
     public override void Init()
     {
@@ -93,6 +94,7 @@ public class Banner_Ctrl : HelloComponentCtrl , IBeginDragHandler, IEndDragHandl
     {
         if (_IsLoading)
         {
+            _LoadAgain = true;
             return;
         }
 
@@ -129,6 +131,11 @@ public class Banner_Ctrl : HelloComponentCtrl , IBeginDragHandler, IEndDragHandl
             }
         }
         _IsLoading = false;
+        if (_LoadAgain)
+        {
+            _LoadAgain = false;
+            LoadBannerImage();
+        }
     }
 
     private static bool IsUnderPersistentDataPath(string path)
