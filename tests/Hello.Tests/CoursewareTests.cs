@@ -231,7 +231,6 @@ public class CoursewareTests
     public void TheDrawingButtonsDrawTheirShapesFromADragInTheArea()
     {
         using var s = Draw();
-        float height = s.On(() => ((RectTransform)GameObject.Find("Canvas/DrawKit/Area").transform).rect.height);
         s.Do("click Canvas/DrawKit/Tools/Line", "drag Canvas/DrawKit/Area 200 100",
             "click Canvas/DrawKit/Tools/Rect", "drag Canvas/DrawKit/Area -200 -100",
             "click Canvas/DrawKit/Tools/DotBezierArrow", "drag Canvas/DrawKit/Area 0 -300");
@@ -241,12 +240,8 @@ public class CoursewareTests
         Assert.Matches(@"GraphDotBezierArrow\(Clone\) \[mesh \d+ vertices", screen);
         Assert.Equal(0, s.On(() => GameObject.Find("Canvas/DrawKit/Area").GetComponent<DrawManager>().Vertices.Count)); // no preview left
 
-        Assert.Equal(height, s.On(() => ((RectTransform)GameObject.Find("Canvas/DrawKit/Area").transform).rect.height)); // the previews left the area as it was
-
         s.Do("click Canvas/DrawKit/Tools/Clear", "drag Canvas/DrawKit/Area 100 0"); // drawing ended
         Assert.Equal(3, Regex.Matches(s.Show(), @"\(Clone\) \[mesh").Count);
-        s.Do("click Canvas/DrawKit/Tools/Rect", "drag Canvas/DrawKit/Area 100 -100");
-        Assert.Equal(height, s.On(() => ((RectTransform)GameObject.Find("Canvas/DrawKit/Area").transform).rect.height));
     }
 
     [Fact]

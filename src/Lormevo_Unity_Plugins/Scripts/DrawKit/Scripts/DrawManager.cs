@@ -655,6 +655,7 @@ public class DrawManager : MaskableGraphic
             curr_pos = b;
         }
 
+        _Self.sizeDelta = new Vector2(_Self.sizeDelta.x, length * _ControlPointDelta * 2);
         SetVerticesDirty();
     }
 
@@ -715,6 +716,7 @@ public class DrawManager : MaskableGraphic
             curr_pos = b;
         }
 
+        _Self.sizeDelta = new Vector2(_Self.sizeDelta.x, length * _ControlPointDelta * 2);
         SetVerticesDirty();
     }
 
@@ -869,6 +871,9 @@ public class DrawManager : MaskableGraphic
 
         _AllPos.Add(vertexs4);
 
+        float min_height = Mathf.Min(_points[0].y, _points[1].y, _points[2].y, _points[3].y);
+        float max_height = Mathf.Max(_points[0].y, _points[1].y, _points[2].y, _points[3].y);
+        _Self.sizeDelta = new Vector2(_Self.sizeDelta.x, max_height - min_height);
         SetVerticesDirty();
     }
 
@@ -1023,6 +1028,9 @@ public class DrawManager : MaskableGraphic
 
         _AllPos.Add(vertexs4);
 
+        float min_height = Mathf.Min(_points[0].y, _points[1].y, _points[2].y, _points[3].y);
+        float max_height = Mathf.Max(_points[0].y, _points[1].y, _points[2].y, _points[3].y);
+        _Self.sizeDelta = new Vector2(_Self.sizeDelta.x, max_height - min_height);
         SetVerticesDirty();
     }
 
