@@ -184,9 +184,8 @@ public class CoursewareTests
         SignIn(s);
         OpenCourseware(s);
         s.Do("click " + Slides + "PageClone#2/Viewport/Content/BG/Image2DClone#2");
-        string gallery = s.WaitShow("ImageClone#2", "Canvas/ImagePage");
-        Assert.Contains("ImageClone\n          RawImage [image 8x8]", gallery);
-        Assert.Contains("ImageClone#2\n          RawImage [image 6x4]", gallery);
+        s.WaitShow("ImageClone\n          RawImage [image 8x8]", "Canvas/ImagePage"); // each image as it is downloaded
+        s.WaitShow("ImageClone#2\n          RawImage [image 6x4]", "Canvas/ImagePage");
         s.WaitFor(BannerAt(1), "the second image");
 
         s.Do("drag Canvas/ImagePage/ImageBanner -300 0", "wait 1"); // past the last image
