@@ -133,7 +133,7 @@ public class RegisterPage : _BasePage
             return;
         }
         //验证码正确
-        if (Code.text != Sms.GetComponent<SMS>().a)
+        if (Code.text != Sms.GetComponent<SMS>().code)
         {
             EventSystemType.Broadcast(new EventOnMessage()
             {

@@ -127,7 +127,7 @@ public class ResetPasswordPage : _BasePage
             return;
         }
         //验证码正确
-        if (Code.text != GetCode.GetComponent<GetCode>().a)
+        if (Code.text != GetCode.GetComponent<GetCode>().code)
         {
             EventSystemType.Broadcast(new EventOnMessage()
             {

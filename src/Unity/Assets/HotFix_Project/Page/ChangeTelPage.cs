@@ -19,7 +19,7 @@ public class ChangeTelPage : _BasePage
     private int _Time = 61;
     private bool _TimeDown;
     private string telNo = "";
-    public string a = "";
+    public string code = "";
     public bool isCodeValid = true;
     private Coroutine _VerifyCodeTimer;
     private static readonly RandomNumberGenerator CodeRng = RandomNumberGenerator.Create();
@@ -97,10 +97,10 @@ public class ChangeTelPage : _BasePage
             return;
         }
 
-        a = "";
+        code = "";
         isCodeValid = true;
         for (var i = 0; i < 5; i++)
-            a += NextCodeDigit();
+            code += NextCodeDigit();
         telNo = NewTelInput.text;
         if (_VerifyCodeTimer != null)
             StopCoroutine(_VerifyCodeTimer);
@@ -108,7 +108,7 @@ public class ChangeTelPage : _BasePage
         GetCode.interactable = false;
         _TimeDown = true;
         _Time = 61;
-        TSingleton<AliyunSMS>.Ins.SendSMS(telNo, a);
+        TSingleton<AliyunSMS>.Ins.SendSMS(telNo, code);
         InvokeRepeating("OnTimeDown", 0, 1);
     }
 
@@ -163,7 +163,7 @@ public class ChangeTelPage : _BasePage
             EventSystemType.Broadcast(new EventOnMessage {_Content = "手机号错误", _Level = 1});
             return;
         }
-        if (VerifyCodeInput.text != a)
+        if (VerifyCodeInput.text != code)
         {
             EventSystemType.Broadcast(new EventOnMessage {_Content = "验证码错误", _Level = 1});
             return;

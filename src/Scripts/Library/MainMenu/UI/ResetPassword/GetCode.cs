@@ -8,7 +8,7 @@ public class GetCode : MonoBehaviour
     private int _Time = 61;
     public Text _Text;
     public Button _Button;
-    public string a = "";
+    public string code = "";
     public string telNo = "";
     private bool _TimeDown = false;
     public bool isCodeValid = true;
@@ -25,14 +25,14 @@ public class GetCode : MonoBehaviour
             return;
         }
         isCodeValid = true;
-        a = "";
+        code = "";
         using (var rng = new System.Security.Cryptography.RNGCryptoServiceProvider())
         {
             var buffer = new byte[4];
             for (var i = 0; i < 5; i++)
             {
                 rng.GetBytes(buffer);
-                a += System.BitConverter.ToUInt32(buffer, 0) % 10;
+                code += System.BitConverter.ToUInt32(buffer, 0) % 10;
             }
         }
         telNo = ResetPasswordPage.GetComponent<ResetPasswordPage>().Tel.text;
@@ -42,7 +42,7 @@ public class GetCode : MonoBehaviour
         _Button.interactable = false;
         _TimeDown = true;
         _Time = 61;
-        TSingleton<AliyunSMS>.Ins.SendSMS(telNo, a);
+        TSingleton<AliyunSMS>.Ins.SendSMS(telNo, code);
         InvokeRepeating("OnTimeDown", 0f, 1f);
     }
 
