@@ -109,18 +109,18 @@ public class PageSignUp : HelloPageBase
 
     public void OnClickOK()
     {
-        string t1_tel = _Tel.text;
-        string t2_pwd = _Pwd.text;
-        string t3_code = _Code.text;
+        string tel = _Tel.text;
+        string pwd = _Pwd.text;
+        string code = _Code.text;
 
-        if (!HelloUtils.Ins.IsTel(t1_tel)) { HelloEventSystem.Broadcast(new EventShowWarning() { _Title = "错误!", _Tips = "请输入正确的手机号码！" }); return; }
-        if (!t1_tel.Equals(_TelNum)) { HelloEventSystem.Broadcast(new EventShowWarning() { _Title = "错误!", _Tips = "请先获取验证码！" }); return; }
-        if (!HelloUtils.Ins.IsPwd(t2_pwd)) { HelloEventSystem.Broadcast(new EventShowWarning() { _Title = "错误!", _Tips = "密码为6~16位字符！" }); return; }
-        if (t3_code.Equals("") || !t3_code.Equals(_CodeNum.ToString())) { HelloEventSystem.Broadcast(new EventShowWarning() { _Title = "错误!", _Tips = "验证码错误！" }); return; }
+        if (!HelloUtils.Ins.IsTel(tel)) { HelloEventSystem.Broadcast(new EventShowWarning() { _Title = "错误!", _Tips = "请输入正确的手机号码！" }); return; }
+        if (!tel.Equals(_TelNum)) { HelloEventSystem.Broadcast(new EventShowWarning() { _Title = "错误!", _Tips = "请先获取验证码！" }); return; }
+        if (!HelloUtils.Ins.IsPwd(pwd)) { HelloEventSystem.Broadcast(new EventShowWarning() { _Title = "错误!", _Tips = "密码为6~16位字符！" }); return; }
+        if (code.Equals("") || !code.Equals(_CodeNum.ToString())) { HelloEventSystem.Broadcast(new EventShowWarning() { _Title = "错误!", _Tips = "验证码错误！" }); return; }
         if (!_Checked) { HelloEventSystem.Broadcast(new EventShowWarning() { _Title = "错误!", _Tips = "阅读并同意协议！" }); return; }
 
         
-        HelloMessage.Ins.SendMsg20004(t1_tel, t2_pwd);
+        HelloMessage.Ins.SendMsg20004(tel, pwd);
     }
 
     void OnMsg20004(JsonData json)
