@@ -146,10 +146,10 @@ public class ResetPasswordPage : _BasePage
             });
             return;
         }
-        OnMsg20003();
+        SendMsg20003();
     }
 
-    private void OnMsg20003()
+    private void SendMsg20003()
     {
         JsonData jsonData = new JsonData();
         jsonData["code"] = "20003";
