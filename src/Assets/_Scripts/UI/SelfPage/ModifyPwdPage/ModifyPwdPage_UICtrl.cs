@@ -18,10 +18,10 @@ public class ModifyPwdPage_UICtrl : HelloPageCtrl
     {
         base.Init();
 
-        _Back = (_View["/ModifyPwdPage/Back"] as Transform).GetComponent<Button>();
-        _OldPwd = (_View["/ModifyPwdPage/OldPwd"] as Transform).GetComponent<InputField>();
-        _NewPwd = (_View["/ModifyPwdPage/NewPwd"] as Transform).GetComponent <InputField>();
-        _Submit = (_View["/ModifyPwdPage/Submit"] as Transform).GetComponent<Button>();
+        _Back = _View["/ModifyPwdPage/Back"].GetComponent<Button>();
+        _OldPwd = _View["/ModifyPwdPage/OldPwd"].GetComponent<InputField>();
+        _NewPwd = _View["/ModifyPwdPage/NewPwd"].GetComponent <InputField>();
+        _Submit = _View["/ModifyPwdPage/Submit"].GetComponent<Button>();
     }
 
 
