@@ -36,7 +36,7 @@ public class ModifyTelPage_UICtrl : HelloPageCtrl
         this._Back.onClick.AddListener(this.OnClickBack);
         this._GetCodeBtn.onClick.AddListener(this.OnClickGetCodeBtn);
         this._Submit.onClick.AddListener(this.OnClickSubmit);
-        HelloTUnitySingleton<HelloWebsocket>.Ins.AddMsgListener(20001, new HelloWebsocket.DoMsg(this.OnMsg20001));
+        HelloTUnitySingleton<HelloWebsocket>.Ins.AddMsgListener(20001, this.OnMsg20001);
     }
 
     private void OnDestroy()
@@ -44,7 +44,7 @@ public class ModifyTelPage_UICtrl : HelloPageCtrl
         this._Back.onClick.RemoveListener(this.OnClickBack);
         this._GetCodeBtn.onClick.RemoveListener(this.OnClickGetCodeBtn);
         this._Submit.onClick.RemoveListener(this.OnClickSubmit);
-        HelloTUnitySingleton<HelloWebsocket>.Ins.DelMsgListener(20001, new HelloWebsocket.DoMsg(this.OnMsg20001));
+        HelloTUnitySingleton<HelloWebsocket>.Ins.DelMsgListener(20001, this.OnMsg20001);
     }
 
     public override void OnRightShiftIn()
