@@ -42,7 +42,7 @@ public class IndexPage : _BasePage
 		
 		if ((int) json["resp_code"] == 0)
 		{
-			_CacheBookNum = int.Parse(json["datas"].Count.ToString());
+			_CacheBookNum = json["datas"].Count;
 			Debug.Log("==========================:" + _CacheBookNum);
 			if (_CacheBookNum > PlayerPrefs.GetInt("BookNum" + PlayerPrefs.GetString("Tel"), 0))
 			{
