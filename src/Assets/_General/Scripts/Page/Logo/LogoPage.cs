@@ -91,9 +91,9 @@ public class LogoPage : MonoBehaviour
         }
         else
         {
-            int i = PlayerPrefs.GetInt("IsFirstUse", 0);
-            Debug.Log("--------------- First Time Start -----------------" + i);
-            if (i == 0)
+            int usedBefore = PlayerPrefs.GetInt("IsFirstUse", 0);
+            Debug.Log("--------------- First Time Start -----------------" + usedBefore);
+            if (usedBefore == 0)
             {
                 _HotfixNode.SetActive(false);
                 _FirstLoginNode.SetActive(true);
