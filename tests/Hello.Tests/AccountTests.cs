@@ -73,7 +73,7 @@ public class AccountTests
         return file;
     }
 
-    // ---------------------------------------------------------------- one test per job
+    // ---------------------------------------------------------------- one test per feature
 
     [Fact]
     public void BootPreloadsEveryPageBehindTheLaunchScreen()
@@ -345,7 +345,7 @@ public class AccountTests
         Assert.Contains(url, s.On(() => ES3.Load<string>("MsgUserInfo")));
     }
 
-    // ---------------------------------------------------------------- the checks and error paths the jobs rest on
+    // ---------------------------------------------------------------- the checks and error paths the features rest on
 
     [Fact]
     public void AnUnreachableVersionFileOrACorruptBundleStopsTheUpdate()
