@@ -89,7 +89,7 @@ public class PageForget : HelloPageBase
     public void OnClickOK()
     {
         string telNum = _Tel.text;
-        string pwdNum = _Pwd.text;
+        string pwd = _Pwd.text;
         string codeNum = _Code.text;
 
         if (!HelloUtils.Ins.IsTel(telNum))
@@ -102,7 +102,7 @@ public class PageForget : HelloPageBase
             HelloEventSystem.Broadcast(new EventShowWarning { _Title = "错误!", _Tips = "请先获取验证码！" });
             return;
         }
-        if (!HelloUtils.Ins.IsPwd(pwdNum))
+        if (!HelloUtils.Ins.IsPwd(pwd))
         {
             HelloEventSystem.Broadcast(new EventShowWarning { _Title = "错误!", _Tips = "密码为6~16位字符！" });
             return;
@@ -113,7 +113,7 @@ public class PageForget : HelloPageBase
             return;
         }
 
-        HelloMessage.Ins.SendMsg20003(telNum, pwdNum);
+        HelloMessage.Ins.SendMsg20003(telNum, pwd);
     }
 
     void OnMsg20003(LitJson.JsonData json)
