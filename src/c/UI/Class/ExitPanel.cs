@@ -10,7 +10,7 @@ public class ExitPanel : MonoBehaviour
     public Text CheckText;
     public InputField CheckInput;
     string CheckString = "";
-    public void Init(Class class1)
+    public void Init(Class classInfo)
     {
         CheckString = "";
         CheckInput.text = "";
@@ -19,9 +19,9 @@ public class ExitPanel : MonoBehaviour
             CheckString += Random.Range(0, 10).ToString();
         }
         CheckText.text = CheckString;
-        _Class = class1;
-        _ClassName.text = class1._Name;
-        _ClassID = class1._ID;
+        _Class = classInfo;
+        _ClassName.text = classInfo._Name;
+        _ClassID = classInfo._ID;
     }
     public void OnClickCancel()
     {

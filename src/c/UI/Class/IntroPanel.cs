@@ -9,26 +9,26 @@ public class IntroPanel : MonoBehaviour
     public Text _CreatorTime;
 
     Class _Class;
-    public void SetInfo(Class class1)
+    public void SetInfo(Class classInfo)
     {
-        _Class = class1;
-        _ClassName.text = class1._Name;
-        if (class1._Notice == null || class1._Notice == "")
+        _Class = classInfo;
+        _ClassName.text = classInfo._Name;
+        if (classInfo._Notice == null || classInfo._Notice == "")
         {
             _ClassNotice.text = "公告：暂无";
         }
         else
         {
-            _ClassNotice.text = "公告：" + class1._Notice;
+            _ClassNotice.text = "公告：" + classInfo._Notice;
         }
-        _TeacherName.text = "老师: " + class1._Creator;
-        if (class1._CreateTime == null || class1._CreateTime == "")
+        _TeacherName.text = "老师: " + classInfo._Creator;
+        if (classInfo._CreateTime == null || classInfo._CreateTime == "")
         {
             _CreatorTime.text = "创建时间：不明";
         }
         else
         {
-            _CreatorTime.text = "创建时间：" + class1._CreateTime;
+            _CreatorTime.text = "创建时间：" + classInfo._CreateTime;
         }
 
 

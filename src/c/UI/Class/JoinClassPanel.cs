@@ -7,11 +7,11 @@ public class JoinClassPanel : MonoBehaviour
     public Text _ClassName;
     string _ClassID;
     Class _Class;
-    public void SetInfo(Class class1)
+    public void SetInfo(Class classInfo)
     {
-        _Class = class1;
-        _ClassID = class1._ID;
-        _ClassName.text = class1._Name;
+        _Class = classInfo;
+        _ClassID = classInfo._ID;
+        _ClassName.text = classInfo._Name;
     }
     public void OnClickCancel()
     {

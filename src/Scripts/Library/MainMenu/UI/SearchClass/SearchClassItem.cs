@@ -12,24 +12,24 @@ public class SearchClassItem : MonoBehaviour
     public Text _TeacherName;
     private Class _class;
 
-    public void SetInfo( Class class1)
+    public void SetInfo( Class classInfo)
     {
-        _class = class1;
-        StartCoroutine(LoadIcon(class1));
-        _ClassName.text = class1._Name;
-        _ClassID = class1._ID;
-        _TeacherName.text ="老师：" + class1._Creator;
+        _class = classInfo;
+        StartCoroutine(LoadIcon(classInfo));
+        _ClassName.text = classInfo._Name;
+        _ClassID = classInfo._ID;
+        _TeacherName.text ="老师：" + classInfo._Creator;
     }
 
-    IEnumerator LoadIcon(Class class1)
+    IEnumerator LoadIcon(Class classInfo)
     {
-        if (class1._Icon != null && class1._Icon != "")
+        if (classInfo._Icon != null && classInfo._Icon != "")
         {
-            if (!class1._Icon.Contains("https://"))
+            if (!classInfo._Icon.Contains("https://"))
             {
-                class1._Icon = "https://assets.example/" + class1._Icon;
+                classInfo._Icon = "https://assets.example/" + classInfo._Icon;
             }
-            string imageURL = TSingleton<AuthenticationA>.Ins.CalculateAuthA(class1._Icon);
+            string imageURL = TSingleton<AuthenticationA>.Ins.CalculateAuthA(classInfo._Icon);
             using var uwr = UnityWebRequestTexture.GetTexture(new System.Uri(imageURL));
             yield return uwr.SendWebRequest();
             if (uwr.isNetworkError || uwr.isHttpError)
