@@ -36,7 +36,7 @@ public class ExerciseGroupItem : MonoBehaviour
     public void OnClickStartAnswer()
     {
         TSingleton<StudentInfo>.Ins._CurExerciseGroupID = _ExGroup._ID;
-        StartAnswerPanel panel = (StartAnswerPanel)transform.root.Find("ExercisePage(Clone)").Find("StartAnswerPanel").GetComponent<StartAnswerPanel>();
+        StartAnswerPanel panel = transform.root.Find("ExercisePage(Clone)").Find("StartAnswerPanel").GetComponent<StartAnswerPanel>();
         panel.SetData(_ExGroup);
         transform.root.Find("ExercisePage(Clone)").Find("StartAnswerPanel").gameObject.SetActive(true);
     }
