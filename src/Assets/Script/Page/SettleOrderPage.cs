@@ -62,8 +62,8 @@ public class SettleOrderPage : _BasePage
     }
     IEnumerator LoadIcon(Book book)
     {
-        Uri uRl = new Uri(TSingleton<AuthenticationA>.Ins.CalculateAuthA(book._BookIcon, 24));
-        using UnityEngine.Networking.UnityWebRequest uwr = UnityEngine.Networking.UnityWebRequestTexture.GetTexture(uRl);
+        Uri uri = new Uri(TSingleton<AuthenticationA>.Ins.CalculateAuthA(book._BookIcon, 24));
+        using UnityEngine.Networking.UnityWebRequest uwr = UnityEngine.Networking.UnityWebRequestTexture.GetTexture(uri);
         yield return uwr.SendWebRequest();
         if (uwr.isNetworkError || uwr.isHttpError)
         {
