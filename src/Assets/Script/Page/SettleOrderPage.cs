@@ -237,11 +237,11 @@ public class SettleOrderPage : _BasePage
         }
     }
 
-    private void SetIconShow(int a)
+    private void SetIconShow(int selectedIndex)
     {
         for (int i = 0; i < Payments.Length; i++)
         {
-            if (i == a)
+            if (i == selectedIndex)
             {
                 Payments[i].transform.Find("YesImg").gameObject.SetActive(true);
                 Payments[i].transform.Find("NoImg").gameObject.SetActive(false);
