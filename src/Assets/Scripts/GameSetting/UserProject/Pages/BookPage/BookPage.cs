@@ -104,7 +104,7 @@ public class BookPage : _BasePage
         }
         this._Parent.DetachChildren();
 
-        foreach (var item in _Books.Values)
+        foreach (var book in _Books.Values)
         {
             GameObject bookItem = Object.Instantiate(_BookItemClone);
             bookItem.SetActive(true);
@@ -112,9 +112,9 @@ public class BookPage : _BasePage
             bookItem.transform.SetParent(this._Parent, false);
             bookItem.transform.localScale = Vector3.one;
 
-            BookItem item1 = bookItem.GetComponent<BookItem>();
-            item1.SetInfo(item);
-            bookItem.GetComponent<Button>().onClick.AddListener(item1.OnClick);
+            BookItem item = bookItem.GetComponent<BookItem>();
+            item.SetInfo(book);
+            bookItem.GetComponent<Button>().onClick.AddListener(item.OnClick);
         }
 
         _Parent.sizeDelta = new Vector2(_Parent.sizeDelta.x, _BookItemCloneHeight * _Books.Count);
