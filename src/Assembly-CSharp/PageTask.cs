@@ -95,7 +95,7 @@ public class PageTask : HelloPageBase {
 
     List<TestInfo> _TestInfoList = new List<TestInfo>();
     int _CurIndex = -1;
-    int _TotalNum = -1;
+    int _LastIndex = -1;
 
     private void Awake() {
         Init();
@@ -356,7 +356,7 @@ public class PageTask : HelloPageBase {
         _TestDialogBottom.SetActive(true);
 
         _CurIndex = 0;
-        _TotalNum = _TestInfoList.Count - 1;
+        _LastIndex = _TestInfoList.Count - 1;
 
         ClearTestInfo();
         SetTestInfo();
@@ -411,7 +411,7 @@ public class PageTask : HelloPageBase {
     void SetTestInfo() {
         TestInfo ti = _TestInfoList[_CurIndex];
         
-        _TestDialogNum.text = _CurIndex + 1 + "/" + (_TotalNum + 1);
+        _TestDialogNum.text = _CurIndex + 1 + "/" + (_LastIndex + 1);
         _TestDialogType.text = ti.type == 1 ? "单选题" : "多选题";
         _TestDialogTitle.text = ti.title;
         
@@ -524,7 +524,7 @@ public class PageTask : HelloPageBase {
             _Notes.text = "解析：" + ti.tips;
         }
 
-        if (_CurIndex == _TotalNum) {
+        if (_CurIndex == _LastIndex) {
             _BtnNext.gameObject.SetActive(false);
             _BtnConfirm.gameObject.SetActive(true);
         }
@@ -548,7 +548,7 @@ public class PageTask : HelloPageBase {
     }
 
     void OnClickNext() {
-        if (_CurIndex < _TotalNum) {
+        if (_CurIndex < _LastIndex) {
             _CurIndex++;
 
             ClearTestInfo();
