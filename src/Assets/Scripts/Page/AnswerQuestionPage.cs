@@ -81,7 +81,7 @@ public class AnswerQuestionPage : _BasePage
     public Button EBtn;
 
     private string[] queids;
-    private int i = 0;
+    private int index = 0;
 
     public Text ProgressText;
     private int count = 0;
@@ -212,12 +212,12 @@ public class AnswerQuestionPage : _BasePage
             PrevQuestionBtn.SetActive(false);
             NextQuestionBtn.SetActive(false);
         }
-        else if (i == 0)
+        else if (index == 0)
         {
             PrevQuestionBtn.SetActive(false);
             NextQuestionBtn.SetActive(true);
         }
-        else if (i == count - 1)
+        else if (index == count - 1)
         {
             NextQuestionBtn.SetActive(false);
             PrevQuestionBtn.SetActive(true);
@@ -228,7 +228,7 @@ public class AnswerQuestionPage : _BasePage
             NextQuestionBtn.SetActive(true);
         }
 
-        ProgressText.text = "" + (i + 1) + " / " + count + "  题";
+        ProgressText.text = "" + (index + 1) + " / " + count + "  题";
         AText.transform.parent.gameObject.SetActive(false);
         BText.transform.parent.gameObject.SetActive(false);
         CText.transform.parent.gameObject.SetActive(false);
@@ -270,7 +270,7 @@ public class AnswerQuestionPage : _BasePage
         base._CanvasGroup.DOFade(1, 1f);
         base._CanvasGroup.interactable = true;
         base._CanvasGroup.blocksRaycasts = true;
-        i = 0;
+        index = 0;
     }
     private void OnDestroy()
     {
@@ -285,7 +285,7 @@ public class AnswerQuestionPage : _BasePage
             Debug.Log("未找到要显示的题目");
             return;
         }
-        _CurQuestionID = queids[i];
+        _CurQuestionID = queids[index];
 
         TSingleton<StudentInfo>.Ins.Questions.TryGetValue(_CurQuestionID, out _CurQuestion);
 
@@ -346,13 +346,13 @@ public class AnswerQuestionPage : _BasePage
 
     public void OnClickNext()
     {
-        i++;
+        index++;
         Flush();
     }
 
     public void OnClickPrev()
     {
-        i--;
+        index--;
         Flush();
     }
 

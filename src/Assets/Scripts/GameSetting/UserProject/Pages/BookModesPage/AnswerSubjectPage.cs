@@ -39,7 +39,7 @@ public class AnswerSubjectPage : _BasePage
     /// <summary>
     /// 题数下标
     /// </summary>
-    private int i = 0;
+    private int index = 0;
     /// <summary>
     /// 题目数
     /// </summary>
@@ -69,7 +69,7 @@ public class AnswerSubjectPage : _BasePage
 
     void OnMsg70000(JsonData json)
     {
-        i = 0;
+        index = 0;
 
         Debug.Log("------------------------------------------" + json["code"]);
         Debug.Log(json["resp_code"]);
@@ -166,13 +166,13 @@ public class AnswerSubjectPage : _BasePage
 
     public void OnClickPrev()
     {
-        i--;
+        index--;
         Flush();
     }
 
     public void OnClickNext()
     {
-        i++;
+        index++;
         Flush();
     }
 
@@ -199,12 +199,12 @@ public class AnswerSubjectPage : _BasePage
             PrevQuestionBtn.SetActive(false);
             NextQuestionBtn.SetActive(false);
         }
-        else if (i == 0)//第一题
+        else if (index == 0)//第一题
         {
             PrevQuestionBtn.SetActive(false);
             NextQuestionBtn.SetActive(true);
         }
-        else if (i == (count - 1))//最后一题
+        else if (index == (count - 1))//最后一题
         {
             NextQuestionBtn.SetActive(false);
             PrevQuestionBtn.SetActive(true);
@@ -241,9 +241,9 @@ public class AnswerSubjectPage : _BasePage
             return;
         }
 
-        CurSubject = Subjects[i];
+        CurSubject = Subjects[index];
         this.Title.text = CurSubject._Title + "( )";
-        ProgressText.text = ProgressText.text = (i + 1) + " / " + count + "  题";
+        ProgressText.text = ProgressText.text = (index + 1) + " / " + count + "  题";
 
         if (CurSubject._A != null && CurSubject._A != "")
         {
