@@ -360,7 +360,7 @@ public class AnswerQuestionPage : _BasePage
     public void OnClickA(Transform trans)
     {
         // 获取问题的选择
-        string answer1 = trans.name.Substring(0, 1);
+        string option = trans.name.Substring(0, 1);
 
         if (_CurQuestion._Type == "单选题")
         {
@@ -407,7 +407,7 @@ public class AnswerQuestionPage : _BasePage
                 trans.GetComponent<ProceduralImage>().color = new Color(0.8588f, 0.9764f, 1f, 1f);
 
                 _CurQuestion._MyAnswer.Clear();
-                _CurQuestion._MyAnswer.Add(answer1);
+                _CurQuestion._MyAnswer.Add(option);
             }
             else if (trans.GetComponent<ProceduralImage>().color == new Color(0.8588f, 0.9764f, 1f, 1f))
             {
@@ -423,12 +423,12 @@ public class AnswerQuestionPage : _BasePage
             {
                 trans.GetComponent<ProceduralImage>().color = new Color(0.8588f, 0.9764f, 1f, 1f);
 
-                _CurQuestion._MyAnswer.Add(answer1);
+                _CurQuestion._MyAnswer.Add(option);
             }
             else if (trans.GetComponent<ProceduralImage>().color == new Color(0.8588f, 0.9764f, 1f, 1f))
             {
                 trans.GetComponent<ProceduralImage>().color = new Vector4(1f, 1f, 1f, 1);
-                _CurQuestion._MyAnswer.Remove(answer1);
+                _CurQuestion._MyAnswer.Remove(option);
             }
         }
 

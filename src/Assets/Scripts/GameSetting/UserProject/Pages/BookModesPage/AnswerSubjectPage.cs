@@ -81,20 +81,20 @@ public class AnswerSubjectPage : _BasePage
 
             foreach (JsonData data in json["datas"])
             {
-                Subject temp = new Subject();
+                Subject subject = new Subject();
 
-                JsonData datas = JsonMapper.ToObject(data["content"].ToString());
+                JsonData content = JsonMapper.ToObject(data["content"].ToString());
 
-                temp._ModelId = data["modelId"].ToString();
-                temp._Title = data["title"].ToString();
-                temp._Answer = data["answer"].ToString();
-                temp._A = datas["A"].ToString();
-                temp._B = datas["B"].ToString();
-                temp._C = datas["C"].ToString();
-                temp._D = datas["D"].ToString();
-                temp._E = datas["E"].ToString();
+                subject._ModelId = data["modelId"].ToString();
+                subject._Title = data["title"].ToString();
+                subject._Answer = data["answer"].ToString();
+                subject._A = content["A"].ToString();
+                subject._B = content["B"].ToString();
+                subject._C = content["C"].ToString();
+                subject._D = content["D"].ToString();
+                subject._E = content["E"].ToString();
 
-                SubjectsLis.Add(temp);
+                SubjectsLis.Add(subject);
             }
 
             Flush();
