@@ -214,13 +214,13 @@ public class PurchaseBookPage : _BasePage
     }
     private void SendMsg30002()
     {
-        JsonData vcodedata = new JsonData();
-        vcodedata["code"] = 30002;
-        vcodedata["data"] = new JsonData();
-        vcodedata["data"].SetJsonType(JsonType.Object);
-        vcodedata["data"]["pageNumber"] = index;
-        vcodedata["data"]["pageSize"] = 20;
-        XWebsocket.Ins.SendMsg(vcodedata);
+        JsonData jsonData = new JsonData();
+        jsonData["code"] = 30002;
+        jsonData["data"] = new JsonData();
+        jsonData["data"].SetJsonType(JsonType.Object);
+        jsonData["data"]["pageNumber"] = index;
+        jsonData["data"]["pageSize"] = 20;
+        XWebsocket.Ins.SendMsg(jsonData);
     }
 
     public void OnClickClear()
@@ -254,14 +254,14 @@ public class PurchaseBookPage : _BasePage
 
     private void SendMsgFuzzy30002()
     {
-        JsonData vcodedata = new JsonData();
-        vcodedata["code"] = 30002;
-        vcodedata["data"] = new JsonData();
-        vcodedata["data"].SetJsonType(JsonType.Object);
-        vcodedata["data"]["pageNumber"] = FuzzyIndex;
-        vcodedata["data"]["pageSize"] = 20;
-        vcodedata["data"]["search"] = SearchText;
-        XWebsocket.Ins.SendMsg(vcodedata);
+        JsonData jsonData = new JsonData();
+        jsonData["code"] = 30002;
+        jsonData["data"] = new JsonData();
+        jsonData["data"].SetJsonType(JsonType.Object);
+        jsonData["data"]["pageNumber"] = FuzzyIndex;
+        jsonData["data"]["pageSize"] = 20;
+        jsonData["data"]["search"] = SearchText;
+        XWebsocket.Ins.SendMsg(jsonData);
     }
     #endregion
 }
