@@ -21,8 +21,8 @@ public class PurchaseBookPage : _BasePage
     private bool isRefresh = true;
     private bool isFuzzyRefresh = true;
 
-    private int index = 1;
-    private int FuzzyIndex = 1;
+    private int pageNumber = 1;
+    private int FuzzyPageNumber = 1;
     #region -- 初始化 --
     private bool isListenerChange = false;
     public override void Awake()
@@ -62,12 +62,12 @@ public class PurchaseBookPage : _BasePage
         {
             if (!isFuzzy)
             {
-                index++;
+                pageNumber++;
                 SendMsg30002();
             }
             else
             {
-                FuzzyIndex++;
+                FuzzyPageNumber++;
                 SendMsgFuzzy30002();
             }
         }
@@ -75,11 +75,11 @@ public class PurchaseBookPage : _BasePage
         {
             if (!isFuzzy)
             {
-                index = 1;
+                pageNumber = 1;
                 isRefresh = true;
                 SendMsg30002();
             }else{
-                FuzzyIndex = 1;
+                FuzzyPageNumber = 1;
                 isFuzzyRefresh = true;
                 SendMsgFuzzy30002();
             }
@@ -218,7 +218,7 @@ public class PurchaseBookPage : _BasePage
         jsonData["code"] = 30002;
         jsonData["data"] = new JsonData();
         jsonData["data"].SetJsonType(JsonType.Object);
-        jsonData["data"]["pageNumber"] = index;
+        jsonData["data"]["pageNumber"] = pageNumber;
         jsonData["data"]["pageSize"] = 20;
         XWebsocket.Ins.SendMsg(jsonData);
     }
@@ -229,8 +229,8 @@ public class PurchaseBookPage : _BasePage
         StudentInfo.Ins._AllARBooks.Clear();
         StudentInfo.Ins._FuzzyAllARBooks.Clear();
 
-        index = 1;
-        FuzzyIndex = 1;
+        pageNumber = 1;
+        FuzzyPageNumber = 1;
         isFuzzy = false;
         isFuzzyRefresh = false;
 
@@ -242,8 +242,8 @@ public class PurchaseBookPage : _BasePage
         StudentInfo.Ins._AllARBooks.Clear();
         StudentInfo.Ins._FuzzyAllARBooks.Clear();
 
-        index = 1;
-        FuzzyIndex = 1;
+        pageNumber = 1;
+        FuzzyPageNumber = 1;
         isFuzzy = true;
         isFuzzyRefresh = false;
 
@@ -258,7 +258,7 @@ public class PurchaseBookPage : _BasePage
         jsonData["code"] = 30002;
         jsonData["data"] = new JsonData();
         jsonData["data"].SetJsonType(JsonType.Object);
-        jsonData["data"]["pageNumber"] = FuzzyIndex;
+        jsonData["data"]["pageNumber"] = FuzzyPageNumber;
         jsonData["data"]["pageSize"] = 20;
         jsonData["data"]["search"] = SearchText;
         XWebsocket.Ins.SendMsg(jsonData);
