@@ -128,13 +128,11 @@ public class RecordPanel : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
         
         if (min < 100)
         {
-            string s = string.Format("{0:D2}:{1:D2}", min, sec);
-            _ShowTime.text = s;
+            _ShowTime.text = string.Format("{0:D2}:{1:D2}", min, sec);
         }
         else if (min < 999)
         {
-            string s = string.Format("{0:D3}:{1:D2}", min, sec);
-            _ShowTime.text = s;
+            _ShowTime.text = string.Format("{0:D3}:{1:D2}", min, sec);
         }
         else
         {

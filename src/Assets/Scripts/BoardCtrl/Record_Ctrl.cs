@@ -158,13 +158,11 @@ public class Record_Ctrl : HelloComponentCtrl
 		}
 		if (_Min < 100)
 		{
-			string mscmd = string.Format("{0:D2}:{1:D2}", _Min, _Sec);
-			_ShowTime.text = mscmd;
+			_ShowTime.text = string.Format("{0:D2}:{1:D2}", _Min, _Sec);
 		}
 		else if (_Min < 999)
 		{
-			string mscmd = string.Format("{0:D3}:{1:D2}", _Min, _Sec);
-			_ShowTime.text = mscmd;
+			_ShowTime.text = string.Format("{0:D3}:{1:D2}", _Min, _Sec);
 		}
 		else
 		{
