@@ -444,8 +444,7 @@ public class ModelMgr : TSubUnitySingleton<ModelMgr>
     {
         if (go == null)
             return null;
-        string goname = go.name;
-        return GetTP(goname);
+        return GetTP(go.name);
     }
 
     //X 目前使用所有的载体根节点，判断是否存在名称相同的物体

@@ -555,8 +555,7 @@ public class HelloModel : HelloTUnitySingleton<HelloModel>
         {
             return null;
         }
-        string name = go.name;
-        return GetTP(name);
+        return GetTP(go.name);
     }
 
     GameObject GetTP(string name)
