@@ -81,7 +81,6 @@ public class HelloModel : HelloTUnitySingleton<HelloModel>
             return;
         }
         OnUnselectObject(_CurObject);
-        EventCustomUnSelect custom_unselect = new EventCustomUnSelect();
         HelloEventSystem.Broadcast<EventCustomUnSelect>();
         if (go == _CurObject)
         {
@@ -998,8 +997,7 @@ public class HelloModel : HelloTUnitySingleton<HelloModel>
         var has_fluid = HasFluid(go);
         if (has_anim || has_fluid)
         {
-            EventEnableAnimBtn eb2 = new EventEnableAnimBtn();
-            HelloEventSystem.Broadcast(eb2);
+            HelloEventSystem.Broadcast(new EventEnableAnimBtn());
         }
     }
     #endregion
