@@ -263,10 +263,10 @@ public class HelloModel : HelloTUnitySingleton<HelloModel>
             renderer.materials = merges.ToArray();
         }
 
-        MeshCollider collder = go.GetComponent<MeshCollider>();
-        if (collder)
+        MeshCollider collider = go.GetComponent<MeshCollider>();
+        if (collider)
         {
-            collder.enabled = false;
+            collider.enabled = false;
         }
 
         _RollbackObjects.Push(entry);
@@ -489,10 +489,10 @@ public class HelloModel : HelloTUnitySingleton<HelloModel>
             {
                 Renderer renderer = go.GetComponent<Renderer>();
                 renderer.materials = entry._SelfMaterials.ToArray();
-                MeshCollider collder = go.GetComponent<MeshCollider>();
-                if (collder)
+                MeshCollider collider = go.GetComponent<MeshCollider>();
+                if (collider)
                 {
-                    collder.enabled = true;
+                    collider.enabled = true;
                 }
             }
             else if (entry._Type == 1)
