@@ -842,10 +842,10 @@ public class HelloModel : HelloTUnitySingleton<HelloModel>
         {
             return;
         }
-        var temp = _Go.transform.Find("MegaObj");
-        if (temp)
+        var megaObj = _Go.transform.Find("MegaObj");
+        if (megaObj)
         {
-            var mc = temp.GetComponent<MegaCacheOBJ>();
+            var mc = megaObj.GetComponent<MegaCacheOBJ>();
             if (mc)
             {
                 mc.cachefile = "";
@@ -903,10 +903,10 @@ public class HelloModel : HelloTUnitySingleton<HelloModel>
         {
             return;
         }
-        var temp = _Go.transform.Find("MegaObj");
-        if (temp)
+        var megaObj = _Go.transform.Find("MegaObj");
+        if (megaObj)
         {
-            var mc = temp.GetComponent<MegaCacheOBJ>();
+            var mc = megaObj.GetComponent<MegaCacheOBJ>();
             if (mc)
             {
                 mc.animate = false;
@@ -928,9 +928,9 @@ public class HelloModel : HelloTUnitySingleton<HelloModel>
             var collider = mesh.GetComponent<MeshCollider>();
             if (renderer && collider)
             {
-                var temp = new Mesh();
-                renderer.BakeMesh(temp);
-                collider.sharedMesh = temp;
+                var bakedMesh = new Mesh();
+                renderer.BakeMesh(bakedMesh);
+                collider.sharedMesh = bakedMesh;
             }
         }
     }
@@ -1099,8 +1099,8 @@ public class HelloModel : HelloTUnitySingleton<HelloModel>
     
     public bool HasLook(GameObject go)
     {
-        var temp = go.transform.Find("Camera_Grp/Camera_Jn");
-        if (temp)
+        var cameraJoint = go.transform.Find("Camera_Grp/Camera_Jn");
+        if (cameraJoint)
         {
             return true;
         }
