@@ -581,7 +581,7 @@ public class HelloModel : HelloTUnitySingleton<HelloModel>
         }
 
         _Go = go;
-        var anim = HasAnim(_Go);
+        var hasAnim = HasAnim(_Go);
         Transform model_root = GetModelRoot(_Go.transform);
         //将所有模型摆放正确
         for (int i = 0; i < model_root.childCount; ++i)
@@ -590,7 +590,7 @@ public class HelloModel : HelloTUnitySingleton<HelloModel>
             Regex reg = new Regex("(_TP$)");
             if (reg.IsMatch(mesh.name))
             {
-                if(!anim)
+                if(!hasAnim)
                 {
                     mesh.transform.DOKill();
                     mesh.transform.DOLocalMove(Vector3.zero, 1f);
@@ -599,7 +599,7 @@ public class HelloModel : HelloTUnitySingleton<HelloModel>
             }
             else
             {
-                if (!anim)
+                if (!hasAnim)
                 {
                     mesh.transform.DOKill();
                     mesh.transform.DOLocalMove(Vector3.zero, 1f);
@@ -617,7 +617,7 @@ public class HelloModel : HelloTUnitySingleton<HelloModel>
         {
             return;
         }
-        var anim = HasAnim(_Go);
+        var hasAnim = HasAnim(_Go);
         Transform model_root = GetModelRoot(_Go.transform);
         //将所有模型摆放正确
         for (int i = 0; i < model_root.childCount; ++i)
@@ -626,7 +626,7 @@ public class HelloModel : HelloTUnitySingleton<HelloModel>
             Regex reg = new Regex("(_TP$)");
             if (reg.IsMatch(mesh.name))
             {
-                if (!anim)
+                if (!hasAnim)
                 {
                     mesh.transform.DOKill();
                     mesh.transform.DOLocalMove(Vector3.zero, 1f);
@@ -635,7 +635,7 @@ public class HelloModel : HelloTUnitySingleton<HelloModel>
             }
             else
             {
-                if (!anim)
+                if (!hasAnim)
                 {
                     mesh.transform.DOKill();
                     mesh.transform.DOLocalMove(Vector3.zero, 1f);
