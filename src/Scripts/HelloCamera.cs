@@ -26,9 +26,9 @@ public class HelloCamera : HelloTUnitySingleton<HelloCamera>
 
     float _TwoFingerDistance = 0f;
     float _SpringLength = 2.0F;
-    const float _SprintDefaultLength = 2.0F;
-    const float _SprintMinLength = 0.01F;
-    const float _SprintMaxLength = 10.0F;
+    const float _SpringDefaultLength = 2.0F;
+    const float _SpringMinLength = 0.01F;
+    const float _SpringMaxLength = 10.0F;
     float _MoveFactor = 1.3f;
     float _MoveSpeed = 0.001f;
     float _RotateSpeed = 0.2f;
@@ -281,7 +281,7 @@ public class HelloCamera : HelloTUnitySingleton<HelloCamera>
         float distance = Vector2.Distance(pos1, pos2);
         if (distance - _TwoFingerDistance > 0)     //Smaller
         {
-            if (_SpringLength > _SprintMinLength)
+            if (_SpringLength > _SpringMinLength)
             {
                 float distfactor = Mathf.Pow(_SpringLength / 2, _ScaleFactor);
                 _SpringLength -= _ScaleSpeed * distfactor;
@@ -297,7 +297,7 @@ public class HelloCamera : HelloTUnitySingleton<HelloCamera>
         }
         else                                        //Larger
         {
-            if (_SpringLength < _SprintMaxLength)
+            if (_SpringLength < _SpringMaxLength)
             {
                 float distfactor = Mathf.Pow(_SpringLength / 2, _ScaleFactor);
                 _SpringLength += _ScaleSpeed * distfactor;
@@ -514,7 +514,7 @@ public class HelloCamera : HelloTUnitySingleton<HelloCamera>
     }
     public float GetCurScale(Vector3 pos, Vector3 lookpos)
     {
-        return Mathf.Pow(Vector3.Distance(pos, lookpos) / _SprintMaxLength, _ScaleFactor) * 24;
+        return Mathf.Pow(Vector3.Distance(pos, lookpos) / _SpringMaxLength, _ScaleFactor) * 24;
     }
 
     public void MainCameraInit(Vector3 pos, Quaternion rot, Vector3 eye)

@@ -41,7 +41,7 @@ public class CameraMgr : TSubUnitySingleton<CameraMgr>
     // Do Tween Delta
     private float _DoTweenDelta = 0.6f;
     // Current Length InSpring
-    private float _SpringLength = _SprintDefaultLength;
+    private float _SpringLength = _SpringDefaultLength;
     // For Follow
     private float _MoveFactor = 1.2f;
     private float _MoveSpeed = 0.001f;
@@ -51,11 +51,11 @@ public class CameraMgr : TSubUnitySingleton<CameraMgr>
     // Touch Two Point
     private float _TwoFingerDistance;
     // Default 3D Length
-    private const float _SprintDefaultLength = 2.0f;
+    private const float _SpringDefaultLength = 2.0f;
     // Min 3D Length
-    private const float _SprintMinLength = 0.5f;
+    private const float _SpringMinLength = 0.5f;
     // Max 3D Length
-    private const float _SprintMaxLength = 10.0f;
+    private const float _SpringMaxLength = 10.0f;
     // Switch Mode
     public void Set3D(bool b)
     {
@@ -81,7 +81,7 @@ public class CameraMgr : TSubUnitySingleton<CameraMgr>
         _IsDoTweening = true;
         if (_Is3D)
         {
-            _SpringLength = _SprintDefaultLength;
+            _SpringLength = _SpringDefaultLength;
             _3DCamera.transform.DOKill();
             _3DCamera.transform.DOMove(new Vector3(0, 0, 2.0f), 1.0f);
             _3DCamera.transform.DORotate(new Vector3(0, 180.0f, 0), 1.0f);
@@ -175,9 +175,9 @@ public class CameraMgr : TSubUnitySingleton<CameraMgr>
         float twoFingerDistance = Vector2.Distance(touch0, touch1);
         if (twoFingerDistance - _TwoFingerDistance > 0.0f)
         {
-            if (_SpringLength > _SprintMinLength)
+            if (_SpringLength > _SpringMinLength)
             {
-                float curSpringLength = Mathf.Pow(_SpringLength / _SprintMaxLength, _ScaleFactor);
+                float curSpringLength = Mathf.Pow(_SpringLength / _SpringMaxLength, _ScaleFactor);
                 _SpringLength -= _ScaleSpeed * curSpringLength;
                 
                 if (_Is3D)
@@ -192,9 +192,9 @@ public class CameraMgr : TSubUnitySingleton<CameraMgr>
         }
         else
         {
-            if (_SpringLength < _SprintMaxLength)
+            if (_SpringLength < _SpringMaxLength)
             {
-                float curSpringLength = Mathf.Pow(_SpringLength / _SprintMaxLength, _ScaleFactor);
+                float curSpringLength = Mathf.Pow(_SpringLength / _SpringMaxLength, _ScaleFactor);
                 _SpringLength += _ScaleSpeed * curSpringLength;
                 if (_Is3D)
                 {
