@@ -25,7 +25,7 @@ public class HelloCamera : HelloTUnitySingleton<HelloCamera>
     float _DoTweenDelta = 0.6f;
 
     float _TwoFingerDistance = 0f;
-    float _SpringLength = 2.0F;
+    float _SpringLength = _SpringDefaultLength;
     const float _SpringDefaultLength = 2.0F;
     const float _SpringMinLength = 0.01F;
     const float _SpringMaxLength = 10.0F;
@@ -177,7 +177,7 @@ public class HelloCamera : HelloTUnitySingleton<HelloCamera>
     public void ResetCamera()
     {
         _IsDoTweening = true;
-        _SpringLength = 2.0f;
+        _SpringLength = _SpringDefaultLength;
         _CurLookAtPos = Vector3.zero;
         if (_Is3D)
         {
