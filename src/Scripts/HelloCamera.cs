@@ -239,10 +239,10 @@ public class HelloCamera : HelloTUnitySingleton<HelloCamera>
         }
         else
         {
-            Vector3 scale = Vector3.zero;
-            scale += MainCamera.transform.right * offset.x * _MoveSpeed * distfactor;
-            scale += MainCamera.transform.up * offset.y * _MoveSpeed * distfactor;
-            HelloModel.Ins.ModelRootMove(scale);
+            Vector3 rootOffset = Vector3.zero;
+            rootOffset += MainCamera.transform.right * offset.x * _MoveSpeed * distfactor;
+            rootOffset += MainCamera.transform.up * offset.y * _MoveSpeed * distfactor;
+            HelloModel.Ins.ModelRootMove(rootOffset);
         }
         _TwoFingerDistance = distance;
         AdjustScale();
