@@ -458,15 +458,15 @@ public class HelloCamera : HelloTUnitySingleton<HelloCamera>
     {
         if (_SplitState > 0)
         {
-            var tmp = new Vector3(Input.touches[0].position.x, Input.touches[0].position.y, _ObjectScreenPoint.z);
-            var chagePosition = MainCamera.ScreenToWorldPoint(tmp)+_WorldPositionOffset;
-            HelloModel.Ins.SetSplitObjectPosition(chagePosition);
+            var screenPoint = new Vector3(Input.touches[0].position.x, Input.touches[0].position.y, _ObjectScreenPoint.z);
+            var newPosition = MainCamera.ScreenToWorldPoint(screenPoint)+_WorldPositionOffset;
+            HelloModel.Ins.SetSplitObjectPosition(newPosition);
             //新的世界坐标
             if (_SplitState == 2)
             {
                 if ((_LastScreenPosition - Input.touches[0].position).magnitude >= _FloatThreshold)
                 {
-                    if (chagePosition.magnitude < _Threshold)
+                    if (newPosition.magnitude < _Threshold)
                     {
                         HelloModel.Ins.OpenSplitObjectColor();
                     }
@@ -487,9 +487,9 @@ public class HelloCamera : HelloTUnitySingleton<HelloCamera>
                 HelloModel.Ins.CloseSplitObjectColor();
                 if (Input.touchCount > 0)
                 {
-                    Vector3 tmp = new Vector3(Input.touches[0].position.x, Input.touches[0].position.y, _ObjectScreenPoint.z);
-                    Vector3 chagePosition = MainCamera.ScreenToWorldPoint(tmp) + _WorldPositionOffset;
-                    if (chagePosition.magnitude < _Threshold)
+                    Vector3 screenPoint = new Vector3(Input.touches[0].position.x, Input.touches[0].position.y, _ObjectScreenPoint.z);
+                    Vector3 newPosition = MainCamera.ScreenToWorldPoint(screenPoint) + _WorldPositionOffset;
+                    if (newPosition.magnitude < _Threshold)
                     {
                         HelloModel.Ins.SetSplitObjectPosition(Vector3.zero);
                     }
