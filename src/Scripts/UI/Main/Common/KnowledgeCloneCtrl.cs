@@ -82,12 +82,12 @@ public class CustomKnowledgeClone_Ctrl: HelloComponentCtrl
             {
                 _KnowledgeCloneBG.enabled = true;
                 _Knowledge.color = _Hightlight;
-                var db = HelloResource.Ins.LoadDZ();
-                db.gameObject.SetActive(true);
-                db.transform.SetParent(HelloModel.Ins.ModelRoot, false);
-                db.transform.localPosition = new Vector3(_Mark._PosX, _Mark._PosY, _Mark._PosZ);
-                db.transform.localScale = Vector3.one * 0.7f;
-                db.transform.localEulerAngles = new Vector3(_Mark._DirX, _Mark._DirY, _Mark._DirZ);
+                var dz = HelloResource.Ins.LoadDZ();
+                dz.gameObject.SetActive(true);
+                dz.transform.SetParent(HelloModel.Ins.ModelRoot, false);
+                dz.transform.localPosition = new Vector3(_Mark._PosX, _Mark._PosY, _Mark._PosZ);
+                dz.transform.localScale = Vector3.one * 0.7f;
+                dz.transform.localEulerAngles = new Vector3(_Mark._DirX, _Mark._DirY, _Mark._DirZ);
                 AdjustPosition();
 
                 HelloEventSystem.Broadcast(new EventShowZoneBar() { type = 1, name = _Name, mark = _Mark });
