@@ -14,7 +14,7 @@ public class ImageZone : MonoBehaviour, IEndDragHandler, IBeginDragHandler
     public float _MoveTime = 0.5f;
 
     //图片
-    Texture2D[] Textures = new Texture2D[5];
+    Texture2D[] Textures = new Texture2D[_MaxNum];
     RectTransform _Self;
     Vector2 _StartPos;
     ScrollRect _ScrollRect;
@@ -64,8 +64,8 @@ public class ImageZone : MonoBehaviour, IEndDragHandler, IBeginDragHandler
     }
     IEnumerator LoadIcon(string bookUri)
     {
-        Textures = new Texture2D[5];
-        for (int i = 0; i < 5; i++)
+        Textures = new Texture2D[_MaxNum];
+        for (int i = 0; i < _MaxNum; i++)
         {
             System.Uri uri;
             uri = new System.Uri(TSingleton<AuthenticationA>.Ins.CalculateAuthA(bookUri + (i + 1).ToString() + ".jpg", AuthenticationAUrlType.HttpGet));
@@ -84,7 +84,7 @@ public class ImageZone : MonoBehaviour, IEndDragHandler, IBeginDragHandler
     }
     void SetBookDetailsImgShow()
     {
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < _MaxNum; i++)
         {
             if (Textures[i] != null)
             {
@@ -105,9 +105,9 @@ public class ImageZone : MonoBehaviour, IEndDragHandler, IBeginDragHandler
     public void OnClickNext()
     {
         _Index++;
-        if (_Index > 4)
+        if (_Index > _MaxNum - 1)
         {
-            _Index = 4;
+            _Index = _MaxNum - 1;
         }
         SetShowImage(_Index);
         SetSpotImgsShow(_Index);
