@@ -96,11 +96,11 @@ public class HelloDirector : HelloTUnitySingleton<HelloDirector>
 
     public async Task<bool> CheckUpdate()
     {
-        var b1 = await HelloTUnitySingleton<HelloResource>.Ins.AppUpdateAsync();
-        if (!b1) return false;
+        var appOk = await HelloTUnitySingleton<HelloResource>.Ins.AppUpdateAsync();
+        if (!appOk) return false;
 
-        var b2 = await HelloTUnitySingleton<HelloResource>.Ins.UIUpdateAsync();
-        if (!b2) return false;
+        var uiOk = await HelloTUnitySingleton<HelloResource>.Ins.UIUpdateAsync();
+        if (!uiOk) return false;
 
         return true;
     }
