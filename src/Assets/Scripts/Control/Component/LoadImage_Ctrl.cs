@@ -34,9 +34,9 @@ public class LoadImage_Ctrl : HelloComponentCtrl
                 float textRatio = (float)t.width / t.height;
                 if (Ratio > textRatio)
                 {
-                    float h = 1334 * textRatio;
-                    float w = 1334;
-                    (_Image.transform as RectTransform).sizeDelta = new Vector2(h, w);
+                    float w = 1334 * textRatio;
+                    float h = 1334;
+                    (_Image.transform as RectTransform).sizeDelta = new Vector2(w, h);
                 }
                 else
                 {
@@ -61,9 +61,9 @@ public class LoadImage_Ctrl : HelloComponentCtrl
                 float textRatio = (float)t.width / t.height;
                 if (Ratio > textRatio)
                 {
-                    float h = 1334 * textRatio;
-                    float w = 1334;
-                    (_Image.transform as RectTransform).sizeDelta = new Vector2(h, w);
+                    float w = 1334 * textRatio;
+                    float h = 1334;
+                    (_Image.transform as RectTransform).sizeDelta = new Vector2(w, h);
                 }
                 else
                 {
