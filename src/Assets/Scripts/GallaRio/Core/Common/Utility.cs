@@ -29,8 +29,7 @@ public class utils
 
     public static string GetStdPath(string path)
     {
-        string str = path.Replace("\\\\", "/").Replace("\\", "/");
-        return str;
+        return path.Replace("\\\\", "/").Replace("\\", "/");
     }
 
     public static void CreatePath(string path)
