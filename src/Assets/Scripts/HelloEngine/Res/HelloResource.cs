@@ -326,9 +326,9 @@ public class HelloResource : HelloTUnitySingleton<HelloResource>
 			return;
 		}
 
-		List<ExerciseEntry> ee = ParseExercise(obj.text);
-		HelloTUnitySingleton<HelloState>.Ins.AddExercise(model, ee);
-		if (ee.Count > 0)
+		List<ExerciseEntry> exercises = ParseExercise(obj.text);
+		HelloTUnitySingleton<HelloState>.Ins.AddExercise(model, exercises);
+		if (exercises.Count > 0)
 		{
 			HelloEventSystem.Broadcast(new EventRefreshExercise() { model = model });
 			HelloEventSystem.Broadcast(new EventEnableExerciseBtn());
@@ -430,8 +430,8 @@ public class HelloResource : HelloTUnitySingleton<HelloResource>
 			return -1;
 		}
 
-		float vision = ParseAppVersionFile(tFile);
-		if (float.Parse(Application.version, CultureInfo.InvariantCulture) < vision)
+		float version = ParseAppVersionFile(tFile);
+		if (float.Parse(Application.version, CultureInfo.InvariantCulture) < version)
 		{
 			return 1;
 		}
