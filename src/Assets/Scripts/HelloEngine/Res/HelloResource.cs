@@ -118,8 +118,7 @@ public class HelloResource : HelloTUnitySingleton<HelloResource>
 				_CacheUIABs.Add(name, ab);
 			}
 
-			var loadASync = _CacheUIABs[name].LoadAssetAsync<UnityEngine.Object>("Assets/Prefab/" + name + ".prefab");
-			var obj = await loadASync;
+			var obj = await _CacheUIABs[name].LoadAssetAsync<UnityEngine.Object>("Assets/Prefab/" + name + ".prefab");
 			if (obj == null)
 			{
 				HelloDebugger.LogError("LoadAssetAsync<UnityEngine.Object>(name) ~~");
@@ -796,22 +795,20 @@ public class HelloResource : HelloTUnitySingleton<HelloResource>
 	public string GetFile(string path, string filename)
 	{
 		//热更文件
-		string file1 = HelloTUnitySingleton<HelloCommon>.Ins.GetRemoteFile(path + filename);
+		string remoteFile = HelloTUnitySingleton<HelloCommon>.Ins.GetRemoteFile(path + filename);
 		if (IsLock())
 		{
 			HelloDebugger.LogWarning("Warning: 使用本地文件(Locking) ~~");
-			string file2 = HelloTUnitySingleton<HelloCommon>.Ins.GetLocalFile(path + filename);
-			return file2;
+			return HelloTUnitySingleton<HelloCommon>.Ins.GetLocalFile(path + filename);
 		}
 
-		if (!File.Exists(file1))
+		if (!File.Exists(remoteFile))
 		{
 			HelloDebugger.LogWarning("Warning: 使用本地文件 ~~");
-			string file3 = HelloTUnitySingleton<HelloCommon>.Ins.GetLocalFile(path + filename);
-			return file3;
+			return HelloTUnitySingleton<HelloCommon>.Ins.GetLocalFile(path + filename);
 		}
 
-		return file1;
+		return remoteFile;
 	}
 
 	private bool IsLock()
