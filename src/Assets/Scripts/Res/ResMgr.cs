@@ -303,19 +303,19 @@ public class ResMgr : TSubUnitySingleton<ResMgr>
         object param = "apk";
         string apk = "student/" + _APK;
         string apkpath = Application.persistentDataPath + "/student";
-        string apofilepath = Application.persistentDataPath + "/student/" + _APK;
+        string apkfilepath = Application.persistentDataPath + "/student/" + _APK;
 
         if (!Directory.Exists(apkpath))
         {
             Directory.CreateDirectory(apkpath);
         }
 
-        if (File.Exists(apofilepath))
+        if (File.Exists(apkfilepath))
         {
-            File.Delete(apofilepath);
+            File.Delete(apkfilepath);
         }
 
-        StartCoroutine(LoadObject(apk, apofilepath,
+        StartCoroutine(LoadObject(apk, apkfilepath,
             delegate (object obj)
             {
                 Debug.Log("Download APK File~~");
@@ -762,8 +762,8 @@ public class ResMgr : TSubUnitySingleton<ResMgr>
             delegate (object obj)
             {
                 string md5 = (string)obj;
-                string byt = _ModelFiles[id]._MD5;
-                if (md5.Equals(byt))
+                string listedMd5 = _ModelFiles[id]._MD5;
+                if (md5.Equals(listedMd5))
                 {
                     action.Invoke(0);
                     return;
