@@ -603,15 +603,15 @@ public class ResMgr : TSubUnitySingleton<ResMgr>
     public void SaveVersionFile()
     {
         string path = Application.persistentDataPath + "/" + _BucketPath + "/" + _UIPath;
-        string oldfile = Application.persistentDataPath + "/" + _BucketPath + "/" + _UIPath + "/" + _UIVersionFile;
-        string newfile = Application.persistentDataPath + "/" + _BucketPath + "/" + _UIPath + "/" + _UIVersionFile + "_bak";
+        string versionfile = Application.persistentDataPath + "/" + _BucketPath + "/" + _UIPath + "/" + _UIVersionFile;
+        string bakfile = Application.persistentDataPath + "/" + _BucketPath + "/" + _UIPath + "/" + _UIVersionFile + "_bak";
 
         if (!Directory.Exists(path))
         {
             Directory.CreateDirectory(path);
         }
 
-        File.Copy(oldfile, newfile, true);
+        File.Copy(versionfile, bakfile, true);
 
         LoadUIRes();
     }
