@@ -793,8 +793,7 @@ public class ResMgr : TSubUnitySingleton<ResMgr>
 
         if (!_ModelCoroutines.ContainsKey(name))
         {
-            Coroutine temp = StartCoroutine(LoadObject(file, path, cb_begin, cb_update, cb_end, name));
-            _ModelCoroutines.Add(name, temp);
+            _ModelCoroutines.Add(name, StartCoroutine(LoadObject(file, path, cb_begin, cb_update, cb_end, name)));
         }
     }
 
