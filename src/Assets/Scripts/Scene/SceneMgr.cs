@@ -16,7 +16,7 @@ public class SceneMgr : TSubUnitySingleton<SceneMgr>
 
     // 加载更新完成回调
     private Action _Begin;
-    private Action<float> _Upadate;
+    private Action<float> _Update;
     private Action _Complete;
     private Action _End;
 
@@ -39,7 +39,7 @@ public class SceneMgr : TSubUnitySingleton<SceneMgr>
 
             // 赋值回调
             _Begin = begin;
-            _Upadate = update;
+            _Update = update;
             _Complete = complete;
             _End = end;
 
@@ -74,18 +74,18 @@ public class SceneMgr : TSubUnitySingleton<SceneMgr>
         while (!_AsyncOp.isDone)
         {
             // 更新回调
-            if (_Upadate != null)
+            if (_Update != null)
             {
                 // _AsyncOp.progress取值范围[0, 0.9f]
                 if (_AsyncOp.progress < 0.9f)
                 {
                     // 更新进度显示
-                    _Upadate(_AsyncOp.progress);
+                    _Update(_AsyncOp.progress);
                 }
                 else
                 {
                     // 进度显示为1，保证加载过程和加载进度视觉效果的一致性(加载完100%再进行场景切换)
-                    _Upadate(1);
+                    _Update(1);
                 }
 
             }
