@@ -13,19 +13,19 @@ public class HelloUpdate : HelloTUnitySingleton<HelloUpdate> {
     /// <returns></returns>
     public async Task<int> CheckAppVersionAsync() {
         /// 远程版本号
-        string afvUrl = HelloState.Ins.GetNetFile("/Student/Android/Android.Version");
+        string versionUrl = HelloState.Ins.GetNetFile("/Student/Android/Android.Version");
         /// 本地版本号存储文件
-        string avcFile = HelloUtils.Ins.GetTempFile("/Android.Version");
+        string versionFile = HelloUtils.Ins.GetTempFile("/Android.Version");
 
-        int re = await HelloUtils.Ins.DownloadFileAsync(afvUrl, avcFile);
+        int re = await HelloUtils.Ins.DownloadFileAsync(versionUrl, versionFile);
         if (re < 0) {
-            UnityEngine.Debug.Log($"网络错误，请连接后重试！url = {afvUrl}");
+            UnityEngine.Debug.Log($"网络错误，请连接后重试！url = {versionUrl}");
             return -1;
         }
 
-        string avc = HelloUtils.Ins.ParseAppVersionFile(avcFile);
-        string cvc = UnityEngine.Application.version;
-        re = HelloUtils.Ins.CompareVersion(avc, cvc);
+        string remoteVersion = HelloUtils.Ins.ParseAppVersionFile(versionFile);
+        string localVersion = UnityEngine.Application.version;
+        re = HelloUtils.Ins.CompareVersion(remoteVersion, localVersion);
 
         // 版本比较结果
         UnityEngine.Debug.Log("更新状态：" + re);
