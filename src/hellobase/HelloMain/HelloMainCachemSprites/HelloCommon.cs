@@ -270,7 +270,7 @@ public class HelloCommon : HelloTUnitySingleton<HelloCommon>
 
         var other = Thread.CurrentThread.ManagedThreadId;
 
-        var oldmd5 = HelloSafety.CalcFileMD5(file);
+        var fileMd5 = HelloSafety.CalcFileMD5(file);
 
         await new HelloWaitForUpdate();
 
@@ -283,7 +283,7 @@ public class HelloCommon : HelloTUnitySingleton<HelloCommon>
         {
             action(1);
         }
-        return oldmd5.ToUpper().Equals(md5.ToUpper());
+        return fileMd5.ToUpper().Equals(md5.ToUpper());
     }
     /// <summary>
     /// 拷贝文件
