@@ -770,9 +770,9 @@ public class HelloResource : HelloTUnitySingleton<HelloResource>
 			_CurUpdateSize += _NeedUpdate[key].size;
 		}
 
-		string fromFile2 = HelloTUnitySingleton<HelloCommon>.Ins.GetTempFile("/AutoGen/UI/UI.Version");
-		string toFile2 = HelloTUnitySingleton<HelloCommon>.Ins.GetRemoteFile("/AutoGen/UI/UI.Version");
-		await HelloTUnitySingleton<HelloCommon>.Ins.CopyFile(fromFile2, toFile2, null);
+		string fromVersionFile = HelloTUnitySingleton<HelloCommon>.Ins.GetTempFile("/AutoGen/UI/UI.Version");
+		string toVersionFile = HelloTUnitySingleton<HelloCommon>.Ins.GetRemoteFile("/AutoGen/UI/UI.Version");
+		await HelloTUnitySingleton<HelloCommon>.Ins.CopyFile(fromVersionFile, toVersionFile, null);
 
 		//删除
 		File.Delete(locker);
