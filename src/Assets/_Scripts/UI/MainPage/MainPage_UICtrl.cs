@@ -20,10 +20,10 @@ public class MainPage_UICtrl : HelloPageCtrl
     {
         base.Init();
 
-        _IndexBtn = (_View["/MainPage/BG/IndexBtn"] as Transform).GetComponent<Button>();
-        _ResBtn = (_View["/MainPage/BG/ResBtn"] as Transform).GetComponent<Button>();
-        _ClassBtn = (_View["/MainPage/BG/ClassBtn"] as Transform).GetComponent<Button>();
-        _HomeBtn = (_View["/MainPage/BG/HomeBtn"] as Transform).GetComponent<Button>();
+        _IndexBtn = _View["/MainPage/BG/IndexBtn"].GetComponent<Button>();
+        _ResBtn = _View["/MainPage/BG/ResBtn"].GetComponent<Button>();
+        _ClassBtn = _View["/MainPage/BG/ClassBtn"].GetComponent<Button>();
+        _HomeBtn = _View["/MainPage/BG/HomeBtn"].GetComponent<Button>();
 
         _Page = -1;
     }
@@ -178,62 +178,62 @@ public class MainPage_UICtrl : HelloPageCtrl
         switch (index)
         {
             case 0: {
-                    (_View["/MainPage/BG/IndexBtn/Off"] as Transform).gameObject.SetActive(false);
-                    (_View["/MainPage/BG/IndexBtn/On"] as Transform).gameObject.SetActive(true);
+                    _View["/MainPage/BG/IndexBtn/Off"].gameObject.SetActive(false);
+                    _View["/MainPage/BG/IndexBtn/On"].gameObject.SetActive(true);
 
-                    (_View["/MainPage/BG/ResBtn/Off"] as Transform).gameObject.SetActive(true);
-                    (_View["/MainPage/BG/ResBtn/On"] as Transform).gameObject.SetActive(false);
+                    _View["/MainPage/BG/ResBtn/Off"].gameObject.SetActive(true);
+                    _View["/MainPage/BG/ResBtn/On"].gameObject.SetActive(false);
 
-                    (_View["/MainPage/BG/ClassBtn/Off"] as Transform).gameObject.SetActive(true);
-                    (_View["/MainPage/BG/ClassBtn/On"] as Transform).gameObject.SetActive(false);
+                    _View["/MainPage/BG/ClassBtn/Off"].gameObject.SetActive(true);
+                    _View["/MainPage/BG/ClassBtn/On"].gameObject.SetActive(false);
 
-                    (_View["/MainPage/BG/HomeBtn/Off"] as Transform).gameObject.SetActive(true);
-                    (_View["/MainPage/BG/HomeBtn/On"] as Transform).gameObject.SetActive(false);
+                    _View["/MainPage/BG/HomeBtn/Off"].gameObject.SetActive(true);
+                    _View["/MainPage/BG/HomeBtn/On"].gameObject.SetActive(false);
                 }
                 break;
 
             case 1: {
-                    (_View["/MainPage/BG/IndexBtn/Off"] as Transform).gameObject.SetActive(true);
-                    (_View["/MainPage/BG/IndexBtn/On"] as Transform).gameObject.SetActive(false);
+                    _View["/MainPage/BG/IndexBtn/Off"].gameObject.SetActive(true);
+                    _View["/MainPage/BG/IndexBtn/On"].gameObject.SetActive(false);
 
-                    (_View["/MainPage/BG/ResBtn/Off"] as Transform).gameObject.SetActive(false);
-                    (_View["/MainPage/BG/ResBtn/On"] as Transform).gameObject.SetActive(true);
+                    _View["/MainPage/BG/ResBtn/Off"].gameObject.SetActive(false);
+                    _View["/MainPage/BG/ResBtn/On"].gameObject.SetActive(true);
 
-                    (_View["/MainPage/BG/ClassBtn/Off"] as Transform).gameObject.SetActive(true);
-                    (_View["/MainPage/BG/ClassBtn/On"] as Transform).gameObject.SetActive(false);
+                    _View["/MainPage/BG/ClassBtn/Off"].gameObject.SetActive(true);
+                    _View["/MainPage/BG/ClassBtn/On"].gameObject.SetActive(false);
 
-                    (_View["/MainPage/BG/HomeBtn/Off"] as Transform).gameObject.SetActive(true);
-                    (_View["/MainPage/BG/HomeBtn/On"] as Transform).gameObject.SetActive(false);
+                    _View["/MainPage/BG/HomeBtn/Off"].gameObject.SetActive(true);
+                    _View["/MainPage/BG/HomeBtn/On"].gameObject.SetActive(false);
                 }
                 break;
 
             case 2: {
-                    (_View["/MainPage/BG/IndexBtn/Off"] as Transform).gameObject.SetActive(true);
-                    (_View["/MainPage/BG/IndexBtn/On"] as Transform).gameObject.SetActive(false);
+                    _View["/MainPage/BG/IndexBtn/Off"].gameObject.SetActive(true);
+                    _View["/MainPage/BG/IndexBtn/On"].gameObject.SetActive(false);
 
-                    (_View["/MainPage/BG/ResBtn/Off"] as Transform).gameObject.SetActive(true);
-                    (_View["/MainPage/BG/ResBtn/On"] as Transform).gameObject.SetActive(false);
+                    _View["/MainPage/BG/ResBtn/Off"].gameObject.SetActive(true);
+                    _View["/MainPage/BG/ResBtn/On"].gameObject.SetActive(false);
 
-                    (_View["/MainPage/BG/ClassBtn/Off"] as Transform).gameObject.SetActive(false);
-                    (_View["/MainPage/BG/ClassBtn/On"] as Transform).gameObject.SetActive(true);
+                    _View["/MainPage/BG/ClassBtn/Off"].gameObject.SetActive(false);
+                    _View["/MainPage/BG/ClassBtn/On"].gameObject.SetActive(true);
 
-                    (_View["/MainPage/BG/HomeBtn/Off"] as Transform).gameObject.SetActive(true);
-                    (_View["/MainPage/BG/HomeBtn/On"] as Transform).gameObject.SetActive(false);
+                    _View["/MainPage/BG/HomeBtn/Off"].gameObject.SetActive(true);
+                    _View["/MainPage/BG/HomeBtn/On"].gameObject.SetActive(false);
                 }
                 break;
 
             case 3: {
-                    (_View["/MainPage/BG/IndexBtn/Off"] as Transform).gameObject.SetActive(true);
-                    (_View["/MainPage/BG/IndexBtn/On"] as Transform).gameObject.SetActive(false);
+                    _View["/MainPage/BG/IndexBtn/Off"].gameObject.SetActive(true);
+                    _View["/MainPage/BG/IndexBtn/On"].gameObject.SetActive(false);
 
-                    (_View["/MainPage/BG/ResBtn/Off"] as Transform).gameObject.SetActive(true);
-                    (_View["/MainPage/BG/ResBtn/On"] as Transform).gameObject.SetActive(false);
+                    _View["/MainPage/BG/ResBtn/Off"].gameObject.SetActive(true);
+                    _View["/MainPage/BG/ResBtn/On"].gameObject.SetActive(false);
 
-                    (_View["/MainPage/BG/ClassBtn/Off"] as Transform).gameObject.SetActive(true);
-                    (_View["/MainPage/BG/ClassBtn/On"] as Transform).gameObject.SetActive(false);
+                    _View["/MainPage/BG/ClassBtn/Off"].gameObject.SetActive(true);
+                    _View["/MainPage/BG/ClassBtn/On"].gameObject.SetActive(false);
 
-                    (_View["/MainPage/BG/HomeBtn/Off"] as Transform).gameObject.SetActive(false);
-                    (_View["/MainPage/BG/HomeBtn/On"] as Transform).gameObject.SetActive(true);
+                    _View["/MainPage/BG/HomeBtn/Off"].gameObject.SetActive(false);
+                    _View["/MainPage/BG/HomeBtn/On"].gameObject.SetActive(true);
                 }
                 break;
         }

@@ -57,27 +57,27 @@ public class MessagePage_UICtrl : HelloPageCtrl
         _CanvasGroup.interactable = true;
         _CanvasGroup.blocksRaycasts = true;
 
-        _Message = (_View["/MessagePage/Message"] as Transform).gameObject;
+        _Message = _View["/MessagePage/Message"].gameObject;
         _Message.SetActive(false);
 
-        _TopInfo = (_View["/MessagePage/Message/TopInfo"] as Transform).gameObject;
+        _TopInfo = _View["/MessagePage/Message/TopInfo"].gameObject;
         _TopInfo.SetActive(false);
-        _TopInfoTitle = (_View["/MessagePage/Message/TopInfo/Info"] as Transform).GetComponent<Text>();
+        _TopInfoTitle = _View["/MessagePage/Message/TopInfo/Info"].GetComponent<Text>();
 
-        _TopWarning = (_View["/MessagePage/Message/TopWarning"] as Transform).gameObject;
+        _TopWarning = _View["/MessagePage/Message/TopWarning"].gameObject;
         _TopWarning.SetActive(false);
-        _TopWarningTitle = (_View["/MessagePage/Message/TopWarning/Info"] as Transform).GetComponent<Text>();
+        _TopWarningTitle = _View["/MessagePage/Message/TopWarning/Info"].GetComponent<Text>();
 
-        _TopError = (_View["/MessagePage/Message/TopError"] as Transform).gameObject;
+        _TopError = _View["/MessagePage/Message/TopError"].gameObject;
         _TopError.SetActive(false);
-        _TopErrorTitle = (_View["/MessagePage/Message/TopError/Info"] as Transform).GetComponent<Text>();
+        _TopErrorTitle = _View["/MessagePage/Message/TopError/Info"].GetComponent<Text>();
 
-        _Content = (_View["/MessagePage/Message/Content"] as Transform).GetComponent<Text>();
+        _Content = _View["/MessagePage/Message/Content"].GetComponent<Text>();
 
 
-        _Loading = (_View["/MessagePage/Loading"] as Transform).gameObject;
+        _Loading = _View["/MessagePage/Loading"].gameObject;
         _Loading.SetActive(false);
-        _LoadingIcon = (_View["/MessagePage/Loading/Icon"] as Transform).gameObject;
+        _LoadingIcon = _View["/MessagePage/Loading/Icon"].gameObject;
 
         // init icon
         Waiting_Ctrl waiting = _LoadingIcon.AddComponent<Waiting_Ctrl>();
