@@ -286,7 +286,7 @@ public class XWebsocket : TSubUnitySingleton<XWebsocket>
                 _Event.Enqueue(XWebsocketEvent._SendFailed.ToString());
             }
 
-            EventSystemType.Broadcast<EventOnMessage>(new EventOnMessage { _Content = "网络已断开", _Level = 1 });
+            EventSystemType.Broadcast<EventOnMessage>(new EventOnMessage { _Content = "网络已断开", _Level = (int)EventOnMessage.Level.Warning });
 
             return;
         }

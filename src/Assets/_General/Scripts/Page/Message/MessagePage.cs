@@ -25,16 +25,16 @@ public class MessagePage : _BasePage
 
     private void OnDisconnect(string desc)
     {
-        AddMessage("网络已断开", 1);
+        AddMessage("网络已断开", (int)EventOnMessage.Level.Warning);
     }
 
     private void OnConnecting(string desc)
     {
-        AddMessage("正在连接中...", 1);
+        AddMessage("正在连接中...", (int)EventOnMessage.Level.Warning);
     }
     private void OnReconnect(string desc)
     {
-        AddMessage("网络已连接", 1);
+        AddMessage("网络已连接", (int)EventOnMessage.Level.Warning);
     }
     #endregion
 
