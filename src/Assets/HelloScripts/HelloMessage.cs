@@ -59,14 +59,14 @@ public class HelloMessage : HelloTUnitySingleton<HelloMessage>
         HelloTUnitySingleton<HelloWebsocket>.Ins.SendMsg(jd);
     }
 
-    public void SendMsg20010(string shcool, string major, string no, string name)
+    public void SendMsg20010(string school, string major, string no, string name)
     {
         HelloDebugger.Log("----------------------------------------- SendMsg20010 认证");
         JsonData jd = new JsonData();
         jd["code"] = 20010;
         jd["data"] = new JsonData();
         jd["data"].SetJsonType(JsonType.Object);
-        jd["data"]["school"] = shcool;
+        jd["data"]["school"] = school;
         jd["data"]["workerId"] = no;
         jd["data"]["nickname"] = name;
         HelloTUnitySingleton<HelloWebsocket>.Ins.SendMsg(jd);
@@ -279,15 +279,15 @@ public class HelloMessage : HelloTUnitySingleton<HelloMessage>
         jd["data"]["result"].SetJsonType(JsonType.Array);
         for (int i = 0; i < tasklist.Count; i++)
         {
-            JsonData jd1 = new JsonData();
-            jd1["id"] = tasklist[i].id;
-            jd1["answer"] = "";
+            JsonData result = new JsonData();
+            result["id"] = tasklist[i].id;
+            result["answer"] = "";
            
             foreach (var item in tasklist[i].curAnswer)
             {
-                jd1["answer"] += item;
+                result["answer"] += item;
             }
-            jd["data"]["result"].Add(jd1);
+            jd["data"]["result"].Add(result);
         }
         HelloTUnitySingleton<HelloWebsocket>.Ins.SendMsg(jd);
     }
