@@ -186,7 +186,7 @@ public class PageClone_Ctrl : HelloComponentCtrl
             int count = _Page._PictureInfolist.Count;
             for (int i = 0; i < count; i++)
             {
-                PictureInfoClass pif = _Page._PictureInfolist[i];
+                PictureInfoClass picture = _Page._PictureInfolist[i];
                 GameObject go = HelloTUnitySingleton<HelloCache>.Ins.PopCache("_Image2DClone");
                 if (go == null)
                 {
@@ -195,14 +195,14 @@ public class PageClone_Ctrl : HelloComponentCtrl
                     go.gameObject.SetActive(true);
                     go.transform.SetParent(_BG.transform, false);
                     go.transform.localScale = Vector3.one;
-                    RectTransform tReact = go.transform as RectTransform;
+                    RectTransform rect = go.transform as RectTransform;
                     float h = _Ratio == 0 ? 422 : 563;
-                    tReact.localPosition = new Vector3(pif._PosXpro * 750, pif._PosYpro * h);
-                    tReact.sizeDelta = new Vector3(pif._Widthpro * 750, pif._Heightpro * h);
+                    rect.localPosition = new Vector3(picture._PosXpro * 750, picture._PosYpro * h);
+                    rect.sizeDelta = new Vector3(picture._Widthpro * 750, picture._Heightpro * h);
 
-                    Image2DClone_Ctrl pic = go.AddComponent<Image2DClone_Ctrl>();
-                    pic.Init();
-                    pic.SetInfo(_Page._PictureInfolist, i);
+                    Image2DClone_Ctrl ctrl = go.AddComponent<Image2DClone_Ctrl>();
+                    ctrl.Init();
+                    ctrl.SetInfo(_Page._PictureInfolist, i);
                 }
                 else
                 {
@@ -210,13 +210,13 @@ public class PageClone_Ctrl : HelloComponentCtrl
                     go.gameObject.SetActive(true);
                     go.transform.SetParent(_BG.transform, false);
                     go.transform.localScale = Vector3.one;
-                    RectTransform tReact = go.transform as RectTransform;
+                    RectTransform rect = go.transform as RectTransform;
                     float h = _Ratio == 0 ? 422 : 563;
-                    tReact.localPosition = new Vector3(pif._PosXpro * 750, pif._PosYpro * h);
-                    tReact.sizeDelta = new Vector3(pif._Widthpro * 750, pif._Heightpro * h);
+                    rect.localPosition = new Vector3(picture._PosXpro * 750, picture._PosYpro * h);
+                    rect.sizeDelta = new Vector3(picture._Widthpro * 750, picture._Heightpro * h);
 
-                    Image2DClone_Ctrl pic = go.GetComponent<Image2DClone_Ctrl>();
-                    pic.SetInfo(_Page._PictureInfolist, i);
+                    Image2DClone_Ctrl ctrl = go.GetComponent<Image2DClone_Ctrl>();
+                    ctrl.SetInfo(_Page._PictureInfolist, i);
                 }
             }
         }
@@ -226,7 +226,7 @@ public class PageClone_Ctrl : HelloComponentCtrl
             int count = _Page._ViedoInfolist.Count;
             for (int i = 0; i < count; i++)
             {
-                ViedoInfoClass pif = _Page._ViedoInfolist[i];
+                ViedoInfoClass video = _Page._ViedoInfolist[i];
                 GameObject go = HelloTUnitySingleton<HelloCache>.Ins.PopCache("_Video2DClone");
                 if (go == null)
                 {
@@ -235,14 +235,14 @@ public class PageClone_Ctrl : HelloComponentCtrl
                     go.gameObject.SetActive(true);
                     go.transform.SetParent(_BG.transform, false);
                     go.transform.localScale = Vector3.one;
-                    RectTransform tReact = go.transform as RectTransform;
+                    RectTransform rect = go.transform as RectTransform;
                     float h = _Ratio == 0 ? 422 : 563;
-                    tReact.localPosition = new Vector3(pif._PosXpro * 750, pif._PosYpro * h);
-                    tReact.sizeDelta = new Vector3(pif._Widthpro * 750, pif._Heightpro * h);
+                    rect.localPosition = new Vector3(video._PosXpro * 750, video._PosYpro * h);
+                    rect.sizeDelta = new Vector3(video._Widthpro * 750, video._Heightpro * h);
 
-                    Video2DClone_Ctrl pic = go.AddComponent<Video2DClone_Ctrl>();
-                    pic.Init();
-                    pic.SetInfo(pif._Url);
+                    Video2DClone_Ctrl ctrl = go.AddComponent<Video2DClone_Ctrl>();
+                    ctrl.Init();
+                    ctrl.SetInfo(video._Url);
                 }
                 else
                 {
@@ -250,19 +250,19 @@ public class PageClone_Ctrl : HelloComponentCtrl
                     go.gameObject.SetActive(true);
                     go.transform.SetParent(_BG.transform, false);
                     go.transform.localScale = Vector3.one;
-                    RectTransform tReact = go.transform as RectTransform;
+                    RectTransform rect = go.transform as RectTransform;
                     float h = _Ratio == 0 ? 422 : 563;
-                    tReact.localPosition = new Vector3(pif._PosXpro * 750, pif._PosYpro * h);
-                    tReact.sizeDelta = new Vector3(pif._Widthpro * 750, pif._Heightpro * h);
+                    rect.localPosition = new Vector3(video._PosXpro * 750, video._PosYpro * h);
+                    rect.sizeDelta = new Vector3(video._Widthpro * 750, video._Heightpro * h);
 
-                    Video2DClone_Ctrl pic = go.GetComponent<Video2DClone_Ctrl>();
-                    pic.SetInfo(pif._Url);
+                    Video2DClone_Ctrl ctrl = go.GetComponent<Video2DClone_Ctrl>();
+                    ctrl.SetInfo(video._Url);
                 }
             }
         }
 
         //文本
-        foreach (var pif in _Page._TextInfolist)
+        foreach (var text in _Page._TextInfolist)
         {
             GameObject go = HelloTUnitySingleton<HelloCache>.Ins.PopCache("_Text2DClone");
             if (go == null)
@@ -272,14 +272,14 @@ public class PageClone_Ctrl : HelloComponentCtrl
                 go.gameObject.SetActive(true);
                 go.transform.SetParent(_BG.transform, false);
                 go.transform.localScale = Vector3.one;
-                RectTransform tReact = go.transform as RectTransform;
+                RectTransform rect = go.transform as RectTransform;
                 float h = _Ratio == 0 ? 422 : 563;
-                    tReact.localPosition = new Vector3(pif._PosXpro * 750, pif._PosYpro * h);
-                tReact.sizeDelta = new Vector3(pif._Widthpro * 750, pif._Heightpro * h);
+                    rect.localPosition = new Vector3(text._PosXpro * 750, text._PosYpro * h);
+                rect.sizeDelta = new Vector3(text._Widthpro * 750, text._Heightpro * h);
 
-                Text2DClone_Ctrl tt = go.AddComponent<Text2DClone_Ctrl>();
-                tt.Init();
-                tt.SetInfo(pif);
+                Text2DClone_Ctrl ctrl = go.AddComponent<Text2DClone_Ctrl>();
+                ctrl.Init();
+                ctrl.SetInfo(text);
             }
             else
             {
@@ -287,13 +287,13 @@ public class PageClone_Ctrl : HelloComponentCtrl
                 go.gameObject.SetActive(true);
                 go.transform.SetParent(_BG.transform, false);
                 go.transform.localScale = Vector3.one;
-                RectTransform tReact = go.transform as RectTransform;
+                RectTransform rect = go.transform as RectTransform;
                 float h = _Ratio == 0 ? 422 : 563;
-                    tReact.localPosition = new Vector3(pif._PosXpro * 750, pif._PosYpro * h);
-                tReact.sizeDelta = new Vector3(pif._Widthpro * 750, pif._Heightpro * h);
+                    rect.localPosition = new Vector3(text._PosXpro * 750, text._PosYpro * h);
+                rect.sizeDelta = new Vector3(text._Widthpro * 750, text._Heightpro * h);
 
-                Text2DClone_Ctrl tt = go.GetComponent<Text2DClone_Ctrl>();
-                tt.SetInfo(pif);
+                Text2DClone_Ctrl ctrl = go.GetComponent<Text2DClone_Ctrl>();
+                ctrl.SetInfo(text);
             }
         }
     }
