@@ -64,9 +64,9 @@ public class HelpDetailPage_UICtrl : HelloPageCtrl
     {
         for (int i = _Content.childCount - 1; i >= 0; i--)
         {
-            Transform transform = _Content.GetChild(i);
-            transform.GetComponent<ImgClone_Ctrl>().ClearInfo();
-            HelloTUnitySingleton<HelloCache>.Ins.PushCache("_ImgClone", transform.gameObject);
+            Transform child = _Content.GetChild(i);
+            child.GetComponent<ImgClone_Ctrl>().ClearInfo();
+            HelloTUnitySingleton<HelloCache>.Ins.PushCache("_ImgClone", child.gameObject);
         }
         HelpConfigData helpConfigData = await HelloDBManager.GetDataAsync<HelpConfigData>(HelloTUnitySingleton<HelloState>.Ins.HelpPageKey);
         _Title.text = helpConfigData.cate;
@@ -110,9 +110,9 @@ public class HelpDetailPage_UICtrl : HelloPageCtrl
     {
         for (int i = _Content.childCount - 1; i >= 0; i--)
         {
-            Transform transform = _Content.GetChild(i);
-            transform.GetComponent<ImgClone_Ctrl>().ClearInfo();
-            HelloTUnitySingleton<HelloCache>.Ins.PushCache("_ImgClone", transform.gameObject);
+            Transform child = _Content.GetChild(i);
+            child.GetComponent<ImgClone_Ctrl>().ClearInfo();
+            HelloTUnitySingleton<HelloCache>.Ins.PushCache("_ImgClone", child.gameObject);
         }
     }
 }

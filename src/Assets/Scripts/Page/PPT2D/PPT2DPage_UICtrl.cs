@@ -143,14 +143,14 @@ public class PPT2DPage_UICtrl : HelloPageCtrl
     {
         for (int i = _PageRoot.childCount - 1; i >= 0; i--)
         {
-            Transform childtemp = _PageRoot.GetChild(i);
-            if (childtemp.name.Equals("PageClone"))
+            Transform child = _PageRoot.GetChild(i);
+            if (child.name.Equals("PageClone"))
             {
-                HelloTUnitySingleton<HelloCache>.Ins.PushCache("_PageClone", childtemp.gameObject);
+                HelloTUnitySingleton<HelloCache>.Ins.PushCache("_PageClone", child.gameObject);
             }
-            else if (childtemp.name.Equals("BottomClone"))
+            else if (child.name.Equals("BottomClone"))
             {
-                HelloTUnitySingleton<HelloCache>.Ins.PushCache("_BottomClone", childtemp.gameObject);
+                HelloTUnitySingleton<HelloCache>.Ins.PushCache("_BottomClone", child.gameObject);
             }
         }
 
