@@ -56,9 +56,9 @@ public class GraphBezierArrow : MaskableGraphic
 
         float _Len = (_End - _Start).magnitude;
         Vector3 _Forward = (_End - _Start).normalized;
-        Vector3 _Hard = Vector3.Cross(_Forward.normalized, Vector3.forward).normalized;
-        Vector3 _C1Pos = _Start + _Forward * _Len * _ControlPointDelta - _Hard * _Len * _ControlPointDelta;
-        Vector3 _C2Pos = _End - _Forward * _Len * _ControlPointDelta + _Hard * _Len * _ControlPointDelta;
+        Vector3 _Normal = Vector3.Cross(_Forward.normalized, Vector3.forward).normalized;
+        Vector3 _C1Pos = _Start + _Forward * _Len * _ControlPointDelta - _Normal * _Len * _ControlPointDelta;
+        Vector3 _C2Pos = _End - _Forward * _Len * _ControlPointDelta + _Normal * _Len * _ControlPointDelta;
         (_C1.transform as RectTransform).anchoredPosition3D = _C1Pos;
         (_C2.transform as RectTransform).anchoredPosition3D = _C2Pos;
 
@@ -71,11 +71,11 @@ public class GraphBezierArrow : MaskableGraphic
                 3 * _C2Pos * t * t * (1 - t) + _End * t * t * t;
 
             Vector3 _CurForward = (_Cur - _PreSeg).normalized;
-            Vector3 _CurHard = Vector3.Cross(_CurForward.normalized, Vector3.forward).normalized;
-            Vector3 _B = _PreSeg + _CurHard * _LineWidth;
-            Vector3 _A = _PreSeg - _CurHard * _LineWidth;
-            Vector3 _D = _Cur - _CurHard * _LineWidth;
-            Vector3 _C = _Cur + _CurHard * _LineWidth;
+            Vector3 _CurNormal = Vector3.Cross(_CurForward.normalized, Vector3.forward).normalized;
+            Vector3 _B = _PreSeg + _CurNormal * _LineWidth;
+            Vector3 _A = _PreSeg - _CurNormal * _LineWidth;
+            Vector3 _D = _Cur - _CurNormal * _LineWidth;
+            Vector3 _C = _Cur + _CurNormal * _LineWidth;
             List<UIVertex> _ABCD = new List<UIVertex>()
             {
                 new UIVertex(){position = _B,color = color},
@@ -92,13 +92,13 @@ public class GraphBezierArrow : MaskableGraphic
                 if ((_End - _PreSeg).magnitude > _ArrowLen)
                 {
                     Vector3 _N = (_End - _PreSeg).normalized;
-                    Vector3 _LastLen = _End - _N * _ArrowLen;
-                    Vector3 _LastForward = (_LastLen - _PreSeg).normalized;
-                    Vector3 _LastHard = Vector3.Cross(_LastForward.normalized, Vector3.forward).normalized;
-                    Vector3 _LB = _PreSeg + _LastHard * _LineWidth;
-                    Vector3 _LA = _PreSeg - _LastHard * _LineWidth;
-                    Vector3 _LD = _LastLen - _LastHard * _LineWidth;
-                    Vector3 _LC = _LastLen + _LastHard * _LineWidth;
+                    Vector3 _LastEnd = _End - _N * _ArrowLen;
+                    Vector3 _LastForward = (_LastEnd - _PreSeg).normalized;
+                    Vector3 _LastNormal = Vector3.Cross(_LastForward.normalized, Vector3.forward).normalized;
+                    Vector3 _LB = _PreSeg + _LastNormal * _LineWidth;
+                    Vector3 _LA = _PreSeg - _LastNormal * _LineWidth;
+                    Vector3 _LD = _LastEnd - _LastNormal * _LineWidth;
+                    Vector3 _LC = _LastEnd + _LastNormal * _LineWidth;
                     List<UIVertex> _LastABCD = new List<UIVertex>()
                     {
                         new UIVertex(){position = _LB,color = color},
@@ -114,10 +114,10 @@ public class GraphBezierArrow : MaskableGraphic
         }
         //添加箭头
         Vector3 _ArrowForward = (_End - _PreSeg).normalized;
-        Vector3 _LastHard2 = Vector3.Cross(_ArrowForward.normalized, Vector3.forward).normalized;
+        Vector3 _ArrowNormal = Vector3.Cross(_ArrowForward.normalized, Vector3.forward).normalized;
         Vector3 _ArrowMid = _End - _ArrowForward * _ArrowLen;
-        Vector2 _ArrowA = _ArrowMid + _LastHard2 * _ArrowWidth;
-        Vector2 _ArrowB = _ArrowMid - _LastHard2 * _ArrowWidth;
+        Vector2 _ArrowA = _ArrowMid + _ArrowNormal * _ArrowWidth;
+        Vector2 _ArrowB = _ArrowMid - _ArrowNormal * _ArrowWidth;
         List<UIVertex> _LastArrow = new List<UIVertex>()
                     {
                         new UIVertex(){position = _ArrowA,color = color},
@@ -144,7 +144,7 @@ public class GraphBezierArrow : MaskableGraphic
 
         float _Len = (_End - _Start).magnitude;
         Vector3 _Forward = (_End - _Start).normalized;
-        Vector3 _Hard = Vector3.Cross(_Forward.normalized, Vector3.forward).normalized;
+        Vector3 _Normal = Vector3.Cross(_Forward.normalized, Vector3.forward).normalized;
         Vector3 _C1Pos = _C1.transform.GetComponent<RectTransform>().anchoredPosition3D;
         Vector3 _C2Pos = _C2.transform.GetComponent<RectTransform>().anchoredPosition3D;
 
@@ -156,11 +156,11 @@ public class GraphBezierArrow : MaskableGraphic
                 3 * _C2Pos * t * t * (1 - t) + _End * t * t * t;
 
             Vector3 _CurForward = (_Cur - _PreSeg).normalized;
-            Vector3 _CurHard = Vector3.Cross(_CurForward.normalized, Vector3.forward).normalized;
-            Vector3 _B = _PreSeg + _CurHard * _LineWidth;
-            Vector3 _A = _PreSeg - _CurHard * _LineWidth;
-            Vector3 _D = _Cur - _CurHard * _LineWidth;
-            Vector3 _C = _Cur + _CurHard * _LineWidth;
+            Vector3 _CurNormal = Vector3.Cross(_CurForward.normalized, Vector3.forward).normalized;
+            Vector3 _B = _PreSeg + _CurNormal * _LineWidth;
+            Vector3 _A = _PreSeg - _CurNormal * _LineWidth;
+            Vector3 _D = _Cur - _CurNormal * _LineWidth;
+            Vector3 _C = _Cur + _CurNormal * _LineWidth;
             List<UIVertex> _ABCD = new List<UIVertex>()
             {
                 new UIVertex(){position = _B,color = color},
@@ -177,13 +177,13 @@ public class GraphBezierArrow : MaskableGraphic
                 if ((_End - _PreSeg).magnitude > _ArrowLen)
                 {
                     Vector3 _N = (_End - _PreSeg).normalized;
-                    Vector3 _LastLen = _End - _N * _ArrowLen;
-                    Vector3 _LastForward = (_LastLen - _PreSeg).normalized;
-                    Vector3 _LastHard = Vector3.Cross(_LastForward.normalized, Vector3.forward).normalized;
-                    Vector3 _LB = _PreSeg + _LastHard * _LineWidth;
-                    Vector3 _LA = _PreSeg - _LastHard * _LineWidth;
-                    Vector3 _LD = _LastLen - _LastHard * _LineWidth;
-                    Vector3 _LC = _LastLen + _LastHard * _LineWidth;
+                    Vector3 _LastEnd = _End - _N * _ArrowLen;
+                    Vector3 _LastForward = (_LastEnd - _PreSeg).normalized;
+                    Vector3 _LastNormal = Vector3.Cross(_LastForward.normalized, Vector3.forward).normalized;
+                    Vector3 _LB = _PreSeg + _LastNormal * _LineWidth;
+                    Vector3 _LA = _PreSeg - _LastNormal * _LineWidth;
+                    Vector3 _LD = _LastEnd - _LastNormal * _LineWidth;
+                    Vector3 _LC = _LastEnd + _LastNormal * _LineWidth;
                     List<UIVertex> _LastABCD = new List<UIVertex>()
                     {
                         new UIVertex(){position = _LB,color = color},
@@ -199,10 +199,10 @@ public class GraphBezierArrow : MaskableGraphic
         }
         //添加箭头
         Vector3 _ArrowForward = (_End - _PreSeg).normalized;
-        Vector3 _LastHard2 = Vector3.Cross(_ArrowForward.normalized, Vector3.forward).normalized;
+        Vector3 _ArrowNormal = Vector3.Cross(_ArrowForward.normalized, Vector3.forward).normalized;
         Vector3 _ArrowMid = _End - _ArrowForward * _ArrowLen;
-        Vector2 _ArrowA = _ArrowMid + _LastHard2 * _ArrowWidth;
-        Vector2 _ArrowB = _ArrowMid - _LastHard2 * _ArrowWidth;
+        Vector2 _ArrowA = _ArrowMid + _ArrowNormal * _ArrowWidth;
+        Vector2 _ArrowB = _ArrowMid - _ArrowNormal * _ArrowWidth;
         List<UIVertex> _LastArrow = new List<UIVertex>()
                     {
                         new UIVertex(){position = _ArrowA,color = color},

@@ -54,9 +54,9 @@ public class GraphDotBezier : MaskableGraphic
 
         float _Len = (_End - _Start).magnitude;
         Vector3 _Forward = (_End - _Start).normalized;
-        Vector3 _Hard = Vector3.Cross(_Forward.normalized, Vector3.forward).normalized;
-        Vector3 _C1Pos = _Start + _Forward * _Len * _ControlPointDelta - _Hard * _Len * _ControlPointDelta;
-        Vector3 _C2Pos = _End - _Forward * _Len * _ControlPointDelta + _Hard * _Len * _ControlPointDelta;
+        Vector3 _Normal = Vector3.Cross(_Forward.normalized, Vector3.forward).normalized;
+        Vector3 _C1Pos = _Start + _Forward * _Len * _ControlPointDelta - _Normal * _Len * _ControlPointDelta;
+        Vector3 _C2Pos = _End - _Forward * _Len * _ControlPointDelta + _Normal * _Len * _ControlPointDelta;
         (_C1.transform as RectTransform).anchoredPosition3D = _C1Pos;
         (_C2.transform as RectTransform).anchoredPosition3D = _C2Pos;
 
@@ -70,11 +70,11 @@ public class GraphDotBezier : MaskableGraphic
             if (i % 2 == 0) //单双画球
             {
                 Vector3 _CurForward = (_Cur - _PreSeg).normalized;
-                Vector3 _CurHard = Vector3.Cross(_CurForward.normalized, Vector3.forward).normalized;
-                Vector3 _B = _PreSeg + _CurHard * _LineWidth;
-                Vector3 _A = _PreSeg - _CurHard * _LineWidth;
-                Vector3 _D = _Cur - _CurHard * _LineWidth;
-                Vector3 _C = _Cur + _CurHard * _LineWidth;
+                Vector3 _CurNormal = Vector3.Cross(_CurForward.normalized, Vector3.forward).normalized;
+                Vector3 _B = _PreSeg + _CurNormal * _LineWidth;
+                Vector3 _A = _PreSeg - _CurNormal * _LineWidth;
+                Vector3 _D = _Cur - _CurNormal * _LineWidth;
+                Vector3 _C = _Cur + _CurNormal * _LineWidth;
                 List<UIVertex> _ABCD = new List<UIVertex>()
                 {
                     new UIVertex(){position = _B,color = color},
@@ -103,7 +103,7 @@ public class GraphDotBezier : MaskableGraphic
 
         float _Len = (_End - _Start).magnitude;
         Vector3 _Forward = (_End - _Start).normalized;
-        Vector3 _Hard = Vector3.Cross(_Forward.normalized, Vector3.forward).normalized;
+        Vector3 _Normal = Vector3.Cross(_Forward.normalized, Vector3.forward).normalized;
         Vector3 _C1Pos = _C1.transform.GetComponent<RectTransform>().anchoredPosition3D;
         Vector3 _C2Pos = _C2.transform.GetComponent<RectTransform>().anchoredPosition3D;
 
@@ -116,11 +116,11 @@ public class GraphDotBezier : MaskableGraphic
             if (i % 2 == 0) //单双画球
             {
                 Vector3 _CurForward = (_Cur - _PreSeg).normalized;
-                Vector3 _CurHard = Vector3.Cross(_CurForward.normalized, Vector3.forward).normalized;
-                Vector3 _B = _PreSeg + _CurHard * _LineWidth;
-                Vector3 _A = _PreSeg - _CurHard * _LineWidth;
-                Vector3 _D = _Cur - _CurHard * _LineWidth;
-                Vector3 _C = _Cur + _CurHard * _LineWidth;
+                Vector3 _CurNormal = Vector3.Cross(_CurForward.normalized, Vector3.forward).normalized;
+                Vector3 _B = _PreSeg + _CurNormal * _LineWidth;
+                Vector3 _A = _PreSeg - _CurNormal * _LineWidth;
+                Vector3 _D = _Cur - _CurNormal * _LineWidth;
+                Vector3 _C = _Cur + _CurNormal * _LineWidth;
                 List<UIVertex> _ABCD = new List<UIVertex>()
                 {
                     new UIVertex(){position = _B,color = color},
