@@ -29,10 +29,10 @@ public class Text2DClone_Ctrl : HelloComponentCtrl
 			_Text.alignment = TextAnchor.UpperLeft;
 		}
 	}
-	public Color ColorParse(string name)
+	public Color ColorParse(string color)
 	{
-		name = name.Replace("(", "").Replace(")", "").Replace("RGBA", "");
-		string[] split = name.Split(',');
+		color = color.Replace("(", "").Replace(")", "").Replace("RGBA", "");
+		string[] split = color.Split(',');
 		return new Color(float.Parse(split[0]), float.Parse(split[1]), float.Parse(split[2]), float.Parse(split[3]));
 	}
 }

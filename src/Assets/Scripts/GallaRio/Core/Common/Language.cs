@@ -16,9 +16,9 @@ public class LanguageMgr : TSubUnitySingleton<LanguageMgr>
     {
         base.Awake();
     }
-    public void SetLanguage(AppLanguage name)
+    public void SetLanguage(AppLanguage language)
     {
-        _Language = name;
+        _Language = language;
         _OnChange();
     }
 
