@@ -28,12 +28,12 @@ public class MainUI : MonoBehaviour
         {
             if (e._HasAnimation)
             {
-                _Buttons[2].DOKill(false);
-                _Buttons[2].DOFade(1.0f, _Duration).onComplete = () =>
+                _Buttons[ID_3D].DOKill(false);
+                _Buttons[ID_3D].DOFade(1.0f, _Duration).onComplete = () =>
                 {
-                    _ButtonsAlpha[2] = 1.0f;
+                    _ButtonsAlpha[ID_3D] = 1.0f;
 
-                    Button btn = _Buttons[2].GetComponent<Button>();
+                    Button btn = _Buttons[ID_3D].GetComponent<Button>();
                     if (btn)
                     {
                         btn.interactable = true;
@@ -45,9 +45,9 @@ public class MainUI : MonoBehaviour
         {
             if (e._HasAnimation)
             {
-                _ButtonsAlpha[2] = 1.0f;
+                _ButtonsAlpha[ID_3D] = 1.0f;
 
-                Button btn = _Buttons[2].GetComponent<Button>();
+                Button btn = _Buttons[ID_3D].GetComponent<Button>();
                 if (btn)
                 {
                     btn.interactable = true;
@@ -60,7 +60,7 @@ public class MainUI : MonoBehaviour
     {
         if (_On)
         {
-            for (int i = 1; i < 3; ++i)
+            for (int i = ID_Exercise; i < ID_EN; ++i)
             {
                 _Buttons[i].DOKill(false);
                 _Buttons[i].DOFade(0.5f, _Duration);
@@ -81,7 +81,7 @@ public class MainUI : MonoBehaviour
         }
         else
         {
-            for (int i = 1; i < 3; ++i)
+            for (int i = ID_Exercise; i < ID_EN; ++i)
             {
                 _Buttons[i].DOKill(false);
                 _Buttons[i].DOFade(0.0f, _Duration);
@@ -108,11 +108,11 @@ public class MainUI : MonoBehaviour
         {
             if (e._AR)
             {
-                _Buttons[0].DOKill(false);
-                _Buttons[0].DOFade(1.0f, _Duration).onComplete = () =>
+                _Buttons[ID_Record].DOKill(false);
+                _Buttons[ID_Record].DOFade(1.0f, _Duration).onComplete = () =>
                 {
-                    _ButtonsAlpha[0] = 1.0f;
-                    Button btnAttention = _Buttons[0].GetComponent<Button>();
+                    _ButtonsAlpha[ID_Record] = 1.0f;
+                    Button btnAttention = _Buttons[ID_Record].GetComponent<Button>();
                     if (btnAttention)
                     {
                         btnAttention.interactable = true;
@@ -121,17 +121,17 @@ public class MainUI : MonoBehaviour
             }
             else
             {
-                _Buttons[0].DOKill(false);
-                _Buttons[0].DOFade(0.5f, _Duration);
-                _ButtonsAlpha[0] = 0.5f;
+                _Buttons[ID_Record].DOKill(false);
+                _Buttons[ID_Record].DOFade(0.5f, _Duration);
+                _ButtonsAlpha[ID_Record] = 0.5f;
 
-                Button btn = _Buttons[0].GetComponent<Button>();
+                Button btn = _Buttons[ID_Record].GetComponent<Button>();
                 if (btn)
                 {
                     btn.interactable = false;
                 }
 
-                MainSubBtn msbBtn = _Buttons[0].gameObject.GetComponent<MainSubBtn>();
+                MainSubBtn msbBtn = _Buttons[ID_Record].gameObject.GetComponent<MainSubBtn>();
                 if (msbBtn)
                 {
                     msbBtn.Cancel();
@@ -142,9 +142,9 @@ public class MainUI : MonoBehaviour
         {
             if (e._AR)
             {
-                _ButtonsAlpha[0] = 1.0f;
+                _ButtonsAlpha[ID_Record] = 1.0f;
 
-                Button btn = _Buttons[0].GetComponent<Button>();
+                Button btn = _Buttons[ID_Record].GetComponent<Button>();
                 if (btn)
                 {
                     btn.interactable = true;
@@ -152,15 +152,15 @@ public class MainUI : MonoBehaviour
             }
             else
             {
-                _ButtonsAlpha[0] = 0.5f;
+                _ButtonsAlpha[ID_Record] = 0.5f;
 
-                Button btn = _Buttons[0].GetComponent<Button>();
+                Button btn = _Buttons[ID_Record].GetComponent<Button>();
                 if (btn)
                 {
                     btn.interactable = false;
                 }
 
-                MainSubBtn msbBtn = _Buttons[0].gameObject.GetComponent<MainSubBtn>();
+                MainSubBtn msbBtn = _Buttons[ID_Record].gameObject.GetComponent<MainSubBtn>();
                 if (msbBtn)
                 {
                     msbBtn.Cancel();
@@ -171,7 +171,7 @@ public class MainUI : MonoBehaviour
 
     private void OnEventHideRecordPanel(EventHideRecordPanel e)
     {
-        MainSubBtn msbBtn = _Buttons[0].gameObject.GetComponent<MainSubBtn>();
+        MainSubBtn msbBtn = _Buttons[ID_Record].gameObject.GetComponent<MainSubBtn>();
         if (msbBtn)
         {
             msbBtn.Cancel();
@@ -189,12 +189,12 @@ public class MainUI : MonoBehaviour
             {
                 if (_On)
                 {
-                    _Buttons[1].DOKill(false);
-                    _Buttons[1].DOFade(1.0f, _Duration).onComplete = () =>
+                    _Buttons[ID_Exercise].DOKill(false);
+                    _Buttons[ID_Exercise].DOFade(1.0f, _Duration).onComplete = () =>
                     {
-                        _ButtonsAlpha[1] = 1.0f;
+                        _ButtonsAlpha[ID_Exercise] = 1.0f;
 
-                        Button btn = _Buttons[1].GetComponent<Button>();
+                        Button btn = _Buttons[ID_Exercise].GetComponent<Button>();
                         if (btn)
                         {
                             btn.interactable = true;
@@ -203,9 +203,9 @@ public class MainUI : MonoBehaviour
                 }
                 else
                 {
-                    _ButtonsAlpha[1] = 1.0f;
+                    _ButtonsAlpha[ID_Exercise] = 1.0f;
 
-                    Button btn = _Buttons[1].GetComponent<Button>();
+                    Button btn = _Buttons[ID_Exercise].GetComponent<Button>();
                     if (btn)
                     {
                         btn.interactable = true;
@@ -257,7 +257,7 @@ public class MainUI : MonoBehaviour
             _Buttons[i].blocksRaycasts = false;
         }
 
-        for (int i = 0; i < 3; ++i)
+        for (int i = 0; i < ID_EN; ++i)
         {
             _ButtonsAlpha.Add(0.5f);
             Button btn = _Buttons[i].GetComponent<Button>();
@@ -267,7 +267,7 @@ public class MainUI : MonoBehaviour
             }
         }
 
-        for (int i = 3; i < 6; ++i)
+        for (int i = ID_EN; i < ID_MAX; ++i)
         {
             _ButtonsAlpha.Add(1.0f);
             Button btn = _Buttons[i].GetComponent<Button>();
@@ -279,8 +279,8 @@ public class MainUI : MonoBehaviour
 
         if (!SystemInfo.supportsGyroscope)
         {
-            _ButtonsAlpha[4] = 0.5f;
-            Button btn = _Buttons[4].GetComponent<Button>();
+            _ButtonsAlpha[ID_AR] = 0.5f;
+            Button btn = _Buttons[ID_AR].GetComponent<Button>();
             if (btn)
             {
                 btn.interactable = false;
