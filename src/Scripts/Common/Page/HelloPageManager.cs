@@ -101,36 +101,36 @@ public class HelloPage : HelloTUnitySingleton<HelloPage>
     #region 加载
     private async Task LoadPageAsync(string name)
     {
-        System.Diagnostics.Stopwatch _Watch = new System.Diagnostics.Stopwatch();
-        _Watch.Start();
+        System.Diagnostics.Stopwatch watch = new System.Diagnostics.Stopwatch();
+        watch.Start();
 
         while (IsLoadingPage(name))
             await new HelloExtension.HelloWaitForUpdate();
 
         _LoadingPages.Add(name, true);
 
-        _Watch.Stop();
+        watch.Stop();
         HelloDebugger.Log("--------- ----- --------- ----- --------- ----- --------- ----- --------- -----");
-        HelloDebugger.Log("总共等待了 ：" + name + " : " + _Watch.ElapsedMilliseconds + "毫秒");
+        HelloDebugger.Log("总共等待了 ：" + name + " : " + watch.ElapsedMilliseconds + "毫秒");
 
         if (!_AllPages.ContainsKey(name))
         {
-            GameObject _GObj = await HelloTUnitySingleton<HelloResource>.Ins.LoadUIAsync(name);
-            if (_GObj == null)
+            GameObject prefab = await HelloTUnitySingleton<HelloResource>.Ins.LoadUIAsync(name);
+            if (prefab == null)
             {
                 HelloDebugger.LogError("无法打开该页面 ~~");
                 _LoadingPages.Remove(name);
                 return;
             }
-            GameObject _NewGObj = GameObject.Instantiate(_GObj);
-            _NewGObj.name = name;
-            _NewGObj.transform.SetParent(_Canvas, false);
-            System.Type _Type = System.Type.GetType(name + "_UICtrl");
+            GameObject pageObject = GameObject.Instantiate(prefab);
+            pageObject.name = name;
+            pageObject.transform.SetParent(_Canvas, false);
+            System.Type ctrlType = System.Type.GetType(name + "_UICtrl");
             // a page without a <name>_UICtrl class has its controller in its view
-            HelloPageCtrl _UICtrl = _Type != null ? _NewGObj.AddComponent(_Type) as HelloPageCtrl : _NewGObj.GetComponent<HelloPageCtrl>();
-            _UICtrl.Init();
+            HelloPageCtrl pageCtrl = ctrlType != null ? pageObject.AddComponent(ctrlType) as HelloPageCtrl : pageObject.GetComponent<HelloPageCtrl>();
+            pageCtrl.Init();
 
-            _AllPages.Add(name, _UICtrl);
+            _AllPages.Add(name, pageCtrl);
 
             SortPage();
         }
