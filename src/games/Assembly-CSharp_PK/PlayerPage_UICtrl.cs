@@ -180,9 +180,9 @@ public class PlayerPage_UICtrl : HelloPageCtrl
 
         // <><><><><><><><><><><><> 打开网络视频 <><><><><><><><><><><><>
 
-        string _VideoPath = HelloTUnitySingleton<HelloState>.Ins.UserInfo.ip + HelloTUnitySingleton<HelloState>.Ins.VideoPath;
+        string videoPath = HelloTUnitySingleton<HelloState>.Ins.UserInfo.ip + HelloTUnitySingleton<HelloState>.Ins.VideoPath;
 
-        _MediaPlayer.OpenVideoFromFile(MediaPlayer.FileLocation.AbsolutePathOrURL, _VideoPath, false);
+        _MediaPlayer.OpenVideoFromFile(MediaPlayer.FileLocation.AbsolutePathOrURL, videoPath, false);
         float totalTime = _MediaPlayer.Info.GetDurationMs();
 
         string currentFormatted = FormatTime(0);
