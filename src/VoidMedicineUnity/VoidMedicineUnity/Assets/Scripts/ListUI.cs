@@ -105,11 +105,11 @@ public class ListUI : MonoBehaviour
 
     void SetPos()
     {
-        Vector2 height = _Content.sizeDelta;
-        if(height.y>600)
+        Vector2 size = _Content.sizeDelta;
+        if(size.y>600)
         {
             Vector3 pos = _Content.anchoredPosition;
-            pos.y = -(height.y - 600) / 2;
+            pos.y = -(size.y - 600) / 2;
             _Content.DOJumpAnchorPos(pos, 1, 1, 0.5f);
             Debug.Log(pos);
         }
