@@ -52,11 +52,11 @@ public class GraphDotBezierArrow : MaskableGraphic
         _Self.GetLocalCorners(corners);
         Vector3 s = (corners[0] + corners[1]) / 2f;
         Vector3 e = (corners[2] + corners[3]) / 2f;
-        float dir = (e - s).magnitude;
+        float length = (e - s).magnitude;
         Vector3 dirNorm = (e - s).normalized;
         Vector3 norm = Vector3.Cross(dirNorm.normalized, Vector3.forward).normalized;
-        Vector3 c1 = s + dirNorm * dir * _ControlPointDelta - norm * dir * _ControlPointDelta;
-        Vector3 c2 = e - dirNorm * dir * _ControlPointDelta + norm * dir * _ControlPointDelta;
+        Vector3 c1 = s + dirNorm * length * _ControlPointDelta - norm * length * _ControlPointDelta;
+        Vector3 c2 = e - dirNorm * length * _ControlPointDelta + norm * length * _ControlPointDelta;
         (_C1.transform as RectTransform).anchoredPosition3D = c1;
         (_C2.transform as RectTransform).anchoredPosition3D = c2;
 
@@ -169,7 +169,7 @@ public class GraphDotBezierArrow : MaskableGraphic
 
         _AllPos.Add(vs3);
 
-        _Self.sizeDelta = new Vector2(_Self.sizeDelta.x, dir * _ControlPointDelta * 2f + 20);
+        _Self.sizeDelta = new Vector2(_Self.sizeDelta.x, length * _ControlPointDelta * 2f + 20);
         SetVerticesDirty();
     }
 
@@ -181,7 +181,7 @@ public class GraphDotBezierArrow : MaskableGraphic
         Vector3 s = (corners[0] + corners[1]) / 2f;
         Vector3 e = (corners[2] + corners[3]) / 2f;
 
-        float dir = (e - s).magnitude;
+        float length = (e - s).magnitude;
         Vector3 dirNorm = (e - s).normalized;
         Vector3 norm = Vector3.Cross(dirNorm.normalized, Vector3.forward).normalized;
         Vector3 c1 = _C1.transform.GetComponent<RectTransform>().anchoredPosition3D;
@@ -314,7 +314,7 @@ public class GraphDotBezierArrow : MaskableGraphic
         dir.z = dir.z / _Self.lossyScale.z;
 
         float dis = dir.magnitude;
-        float fmod = DrawUtils.SignedAngleBetween(_Canvas.transform.right, dir.normalized, _Canvas.transform.up);
+        float angle = DrawUtils.SignedAngleBetween(_Canvas.transform.right, dir.normalized, _Canvas.transform.up);
 
         Vector3 c1Pos = _C1.transform.position;
         Vector3 c2Pos = _C2.transform.position;
@@ -322,7 +322,7 @@ public class GraphDotBezierArrow : MaskableGraphic
         _Self.position = sWorldPos;
         _Self.localPosition = new Vector3(_Self.localPosition.x, _Self.localPosition.y, 0);
         _Self.sizeDelta = new Vector2(dis, _Self.sizeDelta.y);
-        _Self.localRotation = Quaternion.Euler(new Vector3(0, 0, fmod));
+        _Self.localRotation = Quaternion.Euler(new Vector3(0, 0, angle));
         _C1.transform.position = c1Pos;
         _C2.transform.position = c2Pos;
 
@@ -350,14 +350,14 @@ public class GraphDotBezierArrow : MaskableGraphic
         dir.z = dir.z / _Self.lossyScale.z;
 
         float dis = dir.magnitude;
-        float fmod = DrawUtils.SignedAngleBetween(_Canvas.transform.right, dir.normalized, _Canvas.transform.up);
+        float angle = DrawUtils.SignedAngleBetween(_Canvas.transform.right, dir.normalized, _Canvas.transform.up);
 
         Vector3 c1Pos = _C1.transform.position;
         Vector3 c2Pos = _C2.transform.position;
 
         _Self.localPosition = new Vector3(_Self.localPosition.x, _Self.localPosition.y, 0);
         _Self.sizeDelta = new Vector2(dis, _Self.sizeDelta.y);
-        _Self.localRotation = Quaternion.Euler(new Vector3(0, 0, fmod));
+        _Self.localRotation = Quaternion.Euler(new Vector3(0, 0, angle));
         _C1.transform.position = c1Pos;
         _C2.transform.position = c2Pos;
 

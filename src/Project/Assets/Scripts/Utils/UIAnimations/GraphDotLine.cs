@@ -47,16 +47,16 @@ public class GraphDotLine : MaskableGraphic
         Vector3 s = (corners[0] + corners[1]) / 2f;
         Vector3 e = (corners[2] + corners[3]) / 2f;
 
-        float dest = (e - s).magnitude;
+        float length = (e - s).magnitude;
         Vector3 dir = (e - s).normalized;
         Vector3 norm = Vector3.Cross(dir.normalized, _Canvas.transform.forward).normalized;
 
         Vector3 sPos = s;
         Vector3 ePos = sPos + dir * _LineStep;
 
-        float i1 = (sPos- s).magnitude;
-        float i2 = (ePos - s).magnitude;
-        while (i2 <= dest && dir != Vector3.zero)
+        float startDist = (sPos- s).magnitude;
+        float endDist = (ePos - s).magnitude;
+        while (endDist <= length && dir != Vector3.zero)
         {
             Vector3 pp1 = sPos + norm * _LineWidth;
             Vector3 pp2 = sPos - norm * _LineWidth;
@@ -89,11 +89,11 @@ public class GraphDotLine : MaskableGraphic
             sPos = ePos + dir * _LineOffset;
             ePos = sPos + dir * _LineStep;
 
-            i1 = (sPos - s).magnitude;
-            i2 = (ePos - s).magnitude;
+            startDist = (sPos - s).magnitude;
+            endDist = (ePos - s).magnitude;
         }
 
-        if(i1 < dest)
+        if(startDist < length)
         {
             Vector3 pp1 = sPos + norm * _LineWidth;
             Vector3 pp2 = sPos - norm * _LineWidth;
@@ -138,12 +138,12 @@ public class GraphDotLine : MaskableGraphic
         dir.z = dir.z / _Self.lossyScale.z;
 
         float dis = dir.magnitude;
-        float fmod = DrawUtils.SignedAngleBetween(_Canvas.transform.right, dir.normalized, _Canvas.transform.up);
+        float angle = DrawUtils.SignedAngleBetween(_Canvas.transform.right, dir.normalized, _Canvas.transform.up);
 
         _Self.position = sWorldPos;
         _Self.localPosition = new Vector3(_Self.localPosition.x, _Self.localPosition.y, 0);
         _Self.sizeDelta = new Vector2(dis, _Self.sizeDelta.y);
-        _Self.localRotation = Quaternion.Euler(new Vector3(0, 0, fmod));
+        _Self.localRotation = Quaternion.Euler(new Vector3(0, 0, angle));
 
         Reflesh();
     }
@@ -159,11 +159,11 @@ public class GraphDotLine : MaskableGraphic
         dir.z = dir.z / _Self.lossyScale.z;
 
         float dis = dir.magnitude;
-        float fmod = DrawUtils.SignedAngleBetween(_Canvas.transform.right, dir.normalized, _Canvas.transform.up);
+        float angle = DrawUtils.SignedAngleBetween(_Canvas.transform.right, dir.normalized, _Canvas.transform.up);
 
         _Self.localPosition = new Vector3(_Self.localPosition.x, _Self.localPosition.y, 0);
         _Self.sizeDelta = new Vector2(dis, _Self.sizeDelta.y);
-        _Self.localRotation = Quaternion.Euler(new Vector3(0, 0, fmod));
+        _Self.localRotation = Quaternion.Euler(new Vector3(0, 0, angle));
 
         Reflesh();
     }
