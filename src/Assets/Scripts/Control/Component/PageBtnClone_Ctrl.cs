@@ -8,7 +8,7 @@ using DG.Tweening;
 /// </summary>
 public class EventOnActivePageBtn
 {
-    public int i;
+    public int _Index;
 }
 
 /// <summary>
@@ -53,10 +53,10 @@ public class PageBtnClone_Ctrl : HelloComponentCtrl
     /// <summary>
     /// 现实页码
     /// </summary>
-    /// <param name="i"></param>
-    public void SetInfo(int i)
+    /// <param name="pageIndex"></param>
+    public void SetInfo(int pageIndex)
     {
-        _PageIndex = i;
+        _PageIndex = pageIndex;
         _BtnText.text = (_PageIndex + 1).ToString();
     }
 
@@ -68,13 +68,13 @@ public class PageBtnClone_Ctrl : HelloComponentCtrl
         if (!HelloTUnitySingleton<HelloState>.Ins.IsLoadingModel)
         {
             HelloTUnitySingleton<HelloState>.Ins.IsLoadingModel = true;
-            HelloEventSystem.Broadcast<EventOnActivePageBtn>(new EventOnActivePageBtn() { i = _PageIndex });
+            HelloEventSystem.Broadcast<EventOnActivePageBtn>(new EventOnActivePageBtn() { _Index = _PageIndex });
         }
     }
 
     private void OnEventOnActivePageBtn(EventOnActivePageBtn e)
     {
-        if (e.i == _PageIndex)
+        if (e._Index == _PageIndex)
         {
             _BG.color = _Hightlight;
         }
