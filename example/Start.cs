@@ -1,5 +1,5 @@
 // The start: does the engine's part of loading Hello's scene (paths, the scene's root objects, App) and runs the frame loop,
-// with the user's mouse and keyboard as lines on standard input (README, "The start").
+// with the user's mouse and keyboard as lines on standard input (README, "Commands").
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
