@@ -10,11 +10,11 @@ namespace HelloServer
     public class Handlers
     {
         const int Fail = 1, NotLoggedIn = 2;
-        readonly Server _S;
-        Store St => _S.Store;
+        readonly Server _Server;
+        Store Store => _Server.Store;
         static string Now => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 
-        public Handlers(Server s) { _S = s; }
+        public Handlers(Server server) { _Server = server; }
 
         public static JsonObject Reply(int code, int respCode, string msg, JsonNode datas) =>
             new JsonObject { ["code"] = code, ["resp_code"] = respCode, ["resp_msg"] = msg, ["datas"] = datas };
@@ -59,22 +59,22 @@ namespace HelloServer
                     if (Empty(Str(d["newPassword"]))) return Err(code, "新密码不能为空");
                     u.Password = Str(d["newPassword"]);
                     return Ok(code, "", "修改密码成功");
-                case 30000: return Ok(code, new JsonArray(St.Books.Where(b => u.Books.Contains(b.Id)).Select(b => (JsonNode)BookJson(b, u)).ToArray()));
+                case 30000: return Ok(code, new JsonArray(Store.Books.Where(b => u.Books.Contains(b.Id)).Select(b => (JsonNode)BookJson(b, u)).ToArray()));
                 case 30002: return StorePage(d, u);
-                case 40000: return InClass(code, Str(d["id"]), u, c => Ok(code, new JsonArray(St.Courses.Where(x => x.ClassId == c.Id).Select(x => (JsonNode)new JsonObject
+                case 40000: return InClass(code, Str(d["id"]), u, c => Ok(code, new JsonArray(Store.Courses.Where(x => x.ClassId == c.Id).Select(x => (JsonNode)new JsonObject
                     { ["id"] = x.Id, ["name"] = x.Name, ["createTime"] = x.CreateTime, ["teacherName"] = x.TeacherName, ["image"] = x.Image }).ToArray())));
                 case 40001:
-                    var course = St.FindCourse(Str(d["id"]));
+                    var course = Store.FindCourse(Str(d["id"]));
                     if (course == null) return Err(code, "课件不存在");
                     return InClass(code, course.ClassId, u, c => Ok(code, new JsonObject
                         { ["id"] = course.Id, ["name"] = course.Name, ["content"] = CourseContent(course).ToJsonString(Server.JsonOut) }));
-                case 50000: return Ok(code, new JsonArray(St.Classes.Where(c => u.Classes.Contains(c.Id)).Select(c => (JsonNode)ClassJson(c)).ToArray()));
+                case 50000: return Ok(code, new JsonArray(Store.Classes.Where(c => u.Classes.Contains(c.Id)).Select(c => (JsonNode)ClassJson(c)).ToArray()));
                 case 50002:
                     var search = Str(d["search"]);
-                    return Ok(code, new JsonArray(St.Classes.Where(c => !u.Classes.Contains(c.Id) && (Empty(search) || Has(search, c.Name, c.Creator, c.Id)))
+                    return Ok(code, new JsonArray(Store.Classes.Where(c => !u.Classes.Contains(c.Id) && (Empty(search) || Has(search, c.Name, c.Creator, c.Id)))
                         .Select(c => (JsonNode)ClassJson(c)).ToArray()));
                 case 50003:
-                    var cls = St.FindClass(Str(d["id"]));
+                    var cls = Store.FindClass(Str(d["id"]));
                     if (cls == null) return Err(code, "班级不存在");
                     if (!u.Classes.Add(cls.Id)) return Err(code, "您已加入该班级");
                     return Ok(code, ClassJson(cls), "加入班级成功");
@@ -101,7 +101,7 @@ namespace HelloServer
 
         JsonObject InClass(int code, string classId, User u, Func<ClassRoom, JsonObject> then)
         {
-            var c = St.FindClass(classId);
+            var c = Store.FindClass(classId);
             if (c == null) return Err(code, "班级不存在");
             if (!u.Classes.Contains(c.Id)) return Err(code, "您未加入该班级");
             return then(c);
@@ -113,15 +113,15 @@ namespace HelloServer
         {
             ["id"] = u.Id, ["username"] = u.Username, ["nickname"] = u.Nickname, ["headImgUrl"] = u.HeadImgUrl,
             ["school"] = u.School, ["workerId"] = u.WorkerId, ["professional"] = u.Professional,
-            ["serviceDeadline"] = u.ServiceDeadline, ["isLate"] = 0, ["sex"] = u.Sex, ["studentId"] = u.StudentId, ["ip"] = _S.BaseUrl,
+            ["serviceDeadline"] = u.ServiceDeadline, ["isLate"] = 0, ["sex"] = u.Sex, ["studentId"] = u.StudentId, ["ip"] = _Server.BaseUrl,
         };
 
         JsonObject Login(Connection conn, JsonObject d, List<(Connection, JsonObject)> pushes)
         {
-            var u = St.FindUserByName(Str(d["username"]) ?? "");
+            var u = Store.FindUserByName(Str(d["username"]) ?? "");
             if (u == null) return Err(20000, "该账号不存在，请先注册");
             if (Str(d["password"]) != u.Password) return Err(20000, "密码错误");
-            var old = _S.SetOnline(conn, u);
+            var old = _Server.SetOnline(conn, u);
             if (old != null) pushes.Add((old, Reply(20012, 1, "该账号在其他设备登录", "")));
             return Ok(20000, UserJson(u), "登录成功");
         }
@@ -131,9 +131,9 @@ namespace HelloServer
             string tel = Str(d["username"])?.Trim(), pwd = Str(d["password"]);
             if (Empty(tel)) return Err(20004, "手机号不能为空");
             if (Empty(pwd)) return Err(20004, "密码不能为空");
-            if (St.FindUserByName(tel) != null) return Err(20004, "该手机号已注册");
-            int id = St.Users.Select(x => int.TryParse(x.Id, out var n) ? n : 0).DefaultIfEmpty(0).Max() + 1;
-            St.Users.Add(new User
+            if (Store.FindUserByName(tel) != null) return Err(20004, "该手机号已注册");
+            int id = Store.Users.Select(x => int.TryParse(x.Id, out var n) ? n : 0).DefaultIfEmpty(0).Max() + 1;
+            Store.Users.Add(new User
             {
                 Id = id.ToString(), Username = tel, Password = pwd, School = Str(d["school"]) ?? "", WorkerId = Str(d["workerId"]) ?? "",
                 StudentId = Str(d["workerId"]) ?? "", Nickname = Str(d["nickname"]) ?? "",
@@ -144,7 +144,7 @@ namespace HelloServer
 
         JsonObject ResetPassword(JsonObject d)
         {
-            var u = St.FindUserByName(Str(d["username"]) ?? "");
+            var u = Store.FindUserByName(Str(d["username"]) ?? "");
             if (u == null) return Err(20003, "该手机号未注册");
             if (Empty(Str(d["password"]))) return Err(20003, "密码不能为空");
             u.Password = Str(d["password"]);
@@ -157,7 +157,7 @@ namespace HelloServer
             if (Str(d["password"]) != u.Password) return Err(20001, "密码错误");
             if (Empty(tel)) return Err(20001, "手机号不能为空");
             if (tel == u.Username) return Err(20001, "新手机号不能与旧手机号相同");
-            if (St.FindUserByName(tel) != null) return Err(20001, "该手机号已被注册");
+            if (Store.FindUserByName(tel) != null) return Err(20001, "该手机号已被注册");
             u.Username = tel;
             return Ok(20001, UserJson(u), "修改手机成功");
         }
@@ -180,12 +180,12 @@ namespace HelloServer
         {
             ["id"] = b.Id, ["name"] = b.Name, ["icon"] = b.Icon, ["image"] = b.Icon, ["publish"] = b.Publish, ["version"] = b.Version,
             ["author"] = b.Author, ["major"] = b.Major, ["timestamp"] = b.Timestamp, ["price"] = b.Price, ["originalPrice"] = b.OriginalPrice,
-            ["buyers"] = b.Buyers + St.BuyerCount(b.Id), ["flag"] = u != null && u.Books.Contains(b.Id) ? 1 : 0, ["isLate"] = 0,
+            ["buyers"] = b.Buyers + Store.BuyerCount(b.Id), ["flag"] = u != null && u.Books.Contains(b.Id) ? 1 : 0, ["isLate"] = 0,
         };
 
         JsonObject BookDetail(JsonObject d, User u)
         {
-            var b = St.FindBook(Str(d["id"]));
+            var b = Store.FindBook(Str(d["id"]));
             if (b == null) return Err(30001, "书籍不存在");
             var j = BookJson(b, u);
             j["chapters"] = new JsonArray(b.Chapters.Select(c => (JsonNode)new JsonObject
@@ -206,31 +206,31 @@ namespace HelloServer
             int page = Math.Max(1, Int(d["pageNumber"], 1)), size = Int(d["pageSize"], 20);
             if (size <= 0) size = 20;
             var search = Str(d["search"]);
-            var list = St.Books.Where(b => Empty(search) || Has(search, b.Name, b.Author, b.Publish, b.Major)).Skip((page - 1) * size).Take(size);
+            var list = Store.Books.Where(b => Empty(search) || Has(search, b.Name, b.Author, b.Publish, b.Major)).Skip((page - 1) * size).Take(size);
             return Ok(30002, new JsonArray(list.Select(b => (JsonNode)BookJson(b, u)).ToArray()));
         }
 
         JsonObject CreateOrder(User u, JsonObject d)
         {
-            var b = St.FindBook(Str(d["bookId"]));
+            var b = Store.FindBook(Str(d["bookId"]));
             if (b == null) return Err(60000, "书籍不存在");
             if (u.Books.Contains(b.Id)) return Err(60000, "您已购买该书籍");
             var o = new Order
             {
-                OrderId = "HO" + DateTime.Now.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture) + (St.Orders.Count + 1).ToString("D4"),
+                OrderId = "HO" + DateTime.Now.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture) + (Store.Orders.Count + 1).ToString("D4"),
                 UserId = u.Id, BookId = b.Id, Price = b.Price, CreateTime = Now,
             };
-            St.Orders.Add(o);
+            Store.Orders.Add(o);
             return Ok(60000, new JsonObject { ["orderId"] = o.OrderId, ["createTime"] = o.CreateTime, ["bookId"] = b.Id, ["price"] = o.Price });
         }
 
         // 60001 Alipay: datas is the order string; 60004 WeChat: datas is the parameter object. Neither pays.
         JsonObject Pay(int code, User u, JsonObject d)
         {
-            var o = St.FindOrder(Str(d["orderId"]) ?? "");
+            var o = Store.FindOrder(Str(d["orderId"]) ?? "");
             if (o == null || o.UserId != u.Id) return Err(code, "订单不存在");
             if (o.Paid) return Err(code, "订单已支付");
-            var book = St.FindBook(o.BookId);
+            var book = Store.FindBook(o.BookId);
             if (code == 60001)
             {
                 var biz = $"{{\"out_trade_no\":\"{o.OrderId}\",\"total_amount\":\"{o.Price.ToString("0.00", CultureInfo.InvariantCulture)}\",\"subject\":\"{book?.Name}\"}}";
@@ -261,15 +261,15 @@ namespace HelloServer
         // Task rows also carry the model-exercise keys, and the other way round: 70000 has several listeners.
         JsonObject TaskJson(TaskDef t, User u) => new JsonObject
         {
-            ["id"] = t.Id, ["name"] = t.Name, ["total"] = t.Questions.Count, ["completed"] = St.SubmittedCount(t.Id, "task"),
-            ["flag"] = St.FindSubmission(u.Id, t.Id, "task") != null ? 1 : 0, ["endTime"] = t.EndTime,
+            ["id"] = t.Id, ["name"] = t.Name, ["total"] = t.Questions.Count, ["completed"] = Store.SubmittedCount(t.Id, "task"),
+            ["flag"] = Store.FindSubmission(u.Id, t.Id, "task") != null ? 1 : 0, ["endTime"] = t.EndTime,
             ["modelId"] = "", ["title"] = t.Name, ["answer"] = "", ["content"] = OptionsJson(new List<string>()),
         };
 
         JsonObject ModelExercises(JsonObject d)
         {
             var key = (Str(d["modelId"]) ?? "").Split('/').Last();
-            var list = St.ModelExercises.Where(e => string.Equals(e.ModelId.Split('/').Last(), key, StringComparison.OrdinalIgnoreCase));
+            var list = Store.ModelExercises.Where(e => string.Equals(e.ModelId.Split('/').Last(), key, StringComparison.OrdinalIgnoreCase));
             return Ok(70000, new JsonArray(list.Select(e => (JsonNode)new JsonObject
             {
                 ["id"] = e.Id, ["modelId"] = e.ModelId, ["title"] = e.Title, ["answer"] = Store.NormalizeAnswer(e.Answer), ["content"] = OptionsJson(e.Options),
@@ -278,12 +278,12 @@ namespace HelloServer
         }
 
         JsonObject TaskList(int code, User u, JsonObject d, string kind) =>
-            InClass(code, Str(d["classId"]), u, c => Ok(code, new JsonArray(St.Tasks.Where(t => t.ClassId == c.Id && t.Kind == kind)
+            InClass(code, Str(d["classId"]), u, c => Ok(code, new JsonArray(Store.Tasks.Where(t => t.ClassId == c.Id && t.Kind == kind)
                 .Select(t => (JsonNode)TaskJson(t, u)).ToArray())));
 
         JsonObject ExerciseInfo(string parent, Question q, string kind)
         {
-            var answers = St.Submissions.Where(s => s.TaskId == parent && s.Kind == kind).SelectMany(s => s.Answers).Where(a => a.QuestionId == q.Id).ToList();
+            var answers = Store.Submissions.Where(s => s.TaskId == parent && s.Kind == kind).SelectMany(s => s.Answers).Where(a => a.QuestionId == q.Id).ToList();
             var right = Store.NormalizeAnswer(q.Answer);
             return new JsonObject
             {
@@ -295,11 +295,11 @@ namespace HelloServer
 
         JsonObject TaskQuestions(User u, JsonObject d)
         {
-            var t = St.FindTask(Str(d["id"]));
+            var t = Store.FindTask(Str(d["id"]));
             if (t == null) return Err(70001, "任务不存在");
             return InClass(70001, t.ClassId, u, c =>
             {
-                var sub = St.FindSubmission(u.Id, t.Id, "task");
+                var sub = Store.FindSubmission(u.Id, t.Id, "task");
                 return Ok(70001, new JsonArray(t.Questions.Select(q =>
                 {
                     var j = new JsonObject { ["id"] = q.Id, ["content"] = ExerciseInfo(t.Id, q, "task").ToJsonString(Server.JsonOut) };
@@ -322,7 +322,7 @@ namespace HelloServer
                 given.TryGetValue(q.Id, out var a);
                 s.Answers.Add(new AnswerRecord { QuestionId = q.Id, Answer = a ?? "", Right = !Empty(a) && a == Store.NormalizeAnswer(q.Answer) });
             }
-            St.Submissions.Add(s);
+            Store.Submissions.Add(s);
             return s;
         }
 
@@ -330,11 +330,11 @@ namespace HelloServer
 
         JsonObject SubmitTask(User u, JsonObject d)
         {
-            var t = St.FindTask(Str(d["taskId"]));
+            var t = Store.FindTask(Str(d["taskId"]));
             if (t == null) return Err(80000, "任务不存在");
             return InClass(80000, t.ClassId, u, c =>
             {
-                if (St.FindSubmission(u.Id, t.Id, "task") != null) return Err(80000, "该任务已提交");
+                if (Store.FindSubmission(u.Id, t.Id, "task") != null) return Err(80000, "该任务已提交");
                 if (Past(t.EndTime)) return Err(80000, "已过截止时间");
                 var s = Mark(u, t.Id, "task", t.Questions, d["result"] as JsonArray);
                 return Ok(80000, new JsonObject { ["taskId"] = t.Id, ["total"] = t.Questions.Count, ["right"] = s.RightCount }, "提交成功");
@@ -342,24 +342,24 @@ namespace HelloServer
         }
 
         string GroupFlag(ExerciseGroup g, User u) =>
-            St.FindSubmission(u.Id, g.Id, "group") != null ? "1" : !Past(g.BeginTime) ? "2" : "0";
+            Store.FindSubmission(u.Id, g.Id, "group") != null ? "1" : !Past(g.BeginTime) ? "2" : "0";
 
         // Both types whatever `type` asks: ExercisePage clears both lists on every reply and sorts the rows by their type.
         JsonObject GroupList(User u, JsonObject d) =>
-            InClass(90000, Str(d["classId"]), u, c => Ok(90000, new JsonArray(St.Groups.Where(g => g.ClassId == c.Id)
+            InClass(90000, Str(d["classId"]), u, c => Ok(90000, new JsonArray(Store.Groups.Where(g => g.ClassId == c.Id)
                 .Select(g => (JsonNode)new JsonObject
                 {
                     ["id"] = g.Id, ["taskName"] = g.TaskName, ["coursewareId"] = g.CoursewareId, ["type"] = g.Type, ["total"] = g.Questions.Count,
-                    ["completed"] = St.SubmittedCount(g.Id, "group"), ["flag"] = GroupFlag(g, u), ["beginTime"] = g.BeginTime, ["endTime"] = g.EndTime,
+                    ["completed"] = Store.SubmittedCount(g.Id, "group"), ["flag"] = GroupFlag(g, u), ["beginTime"] = g.BeginTime, ["endTime"] = g.EndTime,
                 }).ToArray())));
 
         JsonObject GroupQuestions(User u, JsonObject d)
         {
-            var g = St.FindGroup(Str(d["id"]));
+            var g = Store.FindGroup(Str(d["id"]));
             if (g == null) return Err(90001, "练习不存在");
             return InClass(90001, g.ClassId, u, c =>
             {
-                var sub = St.FindSubmission(u.Id, g.Id, "group");
+                var sub = Store.FindSubmission(u.Id, g.Id, "group");
                 return Ok(90001, new JsonArray(g.Questions.Select(q =>
                 {
                     var j = new JsonObject
@@ -375,7 +375,7 @@ namespace HelloServer
 
         JsonObject SubmitGroup(User u, JsonObject d)
         {
-            var g = St.FindGroup(Str(d["exerciseClassId"]));
+            var g = Store.FindGroup(Str(d["exerciseClassId"]));
             if (g == null) return Err(11000, "练习不存在");
             return InClass(11000, g.ClassId, u, c =>
             {
@@ -390,7 +390,7 @@ namespace HelloServer
         JsonObject PartInfo(JsonObject d)
         {
             var name = Str(d["chName"]) ?? "";
-            var p = St.Parts.FirstOrDefault(x => x.ChName == name || string.Equals(x.EnName, name, StringComparison.OrdinalIgnoreCase));
+            var p = Store.Parts.FirstOrDefault(x => x.ChName == name || string.Equals(x.EnName, name, StringComparison.OrdinalIgnoreCase));
             if (p == null) return Err(40000, "暂无该结构的介绍");
             return Ok(40000, new JsonObject { ["chName"] = name, ["chDescribe"] = p.ChDescribe, ["enName"] = p.EnName, ["enDescribe"] = p.EnDescribe });
         }
