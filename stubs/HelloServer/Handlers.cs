@@ -399,15 +399,15 @@ namespace HelloServer
 
         static double R(double v) => Math.Round(v, 2);
 
-        static JsonObject Layout(JsonObject o, float x, float y, float w, float h, double H)
+        static JsonObject Layout(JsonObject o, float x, float y, float w, float h, double pageHeight)
         {
-            o["_PosX"] = R(x * 750); o["_PosY"] = R(y * H); o["_Width"] = R(w * 750); o["_Height"] = R(h * H);
+            o["_PosX"] = R(x * 750); o["_PosY"] = R(y * pageHeight); o["_Width"] = R(w * 750); o["_Height"] = R(h * pageHeight);
             o["_PosXpro"] = x; o["_PosYpro"] = y; o["_Widthpro"] = w; o["_Heightpro"] = h;
             return o;
         }
 
-        static JsonObject Pic(string url, float x, float y, float w, float h, double H) =>
-            Layout(new JsonObject { ["_UpLoadState"] = 1, ["_Url"] = url, ["_Path"] = "" }, x, y, w, h, H);
+        static JsonObject Pic(string url, float x, float y, float w, float h, double pageHeight) =>
+            Layout(new JsonObject { ["_UpLoadState"] = 1, ["_Url"] = url, ["_Path"] = "" }, x, y, w, h, pageHeight);
 
         static JsonObject Xyz(float x = 0, float y = 0, float z = 0) => new JsonObject { ["x"] = x, ["y"] = y, ["z"] = z };
 
@@ -443,18 +443,18 @@ namespace HelloServer
 
         static JsonObject CourseContent(Course c)
         {
-            double H = c.WindowState == 0 ? 422 : 563;
+            double pageHeight = c.WindowState == 0 ? 422 : 563;
             var pages = c.Slides.Select((s, i) => (JsonNode)new JsonObject
             {
                 ["_Nub"] = i,
-                ["_CurrentPic"] = s.Bg == null ? null : Pic(s.Bg, 0, 0, 1, 1, H),
+                ["_CurrentPic"] = s.Bg == null ? null : Pic(s.Bg, 0, 0, 1, 1, pageHeight),
                 ["_ModelInfo"] = s.Model == null ? null : ModelInfo(s.Model),
                 ["_TextInfolist"] = new JsonArray(s.Texts.Select(t => (JsonNode)Layout(new JsonObject
                 {
                     ["_Content"] = t.Content, ["_FontSize"] = t.Size, ["_FontColor"] = t.Color, ["_FontStyle"] = 0, ["_Alignment"] = t.Align,
-                }, t.X, t.Y, t.W, t.H, H)).ToArray()),
-                ["_ViedoInfolist"] = new JsonArray(s.Videos.Select(p => (JsonNode)Pic(p.Url, p.X, p.Y, p.W, p.H, H)).ToArray()),
-                ["_PictureInfolist"] = new JsonArray(s.Pics.Select(p => (JsonNode)Pic(p.Url, p.X, p.Y, p.W, p.H, H)).ToArray()),
+                }, t.X, t.Y, t.W, t.H, pageHeight)).ToArray()),
+                ["_ViedoInfolist"] = new JsonArray(s.Videos.Select(p => (JsonNode)Pic(p.Url, p.X, p.Y, p.W, p.H, pageHeight)).ToArray()),
+                ["_PictureInfolist"] = new JsonArray(s.Pics.Select(p => (JsonNode)Pic(p.Url, p.X, p.Y, p.W, p.H, pageHeight)).ToArray()),
             }).ToArray();
             return new JsonObject
             {
