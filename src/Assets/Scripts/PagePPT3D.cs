@@ -3,8 +3,6 @@ using Hello;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using static Hello.HelloEvent;
-using static Hello.HelloWebsocket;
 
 public class PagePPT3D : HelloPageBase
 {

@@ -5,8 +5,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using static Hello.HelloEvent;
-using static Hello.HelloWebsocket;
 
 public class EventUserInfoReflesh
 {

@@ -4,8 +4,6 @@ using System;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using static Hello.HelloEvent;
-using static Hello.HelloWebsocket;
 using static HelloNative;
 
 public class PageServerConfig : HelloPageBase

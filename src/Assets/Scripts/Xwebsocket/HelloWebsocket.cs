@@ -6,14 +6,3 @@ public class HelloWebsocket : XWebsocket
 public class HelloWebsocketEvent : XWebsocketEvent
 {
 }
-
-namespace Hello
-{
-    public static class HelloWebsocket
-    {
-    }
-
-    public static class HelloEvent
-    {
-    }
-}
