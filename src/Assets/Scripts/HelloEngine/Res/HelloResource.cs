@@ -504,29 +504,6 @@ public class HelloResource : HelloTUnitySingleton<HelloResource>
 	/// <returns></returns>
 	public async Task<bool> UIUpdateAsync()
 	{
-		//处理上次更新中的状态
-
-		if (IsLock())
-		{
-			//上次的更新列表已随重启丢失，重新比较版本取得
-			if (await CheckUIVersionAsync() < 0)
-			{
-				HelloEventSystem.Broadcast(new EventShowMessage()
-				{
-					type = HMessageType.ERROR,
-					title = "错误!",
-					message = "更新失败，请重新启动",
-				});
-				return false;
-			}
-			await UnzipFileAsync();
-
-			//重启
-			HelloDebugger.Log("----------------------------------------------------------从新启动...");
-			HelloTUnitySingleton<HelloDirector>.Ins.RestartApp();
-			return false;
-		}
-
 		int ret = await CheckUIVersionAsync();
 		if (ret < 0)
 		{
@@ -536,6 +513,16 @@ public class HelloResource : HelloTUnitySingleton<HelloResource>
 				title = "错误!",
 				message = "更新失败，请重新启动",
 			});
+			return false;
+		}
+		//处理上次更新中的状态：其更新列表已随重启丢失，由上面的比较重新取得
+		if (IsLock())
+		{
+			await UnzipFileAsync();
+
+			//重启
+			HelloDebugger.Log("----------------------------------------------------------从新启动...");
+			HelloTUnitySingleton<HelloDirector>.Ins.RestartApp();
 			return false;
 		}
 		//检测更新
